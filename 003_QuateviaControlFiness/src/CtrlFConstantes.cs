@@ -83,5 +83,59 @@ namespace Quatevia.ControlFiness
         {
             get { return (@"!!!"); }
         }
+
+        /// <summary>
+        /// Value of a care-field column when the establishment has that activity ("0" when not).
+        /// </summary>
+        public static string MCO_VALEUR
+        {
+            get { return (@"1"); }
+        }
+
+        public static string SSR_VALEUR
+        {
+            get { return (@"1"); }
+        }
+
+        public static string HAD_VALEUR
+        {
+            get { return (@"1"); }
+        }
+
+        public static string PSY_VALEUR
+        {
+            get { return (@"1"); }
+        }
+
+        public static string MCO_ACE_VALEUR
+        {
+            get { return (@"1"); }
+        }
+
+        public static string MCO_SMUR_VALEUR
+        {
+            get { return (@"1"); }
+        }
+
+        public static string MCO_URG_VALEUR
+        {
+            get { return (@"1"); }
+        }
+
+        /// <summary>
+        /// Column delimiter of a referential line: one character, the one the lines are split on.
+        /// </summary>
+        public static string CAR_DELIMITEUR
+        {
+            get { return (@";"); }
+        }
+
+        /// <summary>
+        /// One line-break character, removed from every column.
+        /// </summary>
+        public static string SAUT_DE_LIGNE
+        {
+            get { return ("\n"); }
+        }
     }
 }
