@@ -1,0 +1,25 @@
+// Stand-in for BepInEx's ConfigEntry<T>: a typed setting; a value outside its acceptable range is clamped into it.
+namespace BepInEx.Configuration
+{
+    public sealed class ConfigEntry<T> : ConfigEntryBase
+    {
+        private T _value;
+
+        public ConfigEntry(ConfigFile file, string section, string key, T defaultValue, ConfigDescription description)
+            : base(file, section, key, description)
+        {
+            DefaultValue = defaultValue;
+            Value = defaultValue;
+        }
+
+        public T DefaultValue { get; }
+
+        public T Value
+        {
+            get => _value;
+            set => _value = Description.AcceptableValues != null ? (T)Description.AcceptableValues.Clamp(value) : value;
+        }
+
+        public override object BoxedValue => Value;
+    }
+}

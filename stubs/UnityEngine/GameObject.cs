@@ -1,0 +1,78 @@
+// Stand-in for UnityEngine.GameObject: a named object holding components and a transform; AddComponent calls the component's Awake as Unity does.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public sealed class GameObject : Object
+    {
+        internal static readonly List<GameObject> s_all = new List<GameObject>();
+        internal readonly List<Component> m_components = new List<Component>();
+
+        public GameObject(string name)
+        {
+            this.name = name;
+            transform = AddComponent<Transform>();
+            s_all.Add(this);
+        }
+
+        public GameObject() : this("New Game Object")
+        {
+        }
+
+        public Transform transform { get; }
+        public GameObject gameObject => this;
+
+        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+
+        public Component AddComponent(Type type)
+        {
+            Component c = (Component)Activator.CreateInstance(type, true);
+            c.m_gameObject = this;
+            c.name = name;
+            m_components.Add(c);
+            SendMessage(c, "Awake");
+            return c;
+        }
+
+        /// <summary>Calls a Unity message (Awake, Update, OnGUI, OnDestroy...) on one component, if it has it.</summary>
+        public static void SendMessage(Component c, string message)
+        {
+            for (Type t = c.GetType(); t != null; t = t.BaseType)
+            {
+                MethodInfo m = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+                if (m != null)
+                {
+                    m.Invoke(c, null);
+                    return;
+                }
+            }
+        }
+
+        public T GetComponent<T>() => m_components.OfType<T>().FirstOrDefault();
+
+        public T GetComponentInParent<T>()
+        {
+            for (Transform t = transform; t != null; t = t.parent)
+            {
+                T found = t.gameObject.GetComponent<T>();
+                if (found != null) return found;
+            }
+            return default;
+        }
+
+        public T GetComponentInChildren<T>()
+        {
+            T found = GetComponent<T>();
+            if (found != null) return found;
+            foreach (Transform child in transform.m_children)
+            {
+                found = child.gameObject.GetComponentInChildren<T>();
+                if (found != null) return found;
+            }
+            return default;
+        }
+    }
+}

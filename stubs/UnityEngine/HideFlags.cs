@@ -1,0 +1,6 @@
+// Stand-in for UnityEngine.HideFlags.
+namespace UnityEngine
+{
+    [System.Flags]
+    public enum HideFlags { None = 0, HideAndDontSave = 61 }
+}

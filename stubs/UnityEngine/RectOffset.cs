@@ -1,0 +1,23 @@
+// Stand-in for UnityEngine.RectOffset: padding or margins of a GUI style.
+namespace UnityEngine
+{
+    public class RectOffset
+    {
+        public int left, right, top, bottom;
+
+        public RectOffset()
+        {
+        }
+
+        public RectOffset(int left, int right, int top, int bottom)
+        {
+            this.left = left;
+            this.right = right;
+            this.top = top;
+            this.bottom = bottom;
+        }
+
+        public int horizontal => left + right;
+        public int vertical => top + bottom;
+    }
+}

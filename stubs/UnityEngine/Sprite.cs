@@ -1,0 +1,7 @@
+// Stand-in for UnityEngine.Sprite: an icon.
+namespace UnityEngine
+{
+    public class Sprite : Object
+    {
+    }
+}

@@ -1,0 +1,7 @@
+// Stand-in for UnityEngine.Texture: an image.
+namespace UnityEngine
+{
+    public class Texture : Object
+    {
+    }
+}
