@@ -18,6 +18,16 @@ namespace UnityEngine
 
         public void CancelInvoke() => s_invokes.RemoveAll(i => ReferenceEquals(i.Owner, this));
 
+        /// <summary>Runs the routine to its end at once: a yielded IEnumerator runs in place, any other yield just goes on.</summary>
+        public Coroutine StartCoroutine(System.Collections.IEnumerator routine)
+        {
+            while (routine != null && routine.MoveNext())
+            {
+                if (routine.Current is System.Collections.IEnumerator inner) StartCoroutine(inner);
+            }
+            return new Coroutine();
+        }
+
         /// <summary>Runs every scheduled method whose time has come (the engine does this each frame).</summary>
         public static void RunInvokes()
         {
