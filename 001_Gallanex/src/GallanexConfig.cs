@@ -32,8 +32,14 @@ namespace Gallanex
         public static ConfigEntry<KeyboardShortcut> AllOffKey;
         public static ConfigEntry<KeyboardShortcut> AllOnKey;
         public static ConfigEntry<float> BulkRadius;
+        public static ConfigEntry<bool> FillOnShiftUse;
+        public static ConfigEntry<bool> FillFromChests;
         public static ConfigEntry<bool> GrowContainerRows;
         public static ConfigEntry<bool> ReliableOpen;
+        public static ConfigEntry<bool> QuickStackEnabled;
+        public static ConfigEntry<KeyboardShortcut> QuickStackKey;
+        public static ConfigEntry<float> QuickStackRange;
+        public static ConfigEntry<bool> QuickStackSkipHotbar;
         public static ConfigEntry<bool> CraftFromChests;
         public static ConfigEntry<bool> BuildFromChests;
         public static ConfigEntry<bool> SaveAfterChestCraft;
@@ -97,11 +103,24 @@ namespace Gallanex
             BulkRadius = cfg.Bind("2 - Production", "BulkRadius", 20f,
                 new ConfigDescription("Metres around you that AllOffKey / AllOnKey reach. The server caps it at its own limit.",
                     new AcceptableValueRange<float>(2f, 100f)));
+            FillOnShiftUse = cfg.Bind("2 - Production", "FillOnShiftUse", true,
+                "Shift + use on a fireplace, smelter or kiln fills it in one go instead of one item per press.");
+            FillFromChests = cfg.Bind("2 - Production", "FillFromChests", true,
+                "Let that fill take fuel and ore from player-built chests nearby as well as from your bag. Needs the server's craft-from-chests feature.");
             GrowContainerRows = cfg.Bind("3 - Containers", "GrowContainerRows", true,
                 "Size player-built chests and ship cargo holds to the server's row count the moment they load, instead of waiting for the server to park a stack in the "
                 + "bottom row. Needs the server's Container Rows feature.");
             ReliableOpen = cfg.Bind("3 - Containers", "ReliableOpen", true,
                 "If a chest does not open within a moment of pressing E (a lost request, 'press E twice'), ask the server to hand the chest to you and open it.");
+            QuickStackEnabled = cfg.Bind("3 - Containers", "QuickStackEnabled", true,
+                "Let QuickStackKey stack your bag into every nearby chest that already holds some of the same item.");
+            QuickStackKey = cfg.Bind("3 - Containers", "QuickStackKey", new KeyboardShortcut(KeyCode.L),
+                "Stack your bag into the nearby chests (see QuickStackEnabled).");
+            QuickStackRange = cfg.Bind("3 - Containers", "QuickStackRange", 8f,
+                new ConfigDescription("Metres around you that QuickStackKey reaches. The server caps it at its own open range.",
+                    new AcceptableValueRange<float>(2f, 20f)));
+            QuickStackSkipHotbar = cfg.Bind("3 - Containers", "QuickStackSkipHotbar", true,
+                "Leave the hotbar row (the top row of your bag) out of a quick stack.");
             CraftFromChests = cfg.Bind("4 - Crafting & Building", "CraftFromChests", true,
                 "Let crafting and upgrading use materials from player-built chests near the crafting station. The server holds the materials for you while the craft runs and "
                 + "gives them back if it does not finish; nothing is ever added to your inventory. Needs the server's craft-from-chests feature. Blue requirement numbers mean "

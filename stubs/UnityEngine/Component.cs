@@ -4,6 +4,7 @@ namespace UnityEngine
     public class Component : Object
     {
         internal GameObject m_gameObject;
+        internal bool m_awake;
 
         public GameObject gameObject => m_gameObject;
         public Transform transform => m_gameObject.transform;

@@ -24,6 +24,25 @@ namespace UnityEngine
 
         public Transform transform { get; }
         public GameObject gameObject => this;
+        public bool activeSelf { get; private set; } = true;
+
+        /// <summary>An inactive object's components are not woken; activating it calls Awake on those not yet woken, as Unity does.</summary>
+        public void SetActive(bool value)
+        {
+            activeSelf = value;
+            if (!value) return;
+            foreach (Component c in m_components.ToArray())
+            {
+                Wake(c);
+            }
+        }
+
+        private static void Wake(Component c)
+        {
+            if (c.m_awake) return;
+            c.m_awake = true;
+            SendMessage(c, "Awake");
+        }
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
@@ -33,7 +52,7 @@ namespace UnityEngine
             c.m_gameObject = this;
             c.name = name;
             m_components.Add(c);
-            SendMessage(c, "Awake");
+            if (activeSelf) Wake(c);
             return c;
         }
 

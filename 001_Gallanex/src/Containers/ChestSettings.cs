@@ -270,13 +270,13 @@ internal static class ChestSettings
     {
         switch (status)
         {
-            case Status.NotAllowed: return "This chest is private or inside a ward you are not on";
-            case Status.TooFar:     return "Too far from the chest";
-            case Status.Unknown:    return "The server does not manage this chest";
-            case Status.Refused:    return "The server refused those settings";
+            case Status.Denied: return "This chest is private or inside a ward you are not on";
+            case Status.OutOfRange: return "Too far from the chest";
+            case Status.NotFound:   return "The server does not manage this chest";
+            case Status.BadRequest: return "The server refused those settings";
             case Status.Disabled:   return "Chest settings are off on this server";
             case Status.RateLimited: return "Slow down a moment";
-            case Status.Timeout:    return "The server did not answer";
+            case LinkClient.TimedOut: return "The server did not answer";
             default:                return "Request failed (" + status + ")";
         }
     }
@@ -354,7 +354,7 @@ internal static class ChestSettings
             GiltFrameTheme.Button, GUILayout.Width(col)))
         {
             // Sends only the VacuumOn field, flipped from the value currently shown.
-            Set(PrefsField.VacuumOn, new ContainerPrefsMsg { VacuumOn = !prefs.VacuumOn });
+            Set(PrefsField.Vacuum, new ContainerPrefsMsg { VacuumOn = !prefs.VacuumOn });
         }
         GUILayout.EndHorizontal();
 

@@ -164,7 +164,7 @@ internal static class QuickStack
             if (nview == null || !nview.IsValid() || chest == null) continue;
             if (!HoldsAny(chest, names)) continue;
             // Squared distance is enough for ordering: chests at 2 m and 3 m sort as 4 and 9.
-            hits.Add((((Component)container).transform.position - at).sqrMagnitude, container, nview);
+            hits.Add(((((Component)container).transform.position - at).sqrMagnitude, container, nview));
         }
         if (hits.Count == 0)
         {

@@ -10,7 +10,7 @@ using System.Collections.Generic;
 using Gallanex.Containers;
 using Gallanex.Link;
 using UnityEngine;
-using static Gallanex.GallanexLink;
+using GallanexLink;
 
 namespace Gallanex.Crafting
 {
@@ -113,7 +113,7 @@ namespace Gallanex.Crafting
 
         // Only listed containers count, so the count matches the set that
         // can actually be taken from.
-        static bool Usable(Container container, Vector3 center, float range, long playerId)
+        internal static bool Usable(Container container, Vector3 center, float range, long playerId)
         {
             // Containers fixed to another object or to a wagon are left out, even inside range.
             if (container == null || !ContainerSpecs.IsListed(container)) return false;

@@ -12,7 +12,7 @@ using System.Collections.Generic;
 using Gallanex.Link;
 using HarmonyLib;
 using UnityEngine;
-using static Gallanex.GallanexLink;
+using GallanexLink;
 
 namespace Gallanex.Crafting
 {
@@ -475,7 +475,7 @@ namespace Gallanex.Crafting
                 case Status.Denied: return "Not allowed to use the chests here";
                 case Status.Disabled: return "This server has crafting from chests off";
                 case Status.RateLimited: return "Slow down a moment";
-                case Status.WonderlandTimeout: return "Wonderland did not answer - nothing was used";
+                case LinkClient.TimedOut: return "Wonderland did not answer - nothing was used";
                 // Statuses without a message of their own show their name in the text.
                 default: return "Crafting from chests failed (" + status + ") - nothing was used";
             }

@@ -249,7 +249,7 @@ namespace Gallanex.Crafting
                 // its chests.
                 if (EscrowMath.Covers(required, null, bag))
                 {
-                    ticket.Owner.Settle(ticket, commit: false);
+                    ticket.Owner.Settle(ticket, consumed: false);
                     return true;
                 }
 
@@ -267,7 +267,7 @@ namespace Gallanex.Crafting
                         $"[escrow] ticket {ticket.Id}: the bag could not give its share when " +
                         $"vanilla consumed ({CraftMath.Summarise(ticket.Held)} was held); the " +
                         $"reservation was handed back and vanilla takes what the bag holds.");
-                    ticket.Owner.Settle(ticket, commit: false);
+                    ticket.Owner.Settle(ticket, consumed: false);
                     return true;
                 }
 
@@ -298,7 +298,7 @@ namespace Gallanex.Crafting
                     // handed back below instead.
                     if (partlyCharged || fromBag.Count == 0)
                     {
-                        ticket.Owner.Settle(ticket, commit: true);
+                        ticket.Owner.Settle(ticket, consumed: true);
                     }
                 }
 
@@ -320,7 +320,7 @@ namespace Gallanex.Crafting
                     $"[escrow] ticket {ticket.Id}: nothing could be taken from the bag; the " +
                     $"reservation was handed back and vanilla takes what the bag holds.");
                 // Reached when the bag owed something but none of it could be removed.
-                ticket.Owner.Settle(ticket, commit: false);
+                ticket.Owner.Settle(ticket, consumed: false);
                 return true;
             }
             catch (Exception e)
@@ -334,7 +334,7 @@ namespace Gallanex.Crafting
                         $"[escrow] ticket {ticket.Id}: the consumption failed before the bag " +
                         $"paid anything; the reservation was handed back and vanilla takes " +
                         $"what the bag holds.");
-                    ticket.Owner.Settle(ticket, commit: false);
+                    ticket.Owner.Settle(ticket, consumed: false);
                     return true;
                 }
                 return false;

@@ -6,7 +6,7 @@
 using System.Collections.Generic;
 using Gallanex.Link;
 using UnityEngine;
-using static Gallanex.GallanexLink;
+using GallanexLink;
 
 namespace Gallanex.Crafting
 {

@@ -11,7 +11,6 @@
 using System;
 using System.Collections.Generic;
 using Gallanex.Crafting;
-using Gallanex.Undo;
 using BepInEx.Bootstrap;
 using HarmonyLib;
 using UnityEngine;

@@ -81,12 +81,12 @@ internal static class StationText
     // Why an action refused, readable without knowing the protocol's constant names.
     public static string Why(Status status) => status switch
     {
-        Status.NotAllowed => "not allowed here",
+        Status.Denied => "not allowed here",
         Status.Busy => "busy, try again",
-        Status.TooFar => "too far away",
+        Status.OutOfRange => "too far away",
         Status.Disabled => "this server has station controls off",
         Status.RateLimited => "slow down",
-        Status.Unsupported => "the server does not auto-feed this one",
+        Status.NotFound => "the server does not auto-feed this one",
         LinkClient.TimedOut => "the server did not answer",
         _ => "request failed (" + status + ")",
     };

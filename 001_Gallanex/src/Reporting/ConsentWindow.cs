@@ -8,7 +8,7 @@
 using System;
 using GallanexLink;
 using Gallanex.Link;
-using Gallanex.SharedUI;
+using SharedUI;
 using Gallanex.UI;
 using UnityEngine;
 

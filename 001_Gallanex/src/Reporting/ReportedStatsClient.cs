@@ -149,7 +149,7 @@ namespace Gallanex.Reporting
                 MaybeForget(now);
                 return;
             }
-            if (effective == ConsentAnswer.Undecided)
+            if (effective == ConsentAnswer.Unknown)
             {
                 _active = false;
                 MaybeAsk(player, now);
@@ -223,14 +223,14 @@ namespace Gallanex.Reporting
                 _reportInFlight = false;
                 // Any other status except Disabled leaves the baseline alone, so the same movement
                 // is sent again at the next interval.
-                if (status == Status.OK || status == Status.BadRequest)
+                if (status == Status.Ok || status == Status.BadRequest)
                 {
                     // Rejected batches are dropped rather than kept.
                     Tracker.Acknowledge(deltas);
                     _lastSkills = skills;
                     _skillsSent = true;
                     // Only an OK adds the server to the sent list that MaybeForget later clears.
-                    if (status == Status.OK && !ConsentBook.Contains(GallanexConfig.ReportedStatsSent.Value, server))
+                    if (status == Status.Ok && !ConsentBook.Contains(GallanexConfig.ReportedStatsSent.Value, server))
                         GallanexConfig.ReportedStatsSent.Value =
                             ConsentBook.Add(GallanexConfig.ReportedStatsSent.Value, server);
                 }
@@ -257,7 +257,7 @@ namespace Gallanex.Reporting
                 _clearInFlight = false;
                 // OK and Disabled both remove the sent mark. Any other status waits
                 // ClearRetrySeconds and then retries for as long as consent stays No.
-                if (status == Status.OK || status == Status.Disabled)
+                if (status == Status.Ok || status == Status.Disabled)
                 {
                     GallanexConfig.ReportedStatsSent.Value =
                         ConsentBook.Remove(GallanexConfig.ReportedStatsSent.Value, server);

@@ -5,7 +5,7 @@
  * colour tags, place tooltips and centred windows, and register a panel's cursor and input claim
  * with UIFocus. Cell and Wrap call Ensure themselves, so they are usable even before Begin.
  */
-using Gallanex.SharedUI;
+using SharedUI;
 using UnityEngine;
 
 namespace Gallanex.UI

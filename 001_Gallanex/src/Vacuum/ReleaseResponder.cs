@@ -57,7 +57,7 @@ namespace Gallanex.Vacuum
             if (LinkClient.Request(Op.ReleaseAnswer, w => ReleaseAnswerEntry.WriteList(w, answers),
                     (status, body) =>
                     {
-                        if (status != Status.OK)
+                        if (status != Status.Ok)
                             LinkClient.Verbose("the server answered our release answer with " + status);
                     }))
                 LinkClient.Verbose(string.Format("answered {0} release offer(s): {1} released, {2} kept",
