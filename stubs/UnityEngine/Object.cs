@@ -16,12 +16,17 @@ namespace UnityEngine
             if (ReferenceEquals(obj, null)) return;
             if (obj is GameObject go)
             {
-                foreach (Component c in go.m_components) c.m_destroyed = true;
+                foreach (Component c in go.m_components.ToArray())
+                {
+                    GameObject.SendMessage(c, "OnDestroy");
+                    c.m_destroyed = true;
+                }
                 foreach (Transform child in go.transform.m_children.ToArray()) Destroy(child.gameObject);
                 GameObject.s_all.Remove(go);
             }
             else if (obj is Component c)
             {
+                GameObject.SendMessage(c, "OnDestroy");
                 c.gameObject.m_components.Remove(c);
             }
             obj.m_destroyed = true;

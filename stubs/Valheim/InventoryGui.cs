@@ -31,6 +31,11 @@ public class InventoryGui : MonoBehaviour
         m_recipeListRoot = list.AddComponent<RectTransform>();
     }
 
+    private void Update()
+    {
+        if (m_visible && Player.m_localPlayer != null) UpdateRecipe(Player.m_localPlayer, Time.deltaTime);
+    }
+
     public static bool IsVisible() => instance != null && instance.m_visible;
 
     public bool IsContainerOpen() => m_currentContainer != null;

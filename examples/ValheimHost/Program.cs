@@ -1,0 +1,170 @@
+/*
+ * Runs the Valheim mod in the stand-in game: loads the plug-in through the BepInEx stand-in, builds
+ * the world, joins the stand-in Wonderland server on this machine, then plays the script given on
+ * the command line, one step after another, and prints the log, the toasts, the link state and what
+ * the mod's windows draw. Steps: wait:SECONDS, key:SHORTCUT (e.g. key:Ctrl+P), hover:OBJECT,
+ * use:OBJECT, shiftuse:OBJECT, close, craft:club, place:wall, click:BUTTON-TEXT, disconnect.
+ * Objects: piece_chest_wood, piece_chest_wood2, smelter, fire_pit, piece_workbench.
+ * --verbose turns the mod's VerboseLogging on.
+ */
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using BepInEx.Configuration;
+using BepInEx.Logging;
+using Gallanex.Link;
+using HarmonyLib;
+using UnityEngine;
+using Wonderland;
+
+namespace ValheimHost
+{
+    public static class Program
+    {
+        private static StandInWorld _world;
+        private static WonderlandServer _server;
+        private static LinkState _state;
+        private static int _toasts;
+        private static string _gui = "";
+
+        public static int Main(string[] args)
+        {
+            string configDir = Path.Combine(Path.GetTempPath(), "gallanex-host-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(configDir);
+            if (args.Contains("--verbose"))
+            {
+                File.WriteAllLines(Path.Combine(configDir, "weldevex.gallanex.cfg"), new[] { "[1 - General]", "VerboseLogging = true" });
+            }
+            ManualLogSource.Listeners.Clear();
+            ManualLogSource.Listeners.Add(line => Print(line));
+
+            _world = new StandInWorld();
+            _world.LoadPlugin(configDir);
+            Print("host: plug-in loaded; offered features: " + Gallanex.GallanexFeatures.Offered());
+            _world.Build();
+
+            _server = new WonderlandServer(1) { Log = line => Print(line) };
+            ZNet.m_startAsServer = false;
+            new GameObject("ZNet").AddComponent<ZNet>();
+            ZNet.instance.Connect(_server.Routed, "127.0.0.1", 2456);
+            Print("host: joined the server at " + ZNet.GetServerString(false));
+            Run(2f);
+
+            foreach (string step in args.Where(a => !a.StartsWith("--")))
+            {
+                Print("host: > " + step);
+                Step(step);
+                Run(0.5f);
+            }
+
+            UnityEngine.Object.Destroy(_world.Plugin.gameObject);
+            int left = Harmony.GetAllPatchedMethods().Count(m => Harmony.GetPatchInfo(m).Owners.Contains(Gallanex.GallanexPlugin.ModGuid));
+            Print("host: plug-in destroyed; methods still patched by it: " + left);
+            return 0;
+        }
+
+        private static void Step(string step)
+        {
+            int colon = step.IndexOf(':');
+            string verb = colon < 0 ? step : step.Substring(0, colon);
+            string arg = colon < 0 ? "" : step.Substring(colon + 1);
+            Player player = _world.Player;
+            switch (verb)
+            {
+                case "wait":
+                    Run(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture));
+                    break;
+                case "key":
+                    KeyboardShortcut keys = Shortcut(arg);
+                    foreach (KeyCode mod in keys.Modifiers) Input.Press(mod);
+                    Input.Press(keys.MainKey);
+                    _world.Frame();
+                    Input.Release(keys.MainKey);
+                    foreach (KeyCode mod in keys.Modifiers) Input.Release(mod);
+                    break;
+                case "hover":
+                    player.m_hovering = _world.Named[arg];
+                    Print("host: hover text: " + HoverText(_world.Named[arg]).Replace("\n", " / "));
+                    break;
+                case "use":
+                case "shiftuse":
+                    player.Interact(_world.Named[arg], false, verb == "shiftuse");
+                    break;
+                case "close":
+                    InventoryGui.instance.Hide();
+                    break;
+                case "craft":
+                    InventoryGui.instance.Show(null);
+                    InventoryGui.instance.m_craftRecipe = _world.ClubRecipe;
+                    InventoryGui.instance.OnCraftPressed();
+                    Run(3f);
+                    Print("host: bag now holds " + Bag());
+                    break;
+                case "place":
+                    player.m_placeMode = true;
+                    player.m_selectedPiece = _world.Wall;
+                    Run(1f);
+                    Print("host: placed: " + player.PlacePiece(_world.Wall, new Vector3(1f, 0f, 1f)) + "; bag now holds " + Bag());
+                    break;
+                case "click":
+                    GUI.Click = arg;
+                    _world.Frame();
+                    break;
+                case "disconnect":
+                    ZNet.instance.Disconnect(ZNet.instance.GetServerPeer());
+                    break;
+                default:
+                    Print("host: unknown step '" + step + "'");
+                    break;
+            }
+        }
+
+        private static KeyboardShortcut Shortcut(string text)
+        {
+            List<KeyCode> keys = text.Split('+').Select(k => k == "Ctrl" ? KeyCode.LeftControl : k == "Shift" ? KeyCode.LeftShift
+                : k == "Alt" ? KeyCode.LeftAlt : (KeyCode)Enum.Parse(typeof(KeyCode), k, true)).ToList();
+            return new KeyboardShortcut(keys.Last(), keys.Take(keys.Count - 1).ToArray());
+        }
+
+        private static string HoverText(GameObject go)
+        {
+            Smelter smelter = go.GetComponent<Smelter>();
+            if (smelter != null) return smelter.OnHoverAddOre();
+            Hoverable hoverable = go.GetComponent<Hoverable>();
+            return hoverable != null ? hoverable.GetHoverText() : go.name;
+        }
+
+        private static string Bag()
+        {
+            return string.Join(", ", _world.Player.GetInventory().GetAllItems()
+                .Select(i => i.m_stack + " " + Localization.instance.Localize(i.m_shared.m_name)).ToArray());
+        }
+
+        /// <summary>Runs frames for a while, printing link state changes, new toasts and changed window contents.</summary>
+        private static void Run(float seconds)
+        {
+            for (float t = 0f; t < seconds; t += StandInWorld.FrameSeconds)
+            {
+                GUI.Drawn.Clear();
+                _world.Frame();
+                _server.Update(StandInWorld.FrameSeconds);
+                if (LinkClient.State != _state)
+                {
+                    _state = LinkClient.State;
+                    Print("link: " + _state + (LinkClient.Active ? " (features " + LinkClient.Features + ")" : ""));
+                }
+                List<string> shown = MessageHud.instance.m_shown;
+                for (; _toasts < shown.Count; _toasts++) Print("toast: " + shown[_toasts]);
+                string gui = string.Join(" | ", GUI.Drawn.ToArray());
+                if (gui != _gui && gui.Length > 0) Print("gui: " + gui);
+                _gui = gui;
+            }
+        }
+
+        private static void Print(string line)
+        {
+            System.Console.WriteLine("[" + Time.unscaledTime.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + "] " + line);
+        }
+    }
+}

@@ -1,0 +1,157 @@
+/*
+ * The host's part: a stand-in Valheim world (local player, bag, chests, a smelter, a fire, a
+ * workbench, a recipe and a piece), the BepInEx loader creating the plug-in, and the frame loop
+ * that Unity would run (Update on every behaviour, OnGUI on the plug-in, timed invokes).
+ */
+using System.Collections.Generic;
+using BepInEx;
+using BepInEx.Bootstrap;
+using Gallanex;
+using UnityEngine;
+
+namespace ValheimHost
+{
+    public sealed class StandInWorld
+    {
+        public const float FrameSeconds = 1f / 30f;
+        public const long PlayerId = 7001;
+        public const long SessionId = 1001;
+
+        public readonly Dictionary<string, GameObject> Named = new Dictionary<string, GameObject>();
+        public readonly Dictionary<string, ItemDrop> Items = new Dictionary<string, ItemDrop>();
+        public GallanexPlugin Plugin;
+        public Player Player;
+        public Recipe ClubRecipe;
+        public Piece Wall;
+
+        /// <summary>Loads the plug-in with its config file in configDir, as BepInEx does at game start.</summary>
+        public GallanexPlugin LoadPlugin(string configDir)
+        {
+            Paths.ConfigPath = configDir;
+            Plugin = Chainloader.LoadPlugin<GallanexPlugin>();
+            return Plugin;
+        }
+
+        /// <summary>Builds the world the player joins.</summary>
+        public void Build()
+        {
+            new ZDOMan(SessionId);
+            GameObject root = new GameObject("_GameMain");
+            root.AddComponent<ZNetScene>();
+            root.AddComponent<Game>().m_playerProfile.m_playerID = PlayerId;
+            root.AddComponent<MessageHud>();
+            root.AddComponent<InventoryGui>();
+            root.AddComponent<Hud>();
+            root.AddComponent<ZoneSystem>();
+            root.AddComponent<DLCMan>();
+            root.AddComponent<Chat>();
+            Localization.instance.m_translations["item_wood"] = "Wood";
+            Localization.instance.m_translations["item_stone"] = "Stone";
+            Localization.instance.m_translations["item_copperore"] = "Copper ore";
+            Localization.instance.m_translations["item_club"] = "Club";
+            Localization.instance.m_translations["piece_chest_wood"] = "Chest";
+
+            Item("Wood", "$item_wood", 50);
+            Item("Stone", "$item_stone", 50);
+            Item("CopperOre", "$item_copperore", 50);
+            Item("Club", "$item_club", 1);
+
+            GameObject me = new GameObject("Player");
+            Player = me.AddComponent<Player>();
+            Player.m_localPlayer = Player;
+            Player.m_skills.SetLevel(Skills.SkillType.WoodCutting, 23.5f);
+            Give(Player.GetInventory(), "Wood", 12);
+            Give(Player.GetInventory(), "Stone", 4);
+            Give(Player.GetInventory(), "CopperOre", 3);
+
+            Inventory chest = Chest("piece_chest_wood", new Vector3(3f, 0f, 0f));
+            Give(chest, "Wood", 20);
+            Give(chest, "Stone", 30);
+            Chest("piece_chest_wood", new Vector3(-4f, 0f, 2f));
+
+            CraftingStation bench = Spawn("piece_workbench", new Vector3(2f, 0f, -2f)).AddComponent<CraftingStation>();
+            Player.m_currentStation = bench;
+            ClubRecipe = new Recipe
+            {
+                m_item = Items["Club"],
+                m_craftingStation = bench,
+                m_resources = new[] { new Piece.Requirement { m_resItem = Items["Wood"], m_amount = 6 } }
+            };
+            Wall = new GameObject("woodwall").AddComponent<Piece>();
+            Wall.m_name = "$piece_woodwall";
+            Wall.m_resources = new[] { new Piece.Requirement { m_resItem = Items["Wood"], m_amount = 2 } };
+
+            GameObject smelter = Spawn("smelter", new Vector3(6f, 0f, 0f), false);
+            Smelter s = smelter.AddComponent<Smelter>();
+            s.m_fuelItem = Items["Wood"];
+            s.m_conversion.Add(new Smelter.ItemConversion { m_from = Items["CopperOre"], m_to = Items["CopperOre"] });
+            s.m_addOreSwitch = Child(smelter, "add_ore").AddComponent<Switch>();
+            s.m_addWoodSwitch = Child(smelter, "add_wood").AddComponent<Switch>();
+            smelter.SetActive(true);
+
+            Fireplace fire = Spawn("fire_pit", new Vector3(-2f, 0f, -3f)).AddComponent<Fireplace>();
+            fire.m_fuelItem = Items["Wood"];
+        }
+
+        private void Item(string prefab, string token, int maxStack)
+        {
+            GameObject go = new GameObject(prefab);
+            ItemDrop drop = go.AddComponent<ItemDrop>();
+            drop.m_itemData.m_shared.m_name = token;
+            drop.m_itemData.m_shared.m_maxStackSize = maxStack;
+            ZNetScene.instance.AddPrefab(go);
+            Items[prefab] = drop;
+        }
+
+        public void Give(Inventory inventory, string prefab, int amount)
+        {
+            ItemDrop.ItemData data = Items[prefab].m_itemData.Clone();
+            data.m_stack = amount;
+            inventory.AddItem(data);
+        }
+
+        private Inventory Chest(string prefab, Vector3 at)
+        {
+            GameObject go = Spawn(prefab, at, false);
+            Container container = go.AddComponent<Container>();
+            container.m_name = "$" + prefab;
+            container.m_checkGuardStone = false;
+            go.SetActive(true);
+            return container.GetInventory();
+        }
+
+        /// <summary>A networked object: its ZNetView (and ZDO) wakes first, like a prefab's.</summary>
+        private GameObject Spawn(string prefab, Vector3 at, bool active = true)
+        {
+            GameObject go = new GameObject(prefab);
+            go.transform.position = at;
+            go.AddComponent<ZNetView>();
+            go.SetActive(false);
+            go.SetActive(active);
+            string name = prefab;
+            for (int n = 2; Named.ContainsKey(name); n++) name = prefab + n;
+            Named[name] = go;
+            return go;
+        }
+
+        private static GameObject Child(GameObject parent, string name)
+        {
+            GameObject go = new GameObject(name);
+            go.transform.SetParent(parent.transform);
+            return go;
+        }
+
+        /// <summary>One frame as Unity runs it: the clock, Update on every behaviour, OnGUI on the plug-in, timed invokes.</summary>
+        public void Frame()
+        {
+            Time.Advance(FrameSeconds);
+            foreach (MonoBehaviour behaviour in Object.FindObjectsByType<MonoBehaviour>(FindObjectsSortMode.None))
+            {
+                if (behaviour != null && behaviour.enabled) GameObject.SendMessage(behaviour, "Update");
+            }
+            if (Plugin != null) GameObject.SendMessage(Plugin, "OnGUI");
+            MonoBehaviour.RunInvokes();
+            Input.EndFrame();
+        }
+    }
+}
