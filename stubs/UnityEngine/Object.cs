@@ -13,7 +13,7 @@ namespace UnityEngine
 
         public static void Destroy(Object obj)
         {
-            if (ReferenceEquals(obj, null)) return;
+            if (ReferenceEquals(obj, null) || obj.m_destroyed) return;
             if (obj is GameObject go)
             {
                 foreach (Component c in go.m_components.ToArray())
