@@ -1,4 +1,5 @@
 using Quatevia.ePMSI.ePmsiInfo;
+using ePmsiInfo = Quatevia.ePMSI.ePmsiInfo;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using System;

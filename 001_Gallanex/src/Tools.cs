@@ -38,6 +38,22 @@ namespace Gallanex
             }
         }
 
+        /// <summary>
+        /// Address of the update appcast, from app.config.
+        /// </summary>
+        public static string DruidesUpdateURL
+        {
+            get { return System.Configuration.ConfigurationManager.AppSettings["DruidesUpdateURL"]; }
+        }
+
+        /// <summary>
+        /// Host of the service in use (caption of the status check box).
+        /// </summary>
+        public static string DruidesHost
+        {
+            get { return new Uri(ConnexionInfos.Url).Host; }
+        }
+
         #endregion // PROPRIETES
 
         #region Methodes public

@@ -1,0 +1,5 @@
+// Stand-in for namespaces of the maker's libraries that the program only imports (no member is used):
+// one empty marker type each, so that the using directives resolve.
+namespace Quatevia.ControlFinessv40 { internal static class Imported { } }
+
+namespace Quatevia.Outils.ZipLib { internal static class Imported { } }
