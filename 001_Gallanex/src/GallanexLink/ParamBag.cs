@@ -61,19 +61,21 @@ namespace GallanexLink
 
         public void Write(LinkWriter w)
         {
-            int start = w.Length;
+            // The size is checked before anything is written: the count, then a key, a length and
+            // the value per entry.
+            int size = 2;
+            foreach (byte[] value in _values.Values)
+            {
+                size += 3 + value.Length;
+            }
+            if (size > LinkLimits.MaxParamBlob)
+            {
+                throw new ArgumentException("parameters of " + size + " bytes exceed the limit of " + LinkLimits.MaxParamBlob);
+            }
             w.Count(_values.Count);
             foreach (KeyValuePair<byte, byte[]> kv in _values)
             {
-                if (kv.Value.Length > ushort.MaxValue)
-                {
-                    throw new ArgumentException("parameter " + kv.Key + " is longer than a u16 length");
-                }
                 w.U8(kv.Key).U16((ushort)kv.Value.Length).Bytes(kv.Value);
-            }
-            if (w.Length - start > LinkLimits.MaxParamBlob)
-            {
-                throw new ArgumentException("parameters exceed the limit of " + LinkLimits.MaxParamBlob + " bytes");
             }
         }
 
