@@ -1,7 +1,7 @@
 /*
  * The host's part: a stand-in Valheim world (local player, bag, chests, a smelter, a fire, a
  * workbench, a recipe and a piece), the BepInEx loader creating the plug-in, and the frame loop
- * that Unity would run (Update on every behaviour, OnGUI on the plug-in, timed invokes).
+ * that Unity would run (Update on every behaviour, OnGUI on the plug-in).
  */
 using System.Collections.Generic;
 using BepInEx;
@@ -141,7 +141,7 @@ namespace ValheimHost
             return go;
         }
 
-        /// <summary>One frame as Unity runs it: the clock, Update on every behaviour, OnGUI on the plug-in, timed invokes.</summary>
+        /// <summary>One frame as Unity runs it: the clock, Update on every behaviour, OnGUI on the plug-in.</summary>
         public void Frame()
         {
             Time.Advance(FrameSeconds);
@@ -150,7 +150,6 @@ namespace ValheimHost
                 if (behaviour != null && behaviour.enabled) GameObject.SendMessage(behaviour, "Update");
             }
             if (Plugin != null) GameObject.SendMessage(Plugin, "OnGUI");
-            MonoBehaviour.RunInvokes();
             Input.EndFrame();
         }
     }

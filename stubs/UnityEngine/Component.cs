@@ -11,6 +11,5 @@ namespace UnityEngine
 
         public T GetComponent<T>() => m_gameObject.GetComponent<T>();
         public T GetComponentInParent<T>() => m_gameObject.GetComponentInParent<T>();
-        public T GetComponentInChildren<T>() => m_gameObject.GetComponentInChildren<T>();
     }
 }

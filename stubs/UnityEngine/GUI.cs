@@ -22,12 +22,6 @@ namespace UnityEngine
 
         public static void Box(Rect position, string text, GUIStyle style) => Draw(text);
 
-        public static void DrawTexture(Rect position, Texture image)
-        {
-        }
-
-        public static bool Button(Rect position, GUIContent content, GUIStyle style) => Pressed(content);
-
         internal static void Draw(string text)
         {
             if (!string.IsNullOrEmpty(text)) Drawn.Add(Regex.Replace(text, "<[^>]+>", ""));

@@ -43,11 +43,7 @@ namespace UnityEngine
 
         public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) => GUI.Draw(text);
 
-        public static void Label(GUIContent content, GUIStyle style, params GUILayoutOption[] options) => GUI.Draw(content.text);
-
         public static bool Button(GUIContent content, GUIStyle style, params GUILayoutOption[] options) => GUI.Pressed(content);
-
-        public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) => GUI.Pressed(new GUIContent(text));
 
         public static GUILayoutOption Width(float width) => new GUILayoutOption();
         public static GUILayoutOption Height(float height) => new GUILayoutOption();

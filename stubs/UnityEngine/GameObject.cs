@@ -81,17 +81,5 @@ namespace UnityEngine
             }
             return default;
         }
-
-        public T GetComponentInChildren<T>()
-        {
-            T found = GetComponent<T>();
-            if (found != null) return found;
-            foreach (Transform child in transform.m_children)
-            {
-                found = child.gameObject.GetComponentInChildren<T>();
-                if (found != null) return found;
-            }
-            return default;
-        }
     }
 }

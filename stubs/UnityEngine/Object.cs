@@ -38,11 +38,6 @@ namespace UnityEngine
             return GameObject.s_all.ToArray().SelectMany(g => g.m_components).OfType<T>().Where(c => c != null).ToArray();
         }
 
-        public static T FindFirstObjectByType<T>() where T : Object
-        {
-            return FindObjectsByType<T>(FindObjectsSortMode.None).FirstOrDefault();
-        }
-
         public static bool operator ==(Object a, Object b)
         {
             bool aNull = ReferenceEquals(a, null) || a.m_destroyed;

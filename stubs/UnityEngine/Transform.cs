@@ -9,7 +9,6 @@ namespace UnityEngine
         private Transform _parent;
 
         public Vector3 position { get; set; }
-        public Quaternion rotation { get; set; } = Quaternion.identity;
 
         public Transform parent
         {

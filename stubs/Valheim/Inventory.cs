@@ -18,8 +18,6 @@ public class Inventory
 
     public List<ItemDrop.ItemData> GetAllItems() => m_inventory;
 
-    public int GetHeight() => m_height;
-
     public int CountItems(string name, int quality = -1, bool matchWorldLevel = true)
     {
         int n = 0;

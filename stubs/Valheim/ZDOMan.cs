@@ -23,15 +23,13 @@ public class ZDOMan
 
     public ZDO CreateNewZDO(Vector3 position, int prefabHash)
     {
-        ZDO zdo = new ZDO { m_uid = new ZDOID(m_sessionID, _nextId++), m_position = position, m_prefab = prefabHash };
+        ZDO zdo = new ZDO { m_uid = new ZDOID(m_sessionID, _nextId++), m_prefab = prefabHash };
         zdo.SetOwner(m_sessionID);
         _objects[zdo.m_uid] = zdo;
         return zdo;
     }
 
     public ZDO GetZDO(ZDOID id) => _objects.TryGetValue(id, out ZDO zdo) ? zdo : null;
-
-    public void DestroyZDO(ZDO zdo) => _objects.Remove(zdo.m_uid);
 
     /// <summary>Sends the object's data to one peer at once (recorded here).</summary>
     public void ForceSendZDO(long peerID, ZDOID id) => m_forceSent.Add((peerID, id));
