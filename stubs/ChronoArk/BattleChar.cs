@@ -125,6 +125,7 @@ public class BattleChar
         if (IsDead) return 0;
         int num = (int)((int)HealNum * (100f + GetStat.HEALTaken) / 100f);
         foreach (IP_HealChange hook in Hooks<IP_HealChange>()) hook.HealChange(Healer, this, ref num, Cri);
+        if (IsDead) return 0;
         num = Math.Max(0, num);
         int max = MaxHP;
         int applied = Math.Max(0, Math.Min(num, max - HP));
