@@ -90,6 +90,9 @@ namespace ValheimHost
                 case "use":
                 case "shiftuse":
                     player.Interact(_world.Named[arg], false, verb == "shiftuse");
+                    Run(0.2f);
+                    if (InventoryGui.instance.IsContainerOpen())
+                        Print("host: chest window open: " + Localization.instance.Localize(InventoryGui.instance.m_currentContainer.m_name));
                     break;
                 case "close":
                     InventoryGui.instance.Hide();

@@ -50,6 +50,8 @@ namespace ValheimHost
             Localization.instance.m_translations["item_copperore"] = "Copper ore";
             Localization.instance.m_translations["item_club"] = "Club";
             Localization.instance.m_translations["piece_chest_wood"] = "Chest";
+            Localization.instance.m_translations["piece_smelter"] = "Smelter";
+            Localization.instance.m_translations["piece_fire"] = "Campfire";
 
             Item("Wood", "$item_wood", 50);
             Item("Stone", "$item_stone", 50);
