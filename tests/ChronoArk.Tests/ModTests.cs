@@ -41,7 +41,7 @@ public class ModTests
     }
 
     [Fact]
-    public void P_0_turns_a_hit_into_a_heal_from_the_attacker_with_a_StackNum_percent_chance()
+    public void P_0_turns_a_hit_into_a_heal_from_the_attacker_with_a_StackNum_percent_chance_but_no_Pain_or_0_hit()
     {
         var b = Battle.Start();
         BattleChar g = b.G(), slime = b.Find("E_Slime");
@@ -55,6 +55,14 @@ public class ModTests
         g.Damage(slime, 8, false);
         Assert.Equal(30, g.HP);
         Assert.Equal(10, g.GetStat.DeadImmune);
+
+        // never a Pain (NODEF) hit or a 0 damage hit
+        Battle.SeedRoll(r => r == 1);
+        g.Damage(slime, 8, false, true);
+        Assert.Equal(22, g.HP);
+        Battle.SeedRoll(r => r == 1);
+        g.Damage(slime, 0, false);
+        Assert.Single(b.Events, e => e.Contains("resists"));
     }
 
     [Fact]

@@ -5,22 +5,6 @@ using Xunit;
 public class RuleTests
 {
     [Fact]
-    public void P_0_never_converts_a_Pain_hit_or_a_0_damage_hit()
-    {
-        var b = Battle.Start();
-        BattleChar g = b.G(), slime = b.Find("E_Slime");
-        for (int i = 0; i < 20; i++) g.BuffAdd("B_Gallanex_P_0", g);
-        g.HP = 30;
-
-        Battle.SeedRoll(r => r == 1);
-        g.Damage(slime, 8, false, true);
-        Assert.Equal(22, g.HP);
-        Battle.SeedRoll(r => r == 1);
-        g.Damage(slime, 0, false);
-        Assert.DoesNotContain(b.Events, e => e.Contains("resists"));
-    }
-
-    [Fact]
     public void S_Gallanex_2_offers_no_choice_against_an_enemy_with_no_casts()
     {
         var b = Battle.Start();
