@@ -45,8 +45,6 @@ public class ZNet : MonoBehaviour
 
     public bool IsServer() => m_isServer;
 
-    public long GetUID() => m_routedRpc.GetUID();
-
     public ZNetPeer GetServerPeer() => m_serverPeer;
 
     public DateTime GetTime() => new DateTime(2000, 1, 1).AddSeconds(m_netTime);

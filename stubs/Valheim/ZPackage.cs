@@ -3,11 +3,6 @@ public class ZPackage
 {
     private readonly byte[] m_data;
 
-    public ZPackage()
-    {
-        m_data = new byte[0];
-    }
-
     public ZPackage(byte[] data)
     {
         m_data = (byte[])data.Clone();
@@ -15,6 +10,4 @@ public class ZPackage
 
     /// <summary>A copy of the bytes, so a receiver never changes what the sender holds.</summary>
     public byte[] GetArray() => (byte[])m_data.Clone();
-
-    public int Size() => m_data.Length;
 }

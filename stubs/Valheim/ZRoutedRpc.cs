@@ -27,8 +27,6 @@ public class ZRoutedRpc
 
     public long GetUID() => m_id;
 
-    public bool IsServer() => m_server;
-
     public List<ZNetPeer> GetPeers() => new List<ZNetPeer>(m_peers);
 
     public void AddPeer(ZNetPeer peer)
@@ -55,11 +53,6 @@ public class ZRoutedRpc
         {
             if (args.Length == 1 && args[0] is T value) f(sender, value);
         };
-    }
-
-    public void Register(string name, Action<long> f)
-    {
-        m_functions[name] = (sender, args) => f(sender);
     }
 
     /// <summary>To the server; a server itself sends to everybody.</summary>

@@ -10,7 +10,7 @@ namespace GallanexLink
 {
     public static class LinkEnvelope
     {
-        public const int HeadBytes = 2;
+        private const int HeadBytes = 2;
 
         public static LinkReader Open(byte[] data, out MsgKind kind)
         {
@@ -30,7 +30,7 @@ namespace GallanexLink
             return new LinkReader(data, HeadBytes);
         }
 
-        public static byte[] Encode(MsgKind kind, Action<LinkWriter> body)
+        private static byte[] Encode(MsgKind kind, Action<LinkWriter> body)
         {
             LinkWriter w = new LinkWriter().U8(LinkProtocol.Magic).U8((byte)kind);
             body?.Invoke(w);
