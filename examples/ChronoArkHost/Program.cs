@@ -31,7 +31,7 @@ internal static class Program
         if (reg != null) GDEDataManager.Characters["Gallanex"].Reg = float.Parse(reg);
         PrintFemale("before the plug-in");
         var manager = new GameObject("BepInEx_Manager");
-        Gallanex_CharacterModPlugin plugin = manager.AddComponent<Gallanex_CharacterModPlugin>();
+        manager.AddComponent<Gallanex_CharacterModPlugin>();
         PrintFemale("after Awake");
 
         BattleSystem battle = BattleSystem.StartBattle(new[] { "Gallanex", "Warrior" }, new[] { "E_Slime", "E_Golem" });
@@ -53,7 +53,6 @@ internal static class Program
         }
         battle.EndBattle();
 
-        GameObject.SendMessage(plugin, "OnDestroy");
         UnityEngine.Object.Destroy(manager);
         PrintFemale("after OnDestroy");
         return 0;

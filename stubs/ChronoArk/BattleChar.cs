@@ -89,6 +89,7 @@ public class BattleChar
         }
         BattleSystem.Note($"{this} gets {key} from {UseState} ({buff.StackNum})");
         buff.Init();
+        HP = Math.Min(HP, MaxHP);
         return buff;
     }
 
@@ -99,9 +100,12 @@ public class BattleChar
     public List<Buff> GetBuffs(GETBUFFTYPE type, bool b1, bool b2)
         => Buffs.Where(x => type == GETBUFFTYPE.ALL || x.BuffData.Debuff == (type == GETBUFFTYPE.DEBUFF)).ToList();
 
+    /// <summary>Takes the buff off; HP stays within the new MaxHP (as after every add).</summary>
     public void RemoveBuff(Buff buff)
     {
-        if (Buffs.Remove(buff)) BattleSystem.Note($"{this} loses {buff}");
+        if (!Buffs.Remove(buff)) return;
+        BattleSystem.Note($"{this} loses {buff}");
+        HP = Math.Min(HP, MaxHP);
     }
 
     /// <summary>Equips an item: its class gets this character and Init.</summary>

@@ -13,7 +13,8 @@ public class ModTests
     {
         Battle.Load();
         Assert.False(Misc.IsFemale("Gallanex"));
-        var plugin = new GameObject("BepInEx_Manager").AddComponent<Gallanex_CharacterModPlugin>();
+        var manager = new GameObject("BepInEx_Manager");
+        manager.AddComponent<Gallanex_CharacterModPlugin>();
         try
         {
             Assert.True(Misc.IsFemale("Gallanex"));
@@ -22,7 +23,7 @@ public class ModTests
         }
         finally
         {
-            GameObject.SendMessage(plugin, "OnDestroy");
+            Object.Destroy(manager);
         }
         Assert.False(Misc.IsFemale("Gallanex"));
     }
