@@ -52,11 +52,12 @@ public class LoginWindowTests
             var timer = new System.Windows.Forms.Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
-                main = Application.OpenForms.OfType<FrmGallanex>().FirstOrDefault();
-                if (main != null)
+                var open = Application.OpenForms.OfType<FrmGallanex>().FirstOrDefault();
+                if (open != null)
                 {
+                    main = open;
                     hidden = !frm.Visible;
-                    main.Close();
+                    open.Close();
                 }
             };
             timer.Start();
