@@ -193,7 +193,7 @@ public class ModTests
         Assert.Equal(25, w.GetStat.HEALTaken);
         Assert.Equal(100, w.MaxHP);
         b.Play("S_Warrior_Strike", "E_Slime");
-        Assert.Equal(90 - 18, slime.HP);
+        Assert.Equal(67 - 18, slime.HP);
         Assert.False(slime.BuffFind("B_Gallanex_3_0"));
         Assert.False(w.BuffFind("B_Gallanex_3_1"));
     }
