@@ -80,6 +80,10 @@ namespace Gallanex
             {
                 GallanexFeatures.Applied |= Feature.Production;
             }
+            if (GallanexConfig.FillOnShiftUse.Value)
+            {
+                StationFill.Patched = SafePatch(typeof(StationFillPatches));
+            }
             if (GallanexConfig.GrowContainerRows.Value && SafePatch(typeof(ContainerRowPatches)))
             {
                 GallanexFeatures.Applied |= Feature.ContainerRows;
@@ -244,6 +248,7 @@ namespace Gallanex
             Guard("build", BuildSession.Update);
             Guard("escrow", Escrow.Update);
             Guard("save", ProfileSaver.Update);
+            Guard("fill", StationFill.Update);
             if (LinkClient.Active)
             {
                 Guard("stations", StationControls.Update);
@@ -312,6 +317,7 @@ namespace Gallanex
                 CraftSession.OnLinkLost();
                 BuildSession.OnLinkLost();
                 Escrow.OnLinkLost();
+                StationFill.OnLinkLost();
                 ChestStock.Clear();
                 ProductionPanel.Clear();
                 ChestSettings.Clear();

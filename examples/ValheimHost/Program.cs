@@ -5,7 +5,10 @@
  * the mod's windows draw. Steps: wait:SECONDS, key:SHORTCUT (e.g. key:Ctrl+P), hover:OBJECT,
  * use:OBJECT, shiftuse:OBJECT, close, craft:club, place:wall, click:BUTTON-TEXT, disconnect.
  * Objects: piece_chest_wood, piece_chest_wood2, smelter, fire_pit, piece_workbench.
- * --verbose turns the mod's VerboseLogging on.
+ * walk:OBJECT (the player steps beside it), note:OBJECT:REASON (the server notes why a station is
+ * as it is, e.g. note:smelter:Full). Objects: also charcoal_kiln, fire_pit2 (18 m away) and
+ * piece_groundtorch (a torch the server does not feed).
+ * --verbose turns the mod's VerboseLogging on; --cfg:SECTION:KEY=VALUE sets one config entry.
  */
 using System;
 using System.Collections.Generic;
@@ -32,10 +35,16 @@ namespace ValheimHost
         {
             string configDir = Path.Combine(Path.GetTempPath(), "gallanex-host-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(configDir);
+            List<string> cfg = new List<string>();
             if (args.Contains("--verbose"))
             {
-                File.WriteAllLines(Path.Combine(configDir, "weldevex.gallanex.cfg"), new[] { "[1 - General]", "VerboseLogging = true" });
+                cfg.AddRange(new[] { "[1 - General]", "VerboseLogging = true" });
             }
+            foreach (string[] set in args.Where(a => a.StartsWith("--cfg:")).Select(a => a.Substring(6).Split(new[] { ':' }, 2)))
+            {
+                cfg.AddRange(new[] { "[" + set[0] + "]", set[1].Replace("=", " = ") });
+            }
+            File.WriteAllLines(Path.Combine(configDir, "weldevex.gallanex.cfg"), cfg);
             ManualLogSource.Listeners.Clear();
             ManualLogSource.Listeners.Add(line => Print(line));
 
@@ -45,6 +54,9 @@ namespace ValheimHost
             _world.Build();
 
             _server = new WonderlandServer(1) { Log = line => Print(line) };
+            List<string> fed = _world.Named.Where(kv => kv.Value.GetComponent<ZNetView>() != null
+                && _server.AddStation(kv.Value.GetComponent<ZNetView>().GetZDO(), kv.Value.name, kv.Value.transform.position)).Select(kv => kv.Key).ToList();
+            Print("host: the server auto-supplies " + string.Join(", ", fed.ToArray()));
             ZNet.m_startAsServer = false;
             new GameObject("ZNet").AddComponent<ZNet>();
             ZNet.instance.Connect(_server.Routed, "127.0.0.1", 2456);
@@ -113,6 +125,14 @@ namespace ValheimHost
                 case "click":
                     GUI.Click = arg;
                     _world.Frame();
+                    break;
+                case "walk":
+                    player.transform.position = _world.Named[arg].transform.position + new Vector3(2f, 0f, 0f);
+                    Print("host: the player now stands at " + player.transform.position);
+                    break;
+                case "note":
+                    string[] what = arg.Split(':');
+                    _server.NoteStation(_world.Named[what[0]].GetComponent<ZNetView>().GetZDO(), what[1]);
                     break;
                 case "disconnect":
                     ZNet.instance.Disconnect(ZNet.instance.GetServerPeer());

@@ -52,6 +52,8 @@ namespace ValheimHost
             Localization.instance.m_translations["piece_chest_wood"] = "Chest";
             Localization.instance.m_translations["piece_smelter"] = "Smelter";
             Localization.instance.m_translations["piece_fire"] = "Campfire";
+            Localization.instance.m_translations["piece_charcoalkiln"] = "Charcoal kiln";
+            Localization.instance.m_translations["piece_groundtorch"] = "Standing torch";
 
             Item("Wood", "$item_wood", 50);
             Item("Stone", "$item_stone", 50);
@@ -93,6 +95,26 @@ namespace ValheimHost
 
             Fireplace fire = Spawn("fire_pit", new Vector3(-2f, 0f, -3f)).AddComponent<Fireplace>();
             fire.m_fuelItem = Items["Wood"];
+
+            // More stations: a kiln (fed wood, no fuel), a fire farther than a hand's reach, and a
+            // torch the server does not feed. Each is a piece whose name the prefab lookup finds.
+            GameObject kiln = Spawn("charcoal_kiln", new Vector3(0f, 0f, 10f), false);
+            Smelter k = kiln.AddComponent<Smelter>();
+            k.m_name = "$piece_charcoalkiln";
+            k.m_fuelItem = null;
+            k.m_conversion.Add(new Smelter.ItemConversion { m_from = Items["Wood"], m_to = Items["Wood"] });
+            k.m_addOreSwitch = Child(kiln, "add_wood").AddComponent<Switch>();
+            kiln.SetActive(true);
+            Spawn("fire_pit", new Vector3(0f, 0f, 18f)).AddComponent<Fireplace>().m_fuelItem = Items["Wood"];
+            Fireplace torch = Spawn("piece_groundtorch", new Vector3(1f, 0f, 2f)).AddComponent<Fireplace>();
+            torch.m_name = "$piece_groundtorch";
+            torch.m_fuelItem = Items["Wood"];
+            foreach (string station in new[] { "smelter", "fire_pit", "charcoal_kiln" })
+            {
+                Piece piece = Named[station].AddComponent<Piece>();
+                piece.m_name = Named[station].GetComponent<Smelter>()?.m_name ?? "$piece_fire";
+                ZNetScene.instance.AddPrefab(Named[station]);
+            }
         }
 
         private void Item(string prefab, string token, int maxStack)
