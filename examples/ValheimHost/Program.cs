@@ -6,8 +6,9 @@
  * use:OBJECT, shiftuse:OBJECT, close, craft:club, place:wall, click:BUTTON-TEXT, disconnect.
  * Objects: piece_chest_wood, piece_chest_wood2, smelter, fire_pit, piece_workbench.
  * walk:OBJECT (the player steps beside it), note:OBJECT:REASON (the server notes why a station is
- * as it is, e.g. note:smelter:Full). Objects: also charcoal_kiln, fire_pit2 (18 m away) and
- * piece_groundtorch (a torch the server does not feed).
+ * as it is, e.g. note:smelter:Full). Objects: also charcoal_kiln, fire_pit2 (18 m away),
+ * piece_groundtorch (a torch the server does not feed) and the stations' switches (smelter/add_ore,
+ * smelter/add_wood, charcoal_kiln/add_wood).
  * --verbose turns the mod's VerboseLogging on; --cfg:SECTION:KEY=VALUE sets one config entry.
  */
 using System;
@@ -105,6 +106,11 @@ namespace ValheimHost
                     Run(0.2f);
                     if (InventoryGui.instance.IsContainerOpen())
                         Print("host: chest window open: " + Localization.instance.Localize(InventoryGui.instance.m_currentContainer.m_name));
+                    if (verb == "shiftuse")
+                    {
+                        Run(1f);
+                        Print("host: bag now holds " + Bag() + "; " + Reading(_world.Named[arg]));
+                    }
                     break;
                 case "close":
                     InventoryGui.instance.Hide();
@@ -158,6 +164,13 @@ namespace ValheimHost
             return hoverable != null ? hoverable.GetHoverText() : go.name;
         }
 
+        /// <summary>What the station (or the station of a switch) holds, as its ZDO says.</summary>
+        private static string Reading(GameObject go)
+        {
+            ZDO zdo = go.GetComponentInParent<ZNetView>().GetZDO();
+            return go.GetComponentInParent<ZNetView>().name + " holds " + zdo.GetInt(ZDOVars.s_queued, 0) + " queued, fuel " + zdo.GetFloat(ZDOVars.s_fuel, 0f);
+        }
+
         private static string Bag()
         {
             return string.Join(", ", _world.Player.GetInventory().GetAllItems()
@@ -180,7 +193,7 @@ namespace ValheimHost
                 List<string> shown = MessageHud.instance.m_shown;
                 for (; _toasts < shown.Count; _toasts++) Print("toast: " + shown[_toasts]);
                 string gui = string.Join(" | ", GUI.Drawn.ToArray());
-                if (gui != _gui && gui.Length > 0) Print("gui: " + gui);
+                if (gui != _gui) Print("gui: " + (gui.Length > 0 ? gui : "(no window)"));
                 _gui = gui;
             }
         }

@@ -158,10 +158,11 @@ namespace ValheimHost
             return go;
         }
 
-        private static GameObject Child(GameObject parent, string name)
+        private GameObject Child(GameObject parent, string name)
         {
             GameObject go = new GameObject(name);
             go.transform.SetParent(parent.transform);
+            Named[parent.name + "/" + name] = go;
             return go;
         }
 

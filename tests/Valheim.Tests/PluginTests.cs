@@ -108,7 +108,7 @@ namespace Valheim.Tests
                 Assert.True(ProductionPanel.IsOpen);
                 Assert.Contains("Production", GUI.Drawn);
                 // The panel's poll went out and the server's answer came back through the link.
-                Assert.Contains(GUI.Drawn, d => d.Contains("this server has station controls off"));
+                Assert.Contains("No fireplace, smelter or kiln within 32 m", GUI.Drawn);
                 // The open panel holds the game's input.
                 Assert.False(game.Player.TakeInput());
             }
