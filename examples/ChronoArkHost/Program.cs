@@ -6,8 +6,9 @@
 //   SKILL[@TARGET][/CHOICE,...]  play a card: the first of that key in the hand, else a new one for the
 //                                skill's user; TARGET is a character key; each CHOICE answers one selection
 //   turn                         end the turn (buffs and casts count down, enemies act), next player turn
-//   discard:SKILL                discard a card from the hand
-//   enchant:KEY@SKILL            put an enchant on a card in the hand
+//   discard:SKILL                discard a card (the hand's, else a new one as above)
+//   enchant:KEY@SKILL            put an enchant on a card (the hand's, else a new one)
+//   equip:KEY@CHARACTER          equip an item
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -69,15 +70,19 @@ internal static class Program
         }
         if (step.StartsWith("discard:"))
         {
-            Skill card = InHand(battle, step.Substring(8));
-            if (card != null) battle.Discard(card);
+            battle.Discard(Card(battle, step.Substring(8)));
             return;
         }
         if (step.StartsWith("enchant:"))
         {
             string[] parts = step.Substring(8).Split('@');
-            Skill card = InHand(battle, parts[1]);
-            if (card != null) battle.Enchant(parts[0], card);
+            battle.Enchant(parts[0], Card(battle, parts[1]));
+            return;
+        }
+        if (step.StartsWith("equip:"))
+        {
+            string[] parts = step.Substring(6).Split('@');
+            battle.Find(parts[1]).EquipAdd(parts[0]);
             return;
         }
         string[] choice = step.Split('/');
@@ -85,27 +90,28 @@ internal static class Program
         foreach (string c in choice.Skip(1).SelectMany(c => c.Split(','))) choices.Enqueue(c);
         string[] play = choice[0].Split('@');
         BattleChar target = play.Length > 1 ? battle.Find(play[1]) : null;
-        Skill skill = battle.AllyTeam.Hand.FirstOrDefault(s => s.MySkill.KeyID == play[0]);
-        if (skill == null)
+        BattleChar user = User(battle, play[0]);
+        if (!user.Info.Ally)
         {
-            BattleChar user = battle.Find(GDEDataManager.Skill(play[0]).User) ?? battle.Find("Gallanex");
-            skill = Skill.TempSkill(play[0], user, user.MyTeam);
-            Console.WriteLine($"  ({play[0]} is not in the hand: a new one for {user})");
-            if (!user.Info.Ally)
-            {
-                skill.FreeUse = true;
-                battle.UseSkill(skill, battle.TargetsOf(skill, target));
-                return;
-            }
-            battle.AllyTeam.Add(skill);
+            Skill skill = Skill.TempSkill(play[0], user, user.MyTeam);
+            skill.FreeUse = true;
+            battle.UseSkill(skill, battle.TargetsOf(skill, target));
+            return;
         }
-        battle.PlayCard(skill, target);
+        battle.PlayCard(Card(battle, play[0]), target);
     }
 
-    private static Skill InHand(BattleSystem battle, string key)
+    private static BattleChar User(BattleSystem battle, string key) => battle.Find(GDEDataManager.Skill(key).User) ?? battle.Find("Gallanex");
+
+    /// <summary>The first card of the key in the hand, else a new one for the skill's user put in the hand.</summary>
+    private static Skill Card(BattleSystem battle, string key)
     {
         Skill card = battle.AllyTeam.Hand.FirstOrDefault(s => s.MySkill.KeyID == key);
-        if (card == null) Console.WriteLine($"  ({key} is not in the hand)");
+        if (card != null) return card;
+        BattleChar user = User(battle, key);
+        Console.WriteLine($"  ({key} is not in the hand: a new one for {user})");
+        card = Skill.TempSkill(key, user, user.MyTeam);
+        battle.AllyTeam.Add(card);
         return card;
     }
 
@@ -137,7 +143,7 @@ internal static class Program
             Add("Heal%", per.Heal);
             Add("MaxHP%", per.MaxHP);
             if (stat.Stun) shown.Add("stunned");
-            shown.AddRange(c.Buffs.Select(b => $"{b} x{b.StackNum}{(b.LifeTime > 0 ? $" ({b.LifeTime}t)" : "")}{(b.BuffData.Description.Contains("&a") ? $" \"{b.DescExtended()}\"" : "")}"));
+            shown.AddRange(c.Buffs.Select(b => $"{b} x{b.StackNum}/{b.BuffData.MaxStack}{(b.LifeTime > 0 ? $" ({b.LifeTime}t)" : "")}{(b.BuffData.Description.Contains("&a") ? $" \"{b.DescExtended()}\"" : "")}"));
             if (c is BattleEnemy e) shown.AddRange(e.SkillQueue.Select(q => "cast " + q));
             Console.WriteLine($"  | {c}: {string.Join(", ", shown)}");
         }

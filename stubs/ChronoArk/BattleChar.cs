@@ -117,6 +117,7 @@ public class BattleChar
         equip.ItemData = data;
         Equips.Add(equip);
         equip.Init();
+        BattleSystem.Note($"{this} equips {key}");
         return equip;
     }
 

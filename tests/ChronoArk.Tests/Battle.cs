@@ -57,13 +57,13 @@ static class Battle
 
     public static int Stacks(this BattleChar c, string key) => c.BuffReturn(key)?.StackNum ?? 0;
 
-    /// <summary>Seeds the engine so that its next Random.Range(1, 101) gives a roll that wanted accepts.</summary>
-    public static void SeedRoll(Func<int, bool> wanted)
+    /// <summary>Seeds the engine so that its next Random.Range(min, max) gives a roll that wanted accepts.</summary>
+    public static void SeedRoll(Func<int, bool> wanted, int min = 1, int max = 101)
     {
         for (int seed = 0; ; seed++)
         {
             UnityEngine.Random.InitState(seed);
-            if (!wanted(UnityEngine.Random.Range(1, 101))) continue;
+            if (!wanted(UnityEngine.Random.Range(min, max))) continue;
             UnityEngine.Random.InitState(seed);
             return;
         }

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 // One test a job of the character mod, run by the stand-in engine as the example host runs it
-// (Gallanex reg 20; E_Golem 160 HP with casts at 3 and 5).
+// (Gallanex reg 20; E_Golem 500 HP with casts at 3 and 5).
 public class ModTests
 {
     [Fact]
@@ -189,11 +189,11 @@ public class ModTests
         Assert.True(b.PlayCard(b.InHand("S_Gallanex_3_1"), w));
 
         Assert.Equal(25, slime.GetStat.DMGTaken);
-        Assert.Equal(67, slime.MaxHP);
+        Assert.Equal(225, slime.MaxHP);
         Assert.Equal(25, w.GetStat.HEALTaken);
         Assert.Equal(100, w.MaxHP);
         b.Play("S_Warrior_Strike", "E_Slime");
-        Assert.Equal(67 - 18, slime.HP);
+        Assert.Equal(225 - 18, slime.HP);
         Assert.False(slime.BuffFind("B_Gallanex_3_0"));
         Assert.False(w.BuffFind("B_Gallanex_3_1"));
     }
@@ -207,12 +207,12 @@ public class ModTests
         b.AllyTeam.Add(card);
 
         b.Play("S_Gallanex_4", "E_Golem");
-        Assert.Equal(160 - 22, golem.HP);
+        Assert.Equal(500 - 22, golem.HP);
         Assert.Equal(20, golem.GetStat.DMGTaken);
         g.BaseStat.reg = 50;
         b.Tick();
         card.FreeUse = true;
         Assert.True(b.PlayCard(card, golem));
-        Assert.Equal(160 - 22 - 66, golem.HP);
+        Assert.Equal(500 - 22 - 66, golem.HP);
     }
 }
