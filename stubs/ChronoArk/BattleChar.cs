@@ -9,7 +9,6 @@ using UnityEngine;
 public class Character
 {
     public string KeyData;
-    public string Name;
     public bool Ally;
 }
 

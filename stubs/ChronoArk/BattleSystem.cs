@@ -77,7 +77,7 @@ public class BattleSystem : MonoBehaviour
     private T Join<T>(T c, string key, BattleTeam team, bool ally) where T : BattleChar
     {
         GDECharacterData data = GDEDataManager.Characters[key];
-        c.Info = new Character { KeyData = key, Name = data.Name, Ally = ally };
+        c.Info = new Character { KeyData = key, Ally = ally };
         c.MyTeam = team;
         c.BattleInfo = this;
         c.BaseStat = new Stat { maxhp = data.MaxHP, atk = data.Atk, reg = data.Reg };

@@ -22,7 +22,6 @@ namespace GameDataEditor
     public class GDESkillData
     {
         public string KeyID;
-        public string Name;
         public string Description = "";
         public string User = "";
         public bool Disposable;
@@ -45,7 +44,6 @@ namespace GameDataEditor
     public class GDEBuffData
     {
         public string KeyID;
-        public string Name;
         public string Description = "";
         public int MaxStack = 1;
         public bool Debuff;
@@ -60,7 +58,6 @@ namespace GameDataEditor
     public class GDEItemData
     {
         public string KeyID;
-        public string Name;
         public string Class;
     }
 
@@ -73,7 +70,6 @@ namespace GameDataEditor
     public class GDECharacterData
     {
         public string KeyID;
-        public string Name;
         public int MaxHP;
         public float Atk;
         public float Reg;

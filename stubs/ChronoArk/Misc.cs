@@ -30,7 +30,7 @@ public static class BattleText
 
 public static class AddressableLoadManager
 {
-    public enum ManageType { UI, Battle }
+    public enum ManageType { UI }
 
     /// <summary>Loads an asset; here the path is recorded and an empty object returned.</summary>
     public static GameObject Instantiate(string path, ManageType type)
