@@ -5,7 +5,7 @@
  * the mod's windows draw. Steps: wait:SECONDS, key:SHORTCUT (e.g. key:Ctrl+P), hover:OBJECT,
  * use:OBJECT, shiftuse:OBJECT, close, craft:club, place:wall, click:BUTTON-TEXT, disconnect.
  * Objects: piece_chest_wood, piece_chest_wood2, smelter, fire_pit, piece_workbench.
- * walk:OBJECT (the player steps beside it), note:OBJECT:REASON (the server notes why a station is
+ * More steps: walk:OBJECT (the player steps beside it), note:OBJECT:REASON (the server notes why a station is
  * as it is, e.g. note:smelter:Full). Objects: also charcoal_kiln, fire_pit2 (18 m away),
  * piece_groundtorch (a torch the server does not feed) and the stations' switches (smelter/add_ore,
  * smelter/add_wood, charcoal_kiln/add_wood).

@@ -1,6 +1,6 @@
 /*
  * The host's part: a stand-in Valheim world (local player, bag, chests, a smelter, a fire, a
- * workbench, a recipe and a piece), the BepInEx loader creating the plug-in, and the frame loop
+ * workbench, a recipe and a piece; a kiln, a far fire and a torch), the BepInEx loader creating the plug-in, and the frame loop
  * that Unity would run (Update on every behaviour, OnGUI on the plug-in).
  */
 using System.Collections.Generic;
