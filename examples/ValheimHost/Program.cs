@@ -137,8 +137,8 @@ namespace ValheimHost
                     Print("host: the player now stands at " + player.transform.position);
                     break;
                 case "note":
-                    string[] what = arg.Split(':');
-                    _server.NoteStation(_world.Named[what[0]].GetComponent<ZNetView>().GetZDO(), what[1]);
+                    string[] noted = arg.Split(':');
+                    _server.NoteStation(_world.Named[noted[0]].GetComponent<ZNetView>().GetZDO(), noted[1]);
                     break;
                 case "disconnect":
                     ZNet.instance.Disconnect(ZNet.instance.GetServerPeer());

@@ -39,13 +39,11 @@ public class ZNet : MonoBehaviour
     {
         m_netTime += Time.deltaTime;
         m_routedRpc?.Update();
-        // Tells the server where this player is: the server's peer for this end gets the position.
-        if (m_serverPeer != null && Player.m_localPlayer != null)
+        // The client tells the server where its player is (the server's copy of this peer).
+        if (m_serverPeer == null || Player.m_localPlayer == null) return;
+        foreach (ZNetPeer back in m_serverPeer.m_remote.GetPeers())
         {
-            foreach (ZNetPeer back in m_serverPeer.m_remote.GetPeers())
-            {
-                if (back.m_uid == m_routedRpc.GetUID()) back.m_refPos = Player.m_localPlayer.transform.position;
-            }
+            if (back.m_uid == m_routedRpc.GetUID()) back.m_refPos = Player.m_localPlayer.transform.position;
         }
     }
 
