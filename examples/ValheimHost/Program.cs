@@ -20,7 +20,7 @@ using Wonderland;
 
 namespace ValheimHost
 {
-    public static class Program
+    public static partial class Program
     {
         private static StandInWorld _world;
         private static WonderlandServer _server;
@@ -117,6 +117,13 @@ namespace ValheimHost
                 case "disconnect":
                     ZNet.instance.Disconnect(ZNet.instance.GetServerPeer());
                     break;
+                case "join":
+                case "stat":
+                case "skill":
+                case "set":
+                case "server":
+                    Sharing(verb, arg);
+                    break;
                 default:
                     Print("host: unknown step '" + step + "'");
                     break;
@@ -162,6 +169,7 @@ namespace ValheimHost
                 string gui = string.Join(" | ", GUI.Drawn.ToArray());
                 if (gui != _gui && gui.Length > 0) Print("gui: " + gui);
                 _gui = gui;
+                WatchSharing();
             }
         }
 

@@ -45,6 +45,7 @@ namespace ValheimHost
             root.AddComponent<ZoneSystem>();
             root.AddComponent<DLCMan>();
             root.AddComponent<Chat>();
+            root.AddComponent<Menu>();
             Localization.instance.m_translations["item_wood"] = "Wood";
             Localization.instance.m_translations["item_stone"] = "Stone";
             Localization.instance.m_translations["item_copperore"] = "Copper ore";

@@ -9,7 +9,7 @@ using GallanexLink;
 
 namespace Wonderland
 {
-    public sealed class WonderlandServer
+    public sealed partial class WonderlandServer
     {
         public const string Version = "1.4.0";
 
@@ -51,6 +51,8 @@ namespace Wonderland
             Routed = new ZRoutedRpc(true, uid);
             Routed.Register<ZPackage>(LinkProtocol.RpcToServer, OnClientMessage);
             Routed.m_onNewPeer = OnNewPeer;
+            Handle(Op.ReportStats, OnReportStats);
+            Handle(Op.ClearReportedStats, OnClearReportedStats);
         }
 
         /// <summary>The server's own settings: chest sizes, reaches and the vacuum's switches.</summary>

@@ -1,4 +1,4 @@
-// Stand-in for BepInEx's ConfigEntry<T>: a typed setting; a value outside its acceptable range is clamped into it.
+// Stand-in for BepInEx's ConfigEntry<T>: a typed setting; a value outside its acceptable range is clamped into it; a change is saved to the file.
 namespace BepInEx.Configuration
 {
     public sealed class ConfigEntry<T> : ConfigEntryBase
@@ -17,7 +17,12 @@ namespace BepInEx.Configuration
         public T Value
         {
             get => _value;
-            set => _value = Description.AcceptableValues != null ? (T)Description.AcceptableValues.Clamp(value) : value;
+            set
+            {
+                _value = Description.AcceptableValues != null ? (T)Description.AcceptableValues.Clamp(value) : value;
+                // Like BepInEx, a setting changed while the game runs is written to its file at once.
+                ConfigFile.Save();
+            }
         }
 
         public override object BoxedValue => Value;
