@@ -24,7 +24,7 @@ using Wonderland;
 
 namespace ValheimHost
 {
-    public static class Program
+    public static partial class Program
     {
         private static StandInWorld _world;
         private static WonderlandServer _server;
@@ -143,6 +143,13 @@ namespace ValheimHost
                 case "disconnect":
                     ZNet.instance.Disconnect(ZNet.instance.GetServerPeer());
                     break;
+                case "join":
+                case "stat":
+                case "skill":
+                case "set":
+                case "server":
+                    Sharing(verb, arg);
+                    break;
                 default:
                     Print("host: unknown step '" + step + "'");
                     break;
@@ -195,6 +202,7 @@ namespace ValheimHost
                 string gui = string.Join(" | ", GUI.Drawn.ToArray());
                 if (gui != _gui) Print("gui: " + (gui.Length > 0 ? gui : "(no window)"));
                 _gui = gui;
+                WatchSharing();
             }
         }
 

@@ -52,6 +52,8 @@ namespace Wonderland
             Routed.Register<ZPackage>(LinkProtocol.RpcToServer, OnClientMessage);
             Routed.m_onNewPeer = OnNewPeer;
             HandleStations();
+            Handle(Op.ReportStats, OnReportStats);
+            Handle(Op.ClearReportedStats, OnClearReportedStats);
         }
 
         /// <summary>The server's own settings: chest sizes, reaches and the vacuum's switches.</summary>
