@@ -22,7 +22,7 @@ namespace Valheim.Tests
         private sealed class Stations : IDisposable
         {
             public readonly TestGame Game;
-            public readonly List<string> Server = new List<string>();
+            public readonly List<string> ServerLog = new List<string>();
             public readonly ItemDrop Wood, Ore;
             public readonly Fireplace Fire, FarFire, Torch;
             public readonly Smelter Smelter, Kiln;
@@ -41,7 +41,7 @@ namespace Valheim.Tests
                 Torch = Spawn("piece_groundtorch", new Vector3(1f, 0f, 2f)).AddComponent<Fireplace>();
                 Torch.m_fuelItem = Wood;
                 Game.Join();
-                Game.Server.Log = Server.Add;
+                Game.Server.Log = ServerLog.Add;
                 foreach (MonoBehaviour s in new MonoBehaviour[] { Fire, Smelter, Kiln, FarFire, Torch })
                 {
                     Game.Server.AddStation(s.GetComponent<ZNetView>().GetZDO(), s.gameObject.name, s.transform.position);
@@ -109,7 +109,7 @@ namespace Valheim.Tests
 
             public List<string> Toasts => MessageHud.instance.m_shown;
 
-            public int Asked(string op) => Server.Count(l => l.Contains("(" + op + ")"));
+            public int Asked(string op) => ServerLog.Count(l => l.Contains("(" + op + ")"));
 
             public StationStatus Cached(MonoBehaviour station)
             {
