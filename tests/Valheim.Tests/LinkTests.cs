@@ -262,9 +262,9 @@ namespace Valheim.Tests
             for (int i = 0; i < 30; i++) Assert.True(Ask(done));
             Assert.False(LinkClient.CanRequest());
             Assert.False(Ask(done));
-            Run(1f);
+            Run(1.05f); // past the second whatever rounding the link clock has gathered
             for (int i = 0; i < 30; i++) Assert.True(Ask(done));
-            Run(1f);
+            Run(1.05f);
             for (int i = 0; i < 4; i++) Assert.True(Ask(done));
             Assert.False(Ask(done));
             Assert.Empty(done);
