@@ -88,6 +88,10 @@ namespace Gallanex
             {
                 GallanexFeatures.Applied |= Feature.ReliableOpen;
             }
+            if (GallanexConfig.QuickStackEnabled.Value)
+            {
+                SafePatch(typeof(QuickStackPatches));
+            }
             // Craft and build patches both depend on the escrow group. If the escrow group fails,
             // neither is applied even with its own setting on. With CraftFromChests on and
             // BuildFromChests off, escrow and craft patches are applied and Applied gains only
@@ -248,6 +252,7 @@ namespace Gallanex
             {
                 Guard("stations", StationControls.Update);
                 Guard("open", OpenWatch.Update);
+                Guard("quick stack", QuickStack.Update);
                 Guard("nudge", Nudge.Update);
             }
             // The panels and the reported stats client tick every frame even without a link, so
@@ -309,6 +314,7 @@ namespace Gallanex
                 ContainerSpecs.Clear();
                 StationCache.Clear();
                 OpenWatch.Clear();
+                QuickStack.Clear();
                 CraftSession.OnLinkLost();
                 BuildSession.OnLinkLost();
                 Escrow.OnLinkLost();

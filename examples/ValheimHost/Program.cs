@@ -3,9 +3,9 @@
  * the world, joins the stand-in Wonderland server on this machine, then plays the script given on
  * the command line, one step after another, and prints the log, the toasts, the link state and what
  * the mod's windows draw. Steps: wait:SECONDS, key:SHORTCUT (e.g. key:Ctrl+P), hover:OBJECT,
- * use:OBJECT, shiftuse:OBJECT, close, craft:club, place:wall, click:BUTTON-TEXT, disconnect.
- * Objects: piece_chest_wood, piece_chest_wood2, smelter, fire_pit, piece_workbench.
- * --verbose turns the mod's VerboseLogging on.
+ * use:OBJECT, shiftuse:OBJECT, close, craft:club, place:wall, click:BUTTON-TEXT, disconnect, and the chest
+ * and vacuum steps of ChestSteps. Objects: piece_chest_wood, piece_chest_wood2, smelter, fire_pit, piece_workbench.
+ * --verbose turns the mod's VerboseLogging on; --config:SECTION:KEY=VALUE sets one entry of its config file.
  */
 using System;
 using System.Collections.Generic;
@@ -27,15 +27,20 @@ namespace ValheimHost
         private static LinkState _state;
         private static int _toasts;
         private static string _gui = "";
+        private static Container _chest;
 
         public static int Main(string[] args)
         {
             string configDir = Path.Combine(Path.GetTempPath(), "gallanex-host-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(configDir);
-            if (args.Contains("--verbose"))
+            List<string> config = new List<string>();
+            if (args.Contains("--verbose")) config.AddRange(new[] { "[1 - General]", "VerboseLogging = true" });
+            foreach (string set in args.Where(a => a.StartsWith("--config:")).Select(a => a.Substring(9)))
             {
-                File.WriteAllLines(Path.Combine(configDir, "weldevex.gallanex.cfg"), new[] { "[1 - General]", "VerboseLogging = true" });
+                int colon = set.LastIndexOf(':');
+                config.AddRange(new[] { "[" + set.Substring(0, colon) + "]", set.Substring(colon + 1).Replace("=", " = ") });
             }
+            File.WriteAllLines(Path.Combine(configDir, "weldevex.gallanex.cfg"), config);
             ManualLogSource.Listeners.Clear();
             ManualLogSource.Listeners.Add(line => Print(line));
 
@@ -91,8 +96,6 @@ namespace ValheimHost
                 case "shiftuse":
                     player.Interact(_world.Named[arg], false, verb == "shiftuse");
                     Run(0.2f);
-                    if (InventoryGui.instance.IsContainerOpen())
-                        Print("host: chest window open: " + Localization.instance.Localize(InventoryGui.instance.m_currentContainer.m_name));
                     break;
                 case "close":
                     InventoryGui.instance.Hide();
@@ -113,6 +116,10 @@ namespace ValheimHost
                 case "click":
                     GUI.Click = arg;
                     _world.Frame();
+                    GUI.Click = null;
+                    break;
+                case "walk": case "slot": case "drop": case "build": case "show": case "owner": case "inuse": case "server":
+                    ChestSteps.Run(_world, _server, verb, arg, Print);
                     break;
                 case "disconnect":
                     ZNet.instance.Disconnect(ZNet.instance.GetServerPeer());
@@ -159,6 +166,12 @@ namespace ValheimHost
                 }
                 List<string> shown = MessageHud.instance.m_shown;
                 for (; _toasts < shown.Count; _toasts++) Print("toast: " + shown[_toasts]);
+                Container open = InventoryGui.instance.m_currentContainer;
+                if (open != _chest)
+                {
+                    _chest = open;
+                    Print("host: chest window " + (open != null ? "open: " + Localization.instance.Localize(open.m_name) : "closed"));
+                }
                 string gui = string.Join(" | ", GUI.Drawn.ToArray());
                 if (gui != _gui && gui.Length > 0) Print("gui: " + gui);
                 _gui = gui;

@@ -57,6 +57,10 @@ namespace ValheimHost
             Item("Stone", "$item_stone", 50);
             Item("CopperOre", "$item_copperore", 50);
             Item("Club", "$item_club", 1);
+            GameObject chestPrefab = new GameObject("piece_chest_wood");
+            chestPrefab.SetActive(false);
+            chestPrefab.AddComponent<Container>().m_name = "$piece_chest_wood";
+            ZNetScene.instance.AddPrefab(chestPrefab);
 
             GameObject me = new GameObject("Player");
             Player = me.AddComponent<Player>();
@@ -112,7 +116,7 @@ namespace ValheimHost
             inventory.AddItem(data);
         }
 
-        private Inventory Chest(string prefab, Vector3 at)
+        public Inventory Chest(string prefab, Vector3 at)
         {
             GameObject go = Spawn(prefab, at, false);
             Container container = go.AddComponent<Container>();
@@ -120,6 +124,16 @@ namespace ValheimHost
             container.m_checkGuardStone = false;
             go.SetActive(true);
             return container.GetInventory();
+        }
+
+        /// <summary>An item stack lying in the world, spawned by this client.</summary>
+        public ItemDrop Drop(string prefab, ItemDrop.ItemData data, Vector3 at)
+        {
+            GameObject go = Spawn(prefab, at, false);
+            ItemDrop drop = go.AddComponent<ItemDrop>();
+            drop.m_itemData = data;
+            go.SetActive(true);
+            return drop;
         }
 
         /// <summary>A networked object: its ZNetView (and ZDO) wakes first, like a prefab's.</summary>

@@ -1,5 +1,6 @@
 // Stand-in for Valheim's ZDO: a networked object's data (prefab, owner and named values); each change raises its data revision, each owner change its owner revision.
 using System.Collections.Generic;
+using UnityEngine;
 
 public class ZDO
 {
@@ -8,11 +9,14 @@ public class ZDO
 
     public ZDOID m_uid;
     public int m_prefab;
+    public Vector3 m_position;
 
     public ushort OwnerRevision { get; private set; }
     public uint DataRevision { get; private set; }
 
     public int GetPrefab() => m_prefab;
+    public Vector3 GetPosition() => m_position;
+    public long GetOwner() => _owner;
     public bool HasOwner() => _owner != 0L;
     public bool IsOwner() => _owner != 0L && _owner == ZDOMan.GetSessionID();
 

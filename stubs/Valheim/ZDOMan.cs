@@ -23,13 +23,23 @@ public class ZDOMan
 
     public ZDO CreateNewZDO(Vector3 position, int prefabHash)
     {
-        ZDO zdo = new ZDO { m_uid = new ZDOID(m_sessionID, _nextId++), m_prefab = prefabHash };
+        ZDO zdo = new ZDO { m_uid = new ZDOID(m_sessionID, _nextId++), m_prefab = prefabHash, m_position = position };
         zdo.SetOwner(m_sessionID);
         _objects[zdo.m_uid] = zdo;
         return zdo;
     }
 
     public ZDO GetZDO(ZDOID id) => _objects.TryGetValue(id, out ZDO zdo) ? zdo : null;
+
+    /// <summary>Adds every object made from the named prefab to the list.</summary>
+    public void GetAllZDOsWithPrefab(string prefab, List<ZDO> zdos)
+    {
+        int hash = prefab.GetStableHashCode();
+        foreach (ZDO zdo in _objects.Values)
+        {
+            if (zdo.m_prefab == hash) zdos.Add(zdo);
+        }
+    }
 
     /// <summary>Sends the object's data to one peer at once (recorded here).</summary>
     public void ForceSendZDO(long peerID, ZDOID id) => m_forceSent.Add((peerID, id));

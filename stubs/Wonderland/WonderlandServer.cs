@@ -9,7 +9,7 @@ using GallanexLink;
 
 namespace Wonderland
 {
-    public sealed class WonderlandServer
+    public sealed partial class WonderlandServer
     {
         public const string Version = "1.4.0";
 
@@ -51,6 +51,11 @@ namespace Wonderland
             Routed = new ZRoutedRpc(true, uid);
             Routed.Register<ZPackage>(LinkProtocol.RpcToServer, OnClientMessage);
             Routed.m_onNewPeer = OnNewPeer;
+            Handle(Op.OpenContainer, OnOpenContainer);
+            Handle(Op.QueryContainerPrefs, OnQueryContainerPrefs);
+            Handle(Op.SetContainerPrefs, OnSetContainerPrefs);
+            Handle(Op.VacuumNudge, OnVacuumNudge);
+            Handle(Op.ReleaseAnswer, OnReleaseAnswer);
         }
 
         /// <summary>The server's own settings: chest sizes, reaches and the vacuum's switches.</summary>
@@ -94,6 +99,7 @@ namespace Wonderland
                 if (!connected.Contains(uid)) _peers.Remove(uid);
                 else if (!_peers[uid].Answered && _now >= _peers[uid].NextAdvertise) Advertise(uid);
             }
+            StepVacuum();
         }
 
         /// <summary>Sends the Welcome again to every welcomed peer: new features or parameters, or, with
