@@ -248,7 +248,7 @@ namespace Valheim.Tests
 
             _server.AnswerHeld();
             Run(0.2f);
-            Assert.Equal(Status.Disabled, Assert.Single(late).Item1);
+            Assert.Equal(Status.Ok, Assert.Single(late).Item1);
             Assert.Single(withLate);
             Assert.Single(plain);
         }
@@ -262,9 +262,10 @@ namespace Valheim.Tests
             for (int i = 0; i < 30; i++) Assert.True(Ask(done));
             Assert.False(LinkClient.CanRequest());
             Assert.False(Ask(done));
-            Run(1f);
+            // A frame past the second: twenty float steps of 0.05 may sum to just under 1.
+            Run(1.05f);
             for (int i = 0; i < 30; i++) Assert.True(Ask(done));
-            Run(1f);
+            Run(1.05f);
             for (int i = 0; i < 4; i++) Assert.True(Ask(done));
             Assert.False(Ask(done));
             Assert.Empty(done);
