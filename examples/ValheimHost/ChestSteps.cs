@@ -4,8 +4,8 @@
  * chest in front of them, show:CHEST to look at a chest), what other players do (owner:OBJECT=UID:
  * the object's owner is that peer, e.g. 2002 a player who left, 1 the server; inuse:CHEST: player
  * 2002 has it open), and the server's settings (server:rows:PREFAB=N, server:flags:Release,Nudge,...,
- * server:readonly, server:editable, server:silent, server:answer, server:vacuum:CHEST=on|off as
- * another player sets it). Changed server parameters are pushed to the client.
+ * server:readonly, server:editable, server:vacuum:CHEST=on|off as another player sets it). Changed
+ * server parameters are pushed to the client.
  */
 extern alias wonderland;
 
@@ -63,6 +63,9 @@ namespace ValheimHost
             }
         }
 
+        /// <summary>The server steps these jobs add (the others are the sharing steps').</summary>
+        public static bool ForServer(string arg) => new[] { "rows", "flags", "readonly", "editable", "vacuum" }.Contains(arg.Split(':')[0]);
+
         private static void Server(StandInWorld world, WonderlandServer server, string arg)
         {
             string[] parts = arg.Split(new[] { ':' }, 2);
@@ -82,13 +85,6 @@ namespace ValheimHost
                 case "readonly":
                 case "editable":
                     server.PlayersEditChestPrefs = parts[0] == "editable";
-                    break;
-                case "silent":
-                    server.AnswerRequests = false;
-                    break;
-                case "answer":
-                    server.AnswerRequests = true;
-                    server.AnswerHeld();
                     break;
                 case "vacuum":
                     ZDO zdo = Zdo(world, kv[0]);

@@ -20,7 +20,7 @@ using Wonderland;
 
 namespace ValheimHost
 {
-    public static class Program
+    public static partial class Program
     {
         private static StandInWorld _world;
         private static WonderlandServer _server;
@@ -118,11 +118,19 @@ namespace ValheimHost
                     _world.Frame();
                     GUI.Click = null;
                     break;
-                case "walk": case "slot": case "drop": case "build": case "show": case "owner": case "inuse": case "server":
+                case "walk": case "slot": case "drop": case "build": case "show": case "owner": case "inuse":
+                case "server" when ChestSteps.ForServer(arg):
                     ChestSteps.Run(_world, _server, verb, arg, Print);
                     break;
                 case "disconnect":
                     ZNet.instance.Disconnect(ZNet.instance.GetServerPeer());
+                    break;
+                case "join":
+                case "stat":
+                case "skill":
+                case "set":
+                case "server":
+                    Sharing(verb, arg);
                     break;
                 default:
                     Print("host: unknown step '" + step + "'");
@@ -175,6 +183,7 @@ namespace ValheimHost
                 string gui = string.Join(" | ", GUI.Drawn.ToArray());
                 if (gui != _gui && gui.Length > 0) Print("gui: " + gui);
                 _gui = gui;
+                WatchSharing();
             }
         }
 

@@ -56,6 +56,8 @@ namespace Wonderland
             Handle(Op.SetContainerPrefs, OnSetContainerPrefs);
             Handle(Op.VacuumNudge, OnVacuumNudge);
             Handle(Op.ReleaseAnswer, OnReleaseAnswer);
+            Handle(Op.ReportStats, OnReportStats);
+            Handle(Op.ClearReportedStats, OnClearReportedStats);
         }
 
         /// <summary>The server's own settings: chest sizes, reaches and the vacuum's switches.</summary>
