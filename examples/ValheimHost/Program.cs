@@ -3,13 +3,13 @@
  * the world, joins the stand-in Wonderland server on this machine, then plays the script given on
  * the command line, one step after another, and prints the log, the toasts, the link state and what
  * the mod's windows draw. Steps: wait:SECONDS, key:SHORTCUT (e.g. key:Ctrl+P), hover:OBJECT,
- * use:OBJECT, shiftuse:OBJECT, close, craft:club, place:wall, click:BUTTON-TEXT, disconnect.
- * Objects: piece_chest_wood, piece_chest_wood2, smelter, fire_pit, piece_workbench.
- * More steps: walk:OBJECT (the player steps beside it), note:OBJECT:REASON (the server notes why a station is
- * as it is, e.g. note:smelter:Full). Objects: also charcoal_kiln, fire_pit2 (18 m away),
- * piece_groundtorch (a torch the server does not feed) and the stations' switches (smelter/add_ore,
- * smelter/add_wood, charcoal_kiln/add_wood).
- * --verbose turns the mod's VerboseLogging on; --cfg:SECTION:KEY=VALUE sets one config entry.
+ * use:OBJECT, shiftuse:OBJECT, close, craft:club, place:wall, click:BUTTON-TEXT, disconnect, and the chest
+ * and vacuum steps of ChestSteps. Objects: piece_chest_wood, piece_chest_wood2, smelter, fire_pit, piece_workbench.
+ * --verbose turns the mod's VerboseLogging on; --config:SECTION:KEY=VALUE sets one entry of its config file.
+ * Station steps: note:OBJECT:REASON (the server notes why a station is as it is, e.g.
+ * note:smelter:Full). Objects: also charcoal_kiln, fire_pit2 (18 m away), piece_groundtorch (a torch
+ * the server does not feed) and the stations' switches (smelter/add_ore, smelter/add_wood,
+ * charcoal_kiln/add_wood).
  */
 using System;
 using System.Collections.Generic;
@@ -31,21 +31,20 @@ namespace ValheimHost
         private static LinkState _state;
         private static int _toasts;
         private static string _gui = "";
+        private static Container _chest;
 
         public static int Main(string[] args)
         {
             string configDir = Path.Combine(Path.GetTempPath(), "gallanex-host-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(configDir);
-            List<string> cfg = new List<string>();
-            if (args.Contains("--verbose"))
+            List<string> config = new List<string>();
+            if (args.Contains("--verbose")) config.AddRange(new[] { "[1 - General]", "VerboseLogging = true" });
+            foreach (string set in args.Where(a => a.StartsWith("--config:")).Select(a => a.Substring(9)))
             {
-                cfg.AddRange(new[] { "[1 - General]", "VerboseLogging = true" });
+                int colon = set.LastIndexOf(':');
+                config.AddRange(new[] { "[" + set.Substring(0, colon) + "]", set.Substring(colon + 1).Replace("=", " = ") });
             }
-            foreach (string[] set in args.Where(a => a.StartsWith("--cfg:")).Select(a => a.Substring(6).Split(new[] { ':' }, 2)))
-            {
-                cfg.AddRange(new[] { "[" + set[0] + "]", set[1].Replace("=", " = ") });
-            }
-            File.WriteAllLines(Path.Combine(configDir, "weldevex.gallanex.cfg"), cfg);
+            File.WriteAllLines(Path.Combine(configDir, "weldevex.gallanex.cfg"), config);
             ManualLogSource.Listeners.Clear();
             ManualLogSource.Listeners.Add(line => Print(line));
 
@@ -104,8 +103,6 @@ namespace ValheimHost
                 case "shiftuse":
                     player.Interact(_world.Named[arg], false, verb == "shiftuse");
                     Run(0.2f);
-                    if (InventoryGui.instance.IsContainerOpen())
-                        Print("host: chest window open: " + Localization.instance.Localize(InventoryGui.instance.m_currentContainer.m_name));
                     if (verb == "shiftuse")
                     {
                         Run(1f);
@@ -131,10 +128,11 @@ namespace ValheimHost
                 case "click":
                     GUI.Click = arg;
                     _world.Frame();
+                    GUI.Click = null;
                     break;
-                case "walk":
-                    player.transform.position = _world.Named[arg].transform.position + new Vector3(2f, 0f, 0f);
-                    Print("host: the player now stands at " + player.transform.position);
+                case "walk": case "slot": case "drop": case "build": case "show": case "owner": case "inuse":
+                case "server" when ChestSteps.ForServer(arg):
+                    ChestSteps.Run(_world, _server, verb, arg, Print);
                     break;
                 case "note":
                     string[] noted = arg.Split(':');
@@ -199,6 +197,12 @@ namespace ValheimHost
                 }
                 List<string> shown = MessageHud.instance.m_shown;
                 for (; _toasts < shown.Count; _toasts++) Print("toast: " + shown[_toasts]);
+                Container open = InventoryGui.instance.m_currentContainer;
+                if (open != _chest)
+                {
+                    _chest = open;
+                    Print("host: chest window " + (open != null ? "open: " + Localization.instance.Localize(open.m_name) : "closed"));
+                }
                 string gui = string.Join(" | ", GUI.Drawn.ToArray());
                 if (gui != _gui) Print("gui: " + (gui.Length > 0 ? gui : "(no window)"));
                 _gui = gui;

@@ -39,7 +39,7 @@ public class ZNet : MonoBehaviour
     {
         m_netTime += Time.deltaTime;
         m_routedRpc?.Update();
-        // The client tells the server where its player is (the server's copy of this peer).
+        // The client tells the server where its player is (the server's peer record for it).
         if (m_serverPeer == null || Player.m_localPlayer == null) return;
         foreach (ZNetPeer back in m_serverPeer.m_remote.GetPeers())
         {

@@ -52,6 +52,11 @@ namespace Wonderland
             Routed.Register<ZPackage>(LinkProtocol.RpcToServer, OnClientMessage);
             Routed.m_onNewPeer = OnNewPeer;
             HandleStations();
+            Handle(Op.OpenContainer, OnOpenContainer);
+            Handle(Op.QueryContainerPrefs, OnQueryContainerPrefs);
+            Handle(Op.SetContainerPrefs, OnSetContainerPrefs);
+            Handle(Op.VacuumNudge, OnVacuumNudge);
+            Handle(Op.ReleaseAnswer, OnReleaseAnswer);
             Handle(Op.ReportStats, OnReportStats);
             Handle(Op.ClearReportedStats, OnClearReportedStats);
         }
@@ -97,6 +102,7 @@ namespace Wonderland
                 if (!connected.Contains(uid)) _peers.Remove(uid);
                 else if (!_peers[uid].Answered && _now >= _peers[uid].NextAdvertise) Advertise(uid);
             }
+            StepVacuum();
         }
 
         /// <summary>Sends the Welcome again to every welcomed peer: new features or parameters, or, with
