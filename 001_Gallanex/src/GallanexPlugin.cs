@@ -96,10 +96,13 @@ namespace Gallanex
             if (applyEscrow && GallanexConfig.CraftFromChests.Value && SafePatch(typeof(CraftPatches)))
             {
                 GallanexFeatures.Applied |= Feature.CraftFromChests;
+                SafePatch(typeof(CraftMenuPatches));
             }
             if (applyEscrow && GallanexConfig.BuildFromChests.Value && SafePatch(typeof(BuildPatches)))
             {
                 GallanexFeatures.Applied |= Feature.BuildFromChests;
+                SafePatch(typeof(BuildMenuPatches));
+                SafePatch(typeof(BuildListPatches));
             }
             // PanelKit.Available takes the result of the UI focus patch, so a failure marks the
             // panels unavailable. When none of the three settings asks for a panel, the patch is

@@ -4,7 +4,12 @@
  * the command line, one step after another, and prints the log, the toasts, the link state and what
  * the mod's windows draw. Steps: wait:SECONDS, key:SHORTCUT (e.g. key:Ctrl+P), hover:OBJECT,
  * use:OBJECT, shiftuse:OBJECT, close, craft:club, place:wall, click:BUTTON-TEXT, disconnect.
- * Objects: piece_chest_wood, piece_chest_wood2, smelter, fire_pit, piece_workbench.
+ * Crafting: open:RECIPE (the crafting panel: recipe list and requirement rows), craft:RECIPE[*N]
+ * (N at once), press:RECIPE (the press alone), upgrade:RECIPE (the item in the bag), place:PIECE, menu:PIECE (its build-menu icon),
+ * take:CHEST:ITEM:N (another player takes from a chest as the next craft is pressed), busy:CHEST
+ * (another player opens it), aaa:N (the AAA_Crafting stand-in crafts N at once), and the server's
+ * side: server:off|on|deny|allow|range:METRES|mute|answer. Recipes: club, shield. Pieces: wall, stonewall.
+ * Objects: piece_chest_wood, piece_chest_wood2, piece_chest, smelter, fire_pit, piece_workbench.
  * --verbose turns the mod's VerboseLogging on.
  */
 using System;
@@ -15,6 +20,7 @@ using BepInEx.Configuration;
 using BepInEx.Logging;
 using Gallanex.Link;
 using HarmonyLib;
+using TMPro;
 using UnityEngine;
 using Wonderland;
 
@@ -27,6 +33,8 @@ namespace ValheimHost
         private static LinkState _state;
         private static int _toasts;
         private static string _gui = "";
+        private static int _saves;
+        private static readonly List<Action> _takes = new List<Action>();
 
         public static int Main(string[] args)
         {
@@ -97,18 +105,60 @@ namespace ValheimHost
                 case "close":
                     InventoryGui.instance.Hide();
                     break;
-                case "craft":
+                case "open":
+                    Select(arg);
                     InventoryGui.instance.Show(null);
-                    InventoryGui.instance.m_craftRecipe = _world.ClubRecipe;
+                    _world.Frame();
+                    Panel();
+                    break;
+                case "craft":
+                case "press":
+                case "upgrade":
+                    Select(arg);
+                    if (verb == "upgrade") InventoryGui.instance.m_craftUpgradeItem = player.GetInventory().GetAllItems()
+                        .First(i => i.m_shared.m_name == InventoryGui.instance.m_craftRecipe.m_item.m_itemData.m_shared.m_name);
+                    InventoryGui.instance.Show(null);
+                    foreach (Action take in _takes) take();
+                    _takes.Clear();
                     InventoryGui.instance.OnCraftPressed();
+                    if (verb == "press") break;
                     Run(3f);
-                    Print("host: bag now holds " + Bag());
+                    Print("host: bag now holds " + Bag() + "; chests hold " + Chests());
                     break;
                 case "place":
+                    Piece piece = _world.Pieces[arg];
                     player.m_placeMode = true;
-                    player.m_selectedPiece = _world.Wall;
+                    player.m_selectedPiece = piece;
                     Run(1f);
-                    Print("host: placed: " + player.PlacePiece(_world.Wall, new Vector3(1f, 0f, 1f)) + "; bag now holds " + Bag());
+                    Rows("build hud", Hud.instance.m_requirementItems);
+                    Print("host: placed: " + player.PlacePiece(piece, new Vector3(1f, 0f, 1f)) + "; bag now holds " + Bag() + "; chests hold " + Chests());
+                    break;
+                case "menu":
+                    BuildUiPieceButton button = Hud.instance.GetComponent<BuildUiPieceButton>() ?? Hud.instance.gameObject.AddComponent<BuildUiPieceButton>();
+                    button.m_piece = _world.Pieces[arg];
+                    button.UpdateRequirements(player);
+                    Print("host: build menu shows " + button.m_piece.name + " as " + (button.m_canBuild ? "buildable" : "not buildable"));
+                    break;
+                case "take":
+                    string[] what = arg.Split(':');
+                    _takes.Add(() =>
+                    {
+                        _world.Named[what[0]].GetComponent<Container>().GetInventory().RemoveItem(_world.Items[what[1]].m_itemData.m_shared.m_name, int.Parse(what[2]));
+                        Print("host: another player takes " + what[2] + " " + what[1] + " from " + what[0]);
+                    });
+                    break;
+                case "busy":
+                    _world.Named[arg].GetComponent<Container>().SetInUse(true);
+                    Print("host: another player opens " + arg);
+                    break;
+                case "aaa":
+                    if (!BepInEx.Bootstrap.Chainloader.PluginInfos.ContainsKey("Azumatt.AzuAntiArthriticCrafting"))
+                        BepInEx.Bootstrap.Chainloader.LoadPlugin<AzuAntiArthriticCrafting.AaaPlugin>();
+                    AzuAntiArthriticCrafting.Patches.InventoryGuiShowCraftingPanelPatch.CurrentCraftAmount = int.Parse(arg);
+                    Print("host: AAA_Crafting crafts " + arg + " at once");
+                    break;
+                case "server":
+                    Server(arg);
                     break;
                 case "click":
                     GUI.Click = arg;
@@ -121,6 +171,71 @@ namespace ValheimHost
                     Print("host: unknown step '" + step + "'");
                     break;
             }
+        }
+
+        private static void Select(string recipe)
+        {
+            string[] parts = recipe.Split('*');
+            InventoryGui gui = InventoryGui.instance;
+            gui.m_craftRecipe = parts[0].Length > 0 ? _world.Recipes[parts[0]] : null;
+            gui.m_craftUpgradeItem = null;
+            gui.m_multiCrafting = parts.Length > 1;
+            gui.m_multiCraftAmount = parts.Length > 1 ? int.Parse(parts[1]) : 1;
+        }
+
+        /// <summary>The server operator's side: crafting from chests on or off, a player barred or allowed,
+        /// the chests' reach, requests held unanswered (mute) and then answered.</summary>
+        private static void Server(string command)
+        {
+            long me = ZRoutedRpc.instance.GetUID();
+            switch (command.Split(':')[0])
+            {
+                case "off": _server.CraftFromChests = false; break;
+                case "on": _server.CraftFromChests = true; break;
+                case "deny": _server.CraftBarred.Add(me); break;
+                case "allow": _server.CraftBarred.Remove(me); break;
+                case "range": _server.CraftRange = float.Parse(command.Substring(6), System.Globalization.CultureInfo.InvariantCulture); break;
+                case "mute": _server.AnswerRequests = false; break;
+                case "answer": _server.AnswerRequests = true; _server.AnswerHeld(); break;
+            }
+        }
+
+        /// <summary>What the crafting panel shows: the recipe list and the selected recipe's requirement rows.</summary>
+        private static void Panel()
+        {
+            RectTransform list = InventoryGui.instance.m_recipeListRoot;
+            List<string> entries = new List<string>();
+            for (int i = 0; i < list.childCount; i++)
+            {
+                TMP_Text label = list.GetChild(i).Find("name").GetComponent<TMP_Text>();
+                entries.Add(label.text + " (" + Colour(label.color) + ")");
+            }
+            Print("host: recipe list: " + string.Join(", ", entries.ToArray()));
+            Rows("requirements", InventoryGui.instance.m_recipeRequirementList);
+        }
+
+        private static void Rows(string what, List<Transform> rows)
+        {
+            foreach (Transform row in rows.Where(r => r.gameObject.activeSelf))
+            {
+                TMP_Text amount = row.Find("res_amount").GetComponent<TMP_Text>();
+                Print("host: " + what + ": " + amount.text + " (" + Colour(amount.color) + "), tooltip: " + row.GetComponent<UITooltip>().m_text.Replace("\n", " / "));
+            }
+        }
+
+        private static string Colour(Color c)
+        {
+            if (c.r == 1f && c.g == 1f && c.b == 1f) return "white";
+            if (c.r == 1f && c.g == 0f) return "red";
+            if (c.r == 0.5f && c.g == 0.5f) return "grey";
+            return c.r == 0.55f && c.g == 0.8f && c.b == 1f ? "chest blue" : c.r + "," + c.g + "," + c.b;
+        }
+
+        private static string Chests()
+        {
+            return string.Join(" | ", _world.Named.Where(kv => kv.Value.GetComponent<Container>() != null).Select(kv => kv.Key + ": "
+                + string.Join(", ", kv.Value.GetComponent<Container>().GetInventory().GetAllItems()
+                    .Select(i => i.m_stack + " " + Localization.instance.Localize(i.m_shared.m_name)).ToArray())).ToArray());
         }
 
         private static KeyboardShortcut Shortcut(string text)
@@ -159,6 +274,7 @@ namespace ValheimHost
                 }
                 List<string> shown = MessageHud.instance.m_shown;
                 for (; _toasts < shown.Count; _toasts++) Print("toast: " + shown[_toasts]);
+                if (Game.instance.m_playerProfile.m_saves != _saves) Print("game: character saved (" + (_saves = Game.instance.m_playerProfile.m_saves) + ")");
                 string gui = string.Join(" | ", GUI.Drawn.ToArray());
                 if (gui != _gui && gui.Length > 0) Print("gui: " + gui);
                 _gui = gui;

@@ -23,6 +23,9 @@ namespace ValheimHost
         public Player Player;
         public Recipe ClubRecipe;
         public Piece Wall;
+        /// <summary>The crafting panel's recipes and the build menu's pieces, by name.</summary>
+        public readonly Dictionary<string, Recipe> Recipes = new Dictionary<string, Recipe>();
+        public readonly Dictionary<string, Piece> Pieces = new Dictionary<string, Piece>();
 
         /// <summary>Loads the plug-in with its config file in configDir, as BepInEx does at game start.</summary>
         public GallanexPlugin LoadPlugin(string configDir)
@@ -41,7 +44,7 @@ namespace ValheimHost
             root.AddComponent<Game>().m_playerProfile.m_playerID = PlayerId;
             root.AddComponent<MessageHud>();
             root.AddComponent<InventoryGui>();
-            root.AddComponent<Hud>();
+            new GameObject("Hud").AddComponent<Hud>();
             root.AddComponent<ZoneSystem>();
             root.AddComponent<DLCMan>();
             root.AddComponent<Chat>();
@@ -49,6 +52,7 @@ namespace ValheimHost
             Localization.instance.m_translations["item_stone"] = "Stone";
             Localization.instance.m_translations["item_copperore"] = "Copper ore";
             Localization.instance.m_translations["item_club"] = "Club";
+            Localization.instance.m_translations["item_shield_wood"] = "Wood shield";
             Localization.instance.m_translations["piece_chest_wood"] = "Chest";
             Localization.instance.m_translations["piece_smelter"] = "Smelter";
             Localization.instance.m_translations["piece_fire"] = "Campfire";
@@ -57,6 +61,7 @@ namespace ValheimHost
             Item("Stone", "$item_stone", 50);
             Item("CopperOre", "$item_copperore", 50);
             Item("Club", "$item_club", 1);
+            Item("ShieldWood", "$item_shield_wood", 1);
 
             GameObject me = new GameObject("Player");
             Player = me.AddComponent<Player>();
@@ -70,6 +75,7 @@ namespace ValheimHost
             Give(chest, "Wood", 20);
             Give(chest, "Stone", 30);
             Chest("piece_chest_wood", new Vector3(-4f, 0f, 2f));
+            Give(Chest("piece_chest", new Vector3(-3f, 0f, -4f)), "Wood", 10);
 
             CraftingStation bench = Spawn("piece_workbench", new Vector3(2f, 0f, -2f)).AddComponent<CraftingStation>();
             Player.m_currentStation = bench;
@@ -82,6 +88,19 @@ namespace ValheimHost
             Wall = new GameObject("woodwall").AddComponent<Piece>();
             Wall.m_name = "$piece_woodwall";
             Wall.m_resources = new[] { new Piece.Requirement { m_resItem = Items["Wood"], m_amount = 2 } };
+            Recipes["club"] = ClubRecipe;
+            Recipes["shield"] = new Recipe
+            {
+                m_item = Items["ShieldWood"],
+                m_craftingStation = bench,
+                m_resources = new[] { new Piece.Requirement { m_resItem = Items["Wood"], m_amount = 16, m_amountPerLevel = 8 } }
+            };
+            InventoryGui.instance.m_availableRecipes.AddRange(Recipes.Values);
+            Pieces["wall"] = Wall;
+            Piece stoneWall = new GameObject("stone_wall_1x1").AddComponent<Piece>();
+            stoneWall.m_name = "$piece_stonewall1x1";
+            stoneWall.m_resources = new[] { new Piece.Requirement { m_resItem = Items["Stone"], m_amount = 6 } };
+            Pieces["stonewall"] = stoneWall;
 
             GameObject smelter = Spawn("smelter", new Vector3(6f, 0f, 0f), false);
             Smelter s = smelter.AddComponent<Smelter>();

@@ -8,10 +8,25 @@ public class Hud : MonoBehaviour
     public static Hud instance { get; private set; }
 
     public int m_statusUpdates;
+    /// <summary>The selected piece's requirement rows in the build HUD.</summary>
+    public readonly List<Transform> m_requirementItems = new List<Transform>();
 
     private void Awake()
     {
         instance = this;
+        for (int i = 0; i < 4; i++) m_requirementItems.Add(InventoryGui.RequirementRow(transform));
+    }
+
+    /// <summary>In build mode, the selected piece's requirements as the HUD shows them.</summary>
+    private void Update()
+    {
+        Player player = Player.m_localPlayer;
+        Piece piece = player != null ? player.GetSelectedPiece() : null;
+        for (int i = 0; i < m_requirementItems.Count; i++)
+        {
+            m_requirementItems[i].gameObject.SetActive(piece != null && i < piece.m_resources.Length
+                && InventoryGui.SetupRequirement(m_requirementItems[i], piece.m_resources[i], player, false, 0, 1));
+        }
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]

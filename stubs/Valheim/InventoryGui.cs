@@ -22,6 +22,10 @@ public class InventoryGui : MonoBehaviour
     public float m_upgraderDuration = 2f;
     public float m_upgraderDurationPerLevel = 0.5f;
     public float m_craftDurationSkillMaxDecrease = 0.5f;
+    /// <summary>The recipes the crafting panel lists.</summary>
+    public readonly List<Recipe> m_availableRecipes = new List<Recipe>();
+    /// <summary>The selected recipe's requirement rows (icon, amount "res_amount", tooltip).</summary>
+    public readonly List<Transform> m_recipeRequirementList = new List<Transform>();
 
     private void Awake()
     {
@@ -29,6 +33,19 @@ public class InventoryGui : MonoBehaviour
         GameObject list = new GameObject("RecipeList");
         list.transform.SetParent(transform);
         m_recipeListRoot = list.AddComponent<RectTransform>();
+        for (int i = 0; i < 4; i++) m_recipeRequirementList.Add(RequirementRow(transform));
+    }
+
+    /// <summary>One requirement row: an element with a tooltip and its amount text "res_amount".</summary>
+    public static Transform RequirementRow(Transform parent)
+    {
+        GameObject row = new GameObject("Requirement");
+        row.transform.SetParent(parent);
+        row.AddComponent<UITooltip>();
+        GameObject amount = new GameObject("res_amount");
+        amount.transform.SetParent(row.transform);
+        amount.AddComponent<TMP_Text>();
+        return row.transform;
     }
 
     private void Update()
@@ -47,6 +64,7 @@ public class InventoryGui : MonoBehaviour
         if (m_currentContainer != null && m_currentContainer != container) m_currentContainer.SetInUse(false);
         m_currentContainer = container;
         container?.SetInUse(true);
+        if (Player.m_localPlayer != null) UpdateRecipeList(m_availableRecipes);
     }
 
     public void Hide()
@@ -58,6 +76,7 @@ public class InventoryGui : MonoBehaviour
     }
 
     private int CraftQuality() => m_craftUpgradeItem != null ? m_craftUpgradeItem.m_quality + 1 : 1;
+    [MethodImpl(MethodImplOptions.NoInlining)]
     private int CraftAmount() => m_multiCrafting ? m_multiCraftAmount : 1;
 
     /// <summary>The craft button: starts the craft timer when the player has what the selected recipe needs.</summary>
@@ -73,6 +92,12 @@ public class InventoryGui : MonoBehaviour
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void UpdateRecipe(Player player, float dt)
     {
+        for (int i = 0; i < m_recipeRequirementList.Count; i++)
+        {
+            Piece.Requirement[] resources = m_craftRecipe != null ? m_craftRecipe.m_resources : new Piece.Requirement[0];
+            m_recipeRequirementList[i].gameObject.SetActive(i < resources.Length
+                && SetupRequirement(m_recipeRequirementList[i], resources[i], player, true, CraftQuality(), CraftAmount()));
+        }
         if (m_craftTimer < 0f) return;
         m_craftTimer += dt;
         float duration = m_multiCrafting ? m_multiCraftDuration : m_craftDuration;
@@ -107,7 +132,12 @@ public class InventoryGui : MonoBehaviour
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void UpdateRecipeList(List<Recipe> recipes)
     {
-        while (m_recipeListRoot.childCount > 0) Object.Destroy(m_recipeListRoot.GetChild(0).gameObject);
+        while (m_recipeListRoot.childCount > 0)
+        {
+            Transform entry = m_recipeListRoot.GetChild(0);
+            entry.SetParent(null);
+            Object.Destroy(entry.gameObject);
+        }
         Player player = Player.m_localPlayer;
         foreach (Recipe recipe in recipes)
         {

@@ -39,6 +39,12 @@ public class ZNet : MonoBehaviour
     {
         m_netTime += Time.deltaTime;
         m_routedRpc?.Update();
+        // The client tells the server where its player is (the server's copy of this peer).
+        if (m_serverPeer == null || Player.m_localPlayer == null) return;
+        foreach (ZNetPeer back in m_serverPeer.m_remote.GetPeers())
+        {
+            if (back.m_uid == m_routedRpc.GetUID()) back.m_refPos = Player.m_localPlayer.transform.position;
+        }
     }
 
     private void OnDestroy() => Shutdown();

@@ -5,6 +5,8 @@ public class ZNetPeer
     public long m_uid;
     public bool m_server;
     public ZRoutedRpc m_remote;
+    /// <summary>Where the peer's player is, as its client last told this end.</summary>
+    public UnityEngine.Vector3 m_refPos;
 
     public ZNetPeer(long uid, bool server, ZRoutedRpc remote)
     {

@@ -9,7 +9,7 @@ using GallanexLink;
 
 namespace Wonderland
 {
-    public sealed class WonderlandServer
+    public sealed partial class WonderlandServer
     {
         public const string Version = "1.4.0";
 
@@ -51,6 +51,7 @@ namespace Wonderland
             Routed = new ZRoutedRpc(true, uid);
             Routed.Register<ZPackage>(LinkProtocol.RpcToServer, OnClientMessage);
             Routed.m_onNewPeer = OnNewPeer;
+            HandleCrafting();
         }
 
         /// <summary>The server's own settings: chest sizes, reaches and the vacuum's switches.</summary>
@@ -84,6 +85,7 @@ namespace Wonderland
         {
             _now += dt;
             Routed.Update();
+            ExpireCraftTickets();
             HashSet<long> connected = new HashSet<long>();
             foreach (ZNetPeer peer in Routed.GetPeers())
             {

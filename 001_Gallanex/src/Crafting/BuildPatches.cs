@@ -26,12 +26,21 @@ internal static class BuildPatches
             try
             {
                 // A throw here is reported and leaves the game's false answer as it was.
-                if (BuildSession.TryCover(__instance, piece)) __result = true;
+                if (BuildSession.TryCover(__instance, piece) || (MenuView.PieceIcons.Open(UnityEngine.Time.frameCount) && IconShows(__instance, piece))) __result = true;
             }
             catch (System.Exception ex)
             {
                 GallanexPlugin.Instance.Report("build count", ex);
             }
+        }
+
+        // A menu icon shows the piece as buildable when the nearby chests hold what the bag lacks.
+        private static bool IconShows(Player player, Piece piece)
+        {
+            var shared = CraftMath.SharedByName(piece.m_resources);
+            var at = player.transform.position;
+            return MenuMath.Shows(CraftMath.PieceNeeds(piece), CraftMath.Bag(player), name => ChestStock.Count(name, at),
+                name => shared.TryGetValue(name, out var s) && s.m_maxStackSize > 1, 32);
         }
     }
 }

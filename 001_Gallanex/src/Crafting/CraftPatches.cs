@@ -62,7 +62,10 @@ namespace Gallanex.Crafting
                             __result = true;
                     }
                     else if (!CraftSession.InDoCrafting && CraftMath.ChestsMakeUpTheDifference(__instance, piece, qualityLevel, amount))
+                    {
                         __result = true;
+                        if (MenuView.RecipeList.Open(Time.frameCount)) MenuView.NoteFromChests(piece);
+                    }
                 }
                 catch (Exception ex) { GallanexPlugin.Instance.Report("craft count", ex); }
             }
@@ -189,7 +192,7 @@ namespace Gallanex.Crafting
             int quality = CraftMath.Quality(gui.m_craftUpgradeItem);
             // A single craft counts as multiplier 1, so the scaled needs match what the press will
             // consume.
-            int multiplier = gui.m_multiCrafting ? gui.m_multiCraftAmount : 1;
+            int multiplier = gui.m_multiCrafting ? gui.m_multiCraftAmount : AaaCompat.BatchUnits(gui);
             var source = recipe.m_resources;
 
             var lack = EscrowMath.Shortfall(CraftMath.RequiredNeeds(player, source, quality, multiplier), CraftMath.Bag(player));
@@ -322,7 +325,7 @@ namespace Gallanex.Crafting
             if (ticket == null) return true;   // no hold for this craft; vanilla decides
 
             int quality = CraftMath.Quality(gui.m_craftUpgradeItem);
-            int multiplier = gui.m_multiCrafting ? gui.m_multiCraftAmount : 1;
+            int multiplier = gui.m_multiCrafting ? gui.m_multiCraftAmount : AaaCompat.BatchUnits(gui);
             // The deadline is checked again here because Update may not have run since it passed.
             if (Time.unscaledTime > ticket.Deadline) { Abort("the reservation ran out"); Toasts.Show("The chest reservation ran out - nothing was used"); return false; }
             // A different resources array, quality or multiplier means this is not the craft the
