@@ -5,10 +5,10 @@
  * the mod's windows draw. Steps: wait:SECONDS, key:SHORTCUT (e.g. key:Ctrl+P), hover:OBJECT,
  * use:OBJECT, shiftuse:OBJECT, close, craft:club, place:wall, click:BUTTON-TEXT, disconnect.
  * Crafting: open:RECIPE (the crafting panel: recipe list and requirement rows), craft:RECIPE[*N]
- * (N at once), press:RECIPE (the press alone), upgrade:RECIPE (the item in the bag), place:PIECE, menu:PIECE (its build-menu icon),
+ * (N at once), press:RECIPE[:TIMES] (the button alone, once a frame), upgrade:RECIPE (the item in the bag), place:PIECE, menu:PIECE (its build-menu icon),
  * take:CHEST:ITEM:N (another player takes from a chest as the next craft is pressed), busy:CHEST
  * (another player opens it), aaa:N (the AAA_Crafting stand-in crafts N at once), and the server's
- * side: server:off|on|deny|allow|range:METRES|mute|answer. Recipes: club, shield. Pieces: wall, stonewall.
+ * side: server:off|on|deny|allow|range:METRES|mute|answer. Recipes: club, shield. Pieces: wall, stonewall, gate.
  * Objects: piece_chest_wood, piece_chest_wood2, piece_chest, smelter, fire_pit, piece_workbench.
  * --verbose turns the mod's VerboseLogging on.
  */
@@ -111,8 +111,17 @@ namespace ValheimHost
                     _world.Frame();
                     Panel();
                     break;
-                case "craft":
                 case "press":
+                    string[] presses = arg.Split(':');
+                    for (int i = presses.Length > 1 ? int.Parse(presses[1]) : 1; i > 0; i--)
+                    {
+                        Select(presses[0]);
+                        InventoryGui.instance.Show(null);
+                        InventoryGui.instance.OnCraftPressed();
+                        Run(StandInWorld.FrameSeconds);
+                    }
+                    break;
+                case "craft":
                 case "upgrade":
                     Select(arg);
                     if (verb == "upgrade") InventoryGui.instance.m_craftUpgradeItem = player.GetInventory().GetAllItems()
@@ -121,7 +130,6 @@ namespace ValheimHost
                     foreach (Action take in _takes) take();
                     _takes.Clear();
                     InventoryGui.instance.OnCraftPressed();
-                    if (verb == "press") break;
                     Run(3f);
                     Print("host: bag now holds " + Bag() + "; chests hold " + Chests());
                     break;

@@ -101,6 +101,10 @@ namespace ValheimHost
             stoneWall.m_name = "$piece_stonewall1x1";
             stoneWall.m_resources = new[] { new Piece.Requirement { m_resItem = Items["Stone"], m_amount = 6 } };
             Pieces["stonewall"] = stoneWall;
+            Piece gate = new GameObject("wood_gate").AddComponent<Piece>();
+            gate.m_name = "$piece_woodgate";
+            gate.m_resources = new[] { new Piece.Requirement { m_resItem = Items["Wood"], m_amount = 14 } };
+            Pieces["gate"] = gate;
 
             GameObject smelter = Spawn("smelter", new Vector3(6f, 0f, 0f), false);
             Smelter s = smelter.AddComponent<Smelter>();

@@ -20,7 +20,7 @@ namespace Wonderland
         public readonly HashSet<long> CraftBarred = new HashSet<long>();
         public ushort CraftTicketSeconds = 30;
         /// <summary>At most this many reservations per peer within CraftWindowSeconds (then RateLimited).</summary>
-        public int CraftAsksPerWindow = 3;
+        public int CraftAsksPerWindow = 8;
         public float CraftWindowSeconds = 2f;
         /// <summary>How far from the station its chests may be (its CraftRange parameter; a change reaches clients with the next Config).</summary>
         public float CraftRange
