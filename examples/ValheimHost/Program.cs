@@ -8,7 +8,7 @@
  * (N at once), press:RECIPE[:TIMES] (the button alone, once a frame), upgrade:RECIPE (the item in the bag), place:PIECE, menu:PIECE (its build-menu icon),
  * take:CHEST:ITEM:N (another player takes from a chest as the next craft is pressed), busy:CHEST
  * (another player opens it), aaa:N (the AAA_Crafting stand-in crafts N at once), and the server's
- * side: server:off|on|deny|allow|range:METRES|mute|answer. Recipes: club, shield. Pieces: wall, stonewall, gate.
+ * side: server:off|on|deny|allow|range:METRES (and server:hold|answer). Recipes: club, shield. Pieces: wall, stonewall, gate.
  * Objects: piece_chest_wood, piece_chest_wood2, piece_chest, smelter, fire_pit, piece_workbench.
  * --verbose turns the mod's VerboseLogging on.
  */
@@ -26,7 +26,7 @@ using Wonderland;
 
 namespace ValheimHost
 {
-    public static class Program
+    public static partial class Program
     {
         private static StandInWorld _world;
         private static WonderlandServer _server;
@@ -175,6 +175,12 @@ namespace ValheimHost
                 case "disconnect":
                     ZNet.instance.Disconnect(ZNet.instance.GetServerPeer());
                     break;
+                case "join":
+                case "stat":
+                case "skill":
+                case "set":
+                    Sharing(verb, arg);
+                    break;
                 default:
                     Print("host: unknown step '" + step + "'");
                     break;
@@ -192,7 +198,7 @@ namespace ValheimHost
         }
 
         /// <summary>The server operator's side: crafting from chests on or off, a player barred or allowed,
-        /// the chests' reach, requests held unanswered (mute) and then answered.</summary>
+        /// the chests' reach; the rest in Sharing.</summary>
         private static void Server(string command)
         {
             long me = ZRoutedRpc.instance.GetUID();
@@ -203,8 +209,7 @@ namespace ValheimHost
                 case "deny": _server.CraftBarred.Add(me); break;
                 case "allow": _server.CraftBarred.Remove(me); break;
                 case "range": _server.CraftRange = float.Parse(command.Substring(6), System.Globalization.CultureInfo.InvariantCulture); break;
-                case "mute": _server.AnswerRequests = false; break;
-                case "answer": _server.AnswerRequests = true; _server.AnswerHeld(); break;
+                default: Sharing("server", command); break;
             }
         }
 
@@ -286,6 +291,7 @@ namespace ValheimHost
                 string gui = string.Join(" | ", GUI.Drawn.ToArray());
                 if (gui != _gui && gui.Length > 0) Print("gui: " + gui);
                 _gui = gui;
+                WatchSharing();
             }
         }
 

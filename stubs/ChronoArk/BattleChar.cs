@@ -9,7 +9,6 @@ using UnityEngine;
 public class Character
 {
     public string KeyData;
-    public string Name;
     public bool Ally;
 }
 
@@ -117,6 +116,7 @@ public class BattleChar
         equip.ItemData = data;
         Equips.Add(equip);
         equip.Init();
+        BattleSystem.Note($"{this} equips {key}");
         return equip;
     }
 
