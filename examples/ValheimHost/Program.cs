@@ -3,14 +3,13 @@
  * the world, joins the stand-in Wonderland server on this machine, then plays the script given on
  * the command line, one step after another, and prints the log, the toasts, the link state and what
  * the mod's windows draw. Steps: wait:SECONDS, key:SHORTCUT (e.g. key:Ctrl+P), hover:OBJECT,
- * use:OBJECT, shiftuse:OBJECT, close, craft:club, place:wall, click:BUTTON-TEXT, disconnect.
+ * use:OBJECT, shiftuse:OBJECT, close, craft:club, place:wall, click:BUTTON-TEXT, disconnect, and the chest
+ * and vacuum steps of ChestSteps. Objects: piece_chest_wood, piece_chest_wood2, piece_chest, smelter, fire_pit, piece_workbench.
  * Crafting: open:RECIPE (the crafting panel: recipe list and requirement rows), craft:RECIPE[*N]
  * (N at once), press:RECIPE[:TIMES] (the button alone, once a frame), upgrade:RECIPE (the item in the bag), place:PIECE, menu:PIECE (its build-menu icon),
- * take:CHEST:ITEM:N (another player takes from a chest as the next craft is pressed), busy:CHEST
- * (another player opens it), aaa:N (the AAA_Crafting stand-in crafts N at once), and the server's
+ * take:CHEST:ITEM:N (another player takes from a chest as the next craft is pressed), aaa:N (the AAA_Crafting stand-in crafts N at once), and the server's
  * side: server:off|on|deny|allow|range:METRES (and server:hold|answer). Recipes: club, shield. Pieces: wall, stonewall, gate.
- * Objects: piece_chest_wood, piece_chest_wood2, piece_chest, smelter, fire_pit, piece_workbench.
- * --verbose turns the mod's VerboseLogging on.
+ * --verbose turns the mod's VerboseLogging on; --config:SECTION:KEY=VALUE sets one entry of its config file.
  */
 using System;
 using System.Collections.Generic;
@@ -35,15 +34,20 @@ namespace ValheimHost
         private static string _gui = "";
         private static int _saves;
         private static readonly List<Action> _takes = new List<Action>();
+        private static Container _chest;
 
         public static int Main(string[] args)
         {
             string configDir = Path.Combine(Path.GetTempPath(), "gallanex-host-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(configDir);
-            if (args.Contains("--verbose"))
+            List<string> config = new List<string>();
+            if (args.Contains("--verbose")) config.AddRange(new[] { "[1 - General]", "VerboseLogging = true" });
+            foreach (string set in args.Where(a => a.StartsWith("--config:")).Select(a => a.Substring(9)))
             {
-                File.WriteAllLines(Path.Combine(configDir, "weldevex.gallanex.cfg"), new[] { "[1 - General]", "VerboseLogging = true" });
+                int colon = set.LastIndexOf(':');
+                config.AddRange(new[] { "[" + set.Substring(0, colon) + "]", set.Substring(colon + 1).Replace("=", " = ") });
             }
+            File.WriteAllLines(Path.Combine(configDir, "weldevex.gallanex.cfg"), config);
             ManualLogSource.Listeners.Clear();
             ManualLogSource.Listeners.Add(line => Print(line));
 
@@ -99,8 +103,6 @@ namespace ValheimHost
                 case "shiftuse":
                     player.Interact(_world.Named[arg], false, verb == "shiftuse");
                     Run(0.2f);
-                    if (InventoryGui.instance.IsContainerOpen())
-                        Print("host: chest window open: " + Localization.instance.Localize(InventoryGui.instance.m_currentContainer.m_name));
                     break;
                 case "close":
                     InventoryGui.instance.Hide();
@@ -155,22 +157,23 @@ namespace ValheimHost
                         Print("host: another player takes " + what[2] + " " + what[1] + " from " + what[0]);
                     });
                     break;
-                case "busy":
-                    _world.Named[arg].GetComponent<Container>().SetInUse(true);
-                    Print("host: another player opens " + arg);
-                    break;
                 case "aaa":
                     if (!BepInEx.Bootstrap.Chainloader.PluginInfos.ContainsKey("Azumatt.AzuAntiArthriticCrafting"))
                         BepInEx.Bootstrap.Chainloader.LoadPlugin<AzuAntiArthriticCrafting.AaaPlugin>();
                     AzuAntiArthriticCrafting.Patches.InventoryGuiShowCraftingPanelPatch.CurrentCraftAmount = int.Parse(arg);
                     Print("host: AAA_Crafting crafts " + arg + " at once");
                     break;
-                case "server":
-                    Server(arg);
-                    break;
                 case "click":
                     GUI.Click = arg;
                     _world.Frame();
+                    GUI.Click = null;
+                    break;
+                case "walk": case "slot": case "drop": case "build": case "show": case "owner": case "inuse":
+                case "server" when ChestSteps.ForServer(arg):
+                    ChestSteps.Run(_world, _server, verb, arg, Print);
+                    break;
+                case "server":
+                    Server(arg);
                     break;
                 case "disconnect":
                     ZNet.instance.Disconnect(ZNet.instance.GetServerPeer());
@@ -288,6 +291,12 @@ namespace ValheimHost
                 List<string> shown = MessageHud.instance.m_shown;
                 for (; _toasts < shown.Count; _toasts++) Print("toast: " + shown[_toasts]);
                 if (Game.instance.m_playerProfile.m_saves != _saves) Print("game: character saved (" + (_saves = Game.instance.m_playerProfile.m_saves) + ")");
+                Container open = InventoryGui.instance.m_currentContainer;
+                if (open != _chest)
+                {
+                    _chest = open;
+                    Print("host: chest window " + (open != null ? "open: " + Localization.instance.Localize(open.m_name) : "closed"));
+                }
                 string gui = string.Join(" | ", GUI.Drawn.ToArray());
                 if (gui != _gui && gui.Length > 0) Print("gui: " + gui);
                 _gui = gui;

@@ -56,7 +56,8 @@ namespace Wonderland
             Vector3? centre = CraftCentre(peer, req.Station);
             if (req.Needs.Count == 0 || centre == null) return Status.BadRequest;
             float range = CraftRange;
-            List<Container> chests = Object.FindObjectsByType<Container>(FindObjectsSortMode.None)
+            // The world's chests are its networked ones (a prefab is none).
+            List<Container> chests = Object.FindObjectsByType<Container>(FindObjectsSortMode.None).Where(c => c.m_nview != null && c.m_nview.IsValid())
                 .OrderBy(c => Vector3.Distance(c.transform.position, centre.Value)).ToList();
             Dictionary<string, int> wanted = new Dictionary<string, int>();
             foreach (CraftNeed need in req.Needs)
