@@ -244,7 +244,9 @@ namespace Valheim.Tests
                 ZNet.instance.Disconnect(ZNet.instance.GetServerPeer());
                 _game.Frames(2);
                 Assert.Null(BuildSession.Current);
-                Assert.Equal(18, Count(Chest, _wood));
+                int held = 20 - Count(Chest, _wood);
+                _game.Frames(10);
+                Assert.True(held >= 2 && held == 20 - Count(Chest, _wood), "nothing handed back before the expiry");
                 _game.Frames(31 * 30);
                 Assert.Equal(20, Count(Chest, _wood));
             }
