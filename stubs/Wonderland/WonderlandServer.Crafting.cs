@@ -40,13 +40,6 @@ namespace Wonderland
         private readonly Dictionary<long, List<float>> _asks = new Dictionary<long, List<float>>();
         private uint _lastTicket;
 
-        private void HandleCrafting()
-        {
-            Handle(Op.CraftReserve, OnCraftReserve);
-            Handle(Op.CraftCommit, (peer, r, w) => SettleTicket(peer, CraftTicketReq.Read(r).Id, false));
-            Handle(Op.CraftCancel, (peer, r, w) => SettleTicket(peer, CraftTicketReq.Read(r).Id, true));
-        }
-
         private Status OnCraftReserve(long peer, LinkReader r, LinkWriter reply)
         {
             CraftReserveReq req = CraftReserveReq.Read(r);
@@ -106,6 +99,10 @@ namespace Wonderland
             Say("ticket " + id + " (" + req.Purpose + ") holds " + Describe(held) + " taken from the chests for " + CraftTicketSeconds + " s");
             return Status.Ok;
         }
+
+        private Status OnCraftCommit(long peer, LinkReader r, LinkWriter reply) => SettleTicket(peer, CraftTicketReq.Read(r).Id, false);
+
+        private Status OnCraftCancel(long peer, LinkReader r, LinkWriter reply) => SettleTicket(peer, CraftTicketReq.Read(r).Id, true);
 
         /// <summary>Commit (giveBack false) or cancel; an unknown or settled ticket is NotFound, so a repeat is harmless.</summary>
         private Status SettleTicket(long peer, uint id, bool giveBack)

@@ -51,7 +51,9 @@ namespace Wonderland
             Routed = new ZRoutedRpc(true, uid);
             Routed.Register<ZPackage>(LinkProtocol.RpcToServer, OnClientMessage);
             Routed.m_onNewPeer = OnNewPeer;
-            HandleCrafting();
+            Handle(Op.CraftReserve, OnCraftReserve);
+            Handle(Op.CraftCommit, OnCraftCommit);
+            Handle(Op.CraftCancel, OnCraftCancel);
             Handle(Op.OpenContainer, OnOpenContainer);
             Handle(Op.QueryContainerPrefs, OnQueryContainerPrefs);
             Handle(Op.SetContainerPrefs, OnSetContainerPrefs);
