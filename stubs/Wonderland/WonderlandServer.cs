@@ -52,6 +52,9 @@ namespace Wonderland
             Routed.Register<ZPackage>(LinkProtocol.RpcToServer, OnClientMessage);
             Routed.m_onNewPeer = OnNewPeer;
             HandleStations();
+            Handle(Op.CraftReserve, OnCraftReserve);
+            Handle(Op.CraftCommit, OnCraftCommit);
+            Handle(Op.CraftCancel, OnCraftCancel);
             Handle(Op.OpenContainer, OnOpenContainer);
             Handle(Op.QueryContainerPrefs, OnQueryContainerPrefs);
             Handle(Op.SetContainerPrefs, OnSetContainerPrefs);
@@ -92,6 +95,7 @@ namespace Wonderland
         {
             _now += dt;
             Routed.Update();
+            ExpireCraftTickets();
             HashSet<long> connected = new HashSet<long>();
             foreach (ZNetPeer peer in Routed.GetPeers())
             {

@@ -286,22 +286,12 @@ namespace Valheim.Tests
             {
                 w.Give(w.Game.Player.GetInventory(), w.Wood, 12);
                 w.Give(w.Game.Chest.GetInventory(), w.Wood, 30);
-                List<string> escrow = new List<string>();
-                w.Game.Server.Handle(WL.Op.CraftReserve, (peer, request, reply) =>
-                {
-                    WL.CraftReserveReq req = WL.CraftReserveReq.Read(request);
-                    escrow.Add("reserve " + req.Purpose + " " + string.Join(",", req.Needs.Select(n => n.Amount + " " + n.Item)));
-                    new WL.CraftReserveReply { Id = 5, ExpiresSeconds = 30, Taken = req.Needs }.Write(reply);
-                    return WL.Status.Ok;
-                });
-                w.Game.Server.Handle(WL.Op.CraftCommit, (peer, request, reply) =>
-                {
-                    escrow.Add("commit " + WL.CraftTicketReq.Read(request).Id);
-                    return WL.Status.Ok;
-                });
                 w.Game.Player.Interact(w.Smelter.m_addWoodSwitch.gameObject, false, true);
                 w.Game.Frames(6);
-                Assert.Equal(new[] { "reserve None 8 $item_wood", "commit 5" }, escrow);
+                // The server held the chests' 8 for the fill, and kept them when it was committed.
+                Assert.Contains(w.ServerLog, l => l.Contains("ticket 1 (None) holds 8 item_wood"));
+                Assert.Contains(w.ServerLog, l => l.Contains("ticket 1 committed"));
+                Assert.Equal(22, w.Game.Chest.GetInventory().CountItems("$item_wood"));
                 Assert.Equal(20f, w.Smelter.GetComponent<ZNetView>().GetZDO().GetFloat(ZDOVars.s_fuel, 0f));
                 Assert.Equal(0, w.Game.Player.GetInventory().CountItems("$item_wood"));
                 Assert.Equal("TopLeft: smelter: +20 item_wood (12 from your bag, 8 from chests) - full", w.Toasts.Last());
