@@ -66,6 +66,7 @@ namespace Gallanex
                 if (value.ToLower() == "amcs") Champ = ePmsiInfo.EnumParamEpmsi.ChampPMSI.AMC;
                 if (value.ToLower() == "mcs") Champ = ePmsiInfo.EnumParamEpmsi.ChampPMSI.AMC;
                 if (value.ToLower() == "ace") Champ = ePmsiInfo.EnumParamEpmsi.ChampPMSI.ACE;
+                if (value.ToLower() == "had") Champ = ePmsiInfo.EnumParamEpmsi.ChampPMSI.HAD;
                 if (value.ToLower() == "mcs") Champ = ePmsiInfo.EnumParamEpmsi.ChampPMSI.AMC;
             }
         }

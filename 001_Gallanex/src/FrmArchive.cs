@@ -162,9 +162,9 @@ namespace Gallanex
                                                     Correspondance.Champ);
                 if (info.InfosPMSI != null)
                 {
-                    if (!File.Exists(lblchemin.Text + info.InfosPMSI["FLUX_PMSI"]?.ToString()+ "T2A.zip"))
+                    if (!File.Exists(lblchemin.Text + "\\" + info.InfosPMSI["FLUX_PMSI"]?.ToString()+ "T2A.zip"))
                     {
-                        label1.Text = string.Format("!!Les données ont déjà fait l'objet d'une anonymisation le {0} -pour restituer la version non anonymisée, vous devez alimenter le répertoire {1} avec le fichier {2} fourni en sortie de votre requêteur SAS!!", info.InfosPMSI["FLUX_PMSI"]);
+                        label1.Text = string.Format("!!Les données ont déjà fait l'objet d'une anonymisation le {0} -pour restituer la version non anonymisée, vous devez alimenter le répertoire {1} avec le fichier {2} fourni en sortie de votre requêteur SAS!!", info.InfosPMSI["FLUX_PMSI"], lblchemin.Text, info.InfosPMSI["FLUX_PMSI"] + "T2A.zip");
                     }
                 }
             }
@@ -272,7 +272,7 @@ namespace Gallanex
 
                     if (!File.Exists(lblchemin.Text + "\\" + iInfo.InfosPMSI["FLUX_PMSI"]?.ToString() + "T2A.anondone"))
                     {
-                        MessageBox.Show("Le fichier " + lblchemin.Text + "\\" + iInfo.InfosPMSI["FLUX_PMSI"]?.ToString() + "T2A.anonzip n'existe pas", "ERREUR");
+                        MessageBox.Show("Le fichier " + lblchemin.Text + "\\" + iInfo.InfosPMSI["FLUX_PMSI"]?.ToString() + "T2A.anondone n'existe pas", "ERREUR");
                         return;
                     }
 

@@ -39,6 +39,12 @@ namespace Gallanex
         }
 
         /// <summary>
+        /// Address of the correspondances list: app.config's CorrespondancesUrl, else the service's.
+        /// </summary>
+        public static string CorrespondancesUrl { get; set; } =
+            System.Configuration.ConfigurationManager.AppSettings["CorrespondancesUrl"] ?? "http://alicev2.serv-ed2.dravirio.eu/api/correspondances/true";
+
+        /// <summary>
         /// Address of the update appcast, from app.config.
         /// </summary>
         public static string DruidesUpdateURL
@@ -66,11 +72,13 @@ namespace Gallanex
         public static Hashtable GetCorrespondanceCompletes()
         {
             //... chemin, creation de l'objet request - lancement du service web
-            HttpWebRequest req = (HttpWebRequest)WebRequest.Create("http://alicev2.serv-ed2.dravirio.eu/api/correspondances/true");
+            HttpWebRequest req = (HttpWebRequest)WebRequest.Create(CorrespondancesUrl);
             req.Timeout = -1;
 
             // déserialisation du contenu de la webrequest
-            Correspondances corresp = JsonConvert.DeserializeObject<Correspondances>(new StreamReader(req.GetResponse().GetResponseStream()).ReadToEnd());
+            Correspondances corresp;
+            using (WebResponse reponse = req.GetResponse())
+                corresp = JsonConvert.DeserializeObject<Correspondances>(new StreamReader(reponse.GetResponseStream()).ReadToEnd());
 
             // création de la table de hashage
             Hashtable result = new Hashtable();

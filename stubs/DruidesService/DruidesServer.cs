@@ -1,5 +1,5 @@
 // Stand-in for the remote PMSI web service: a small HTTP server on 127.0.0.1 that answers the client's
-// requests from its data file (users, passwords, profiles, correspondances, appcast). The texts the client
+// requests from its data file (users, passwords, profiles, correspondances, appcast, e-PMSI information). The texts the client
 // hides (paths, form keys, reply markers, labels) are built by the same placeholder rule: SecurityAes.nEYuiU46dk.
 using System;
 using System.Collections.Generic;
@@ -68,6 +68,14 @@ namespace DruidesService
                 else if (ctx.Request.HttpMethod == "GET" && path.EndsWith("/api/correspondances/true"))
                 {
                     body = new JObject(new JProperty("correspondances", data.Correspondances)).ToString();
+                    type = "application/json; charset=utf-8";
+                }
+                else if (ctx.Request.HttpMethod == "GET" && path == "/epmsi/infos")
+                {
+                    var q = ctx.Request.QueryString;
+                    InfoPmsi info = data.InfosPmsi.FirstOrDefault(i => i.Finess == q["finess"] && i.Annee.ToString() == q["annee"] && i.Periode.ToString() == q["periode"] && i.Champ == q["champ"]);
+                    status = info == null ? 404 : 200;
+                    body = info == null ? "Not found" : new JObject(new JProperty("FLUX_PMSI", info.FluxPmsi), new JProperty("SIGNATURE_ARCHIVE", info.SignatureArchive)).ToString();
                     type = "application/json; charset=utf-8";
                 }
                 else if (ctx.Request.HttpMethod == "GET" && path == "/update/appcast.xml")
@@ -194,6 +202,17 @@ namespace DruidesService
             public List<User> Users;
             public JArray Correspondances;
             public AppCastEntry AppCast;
+            public List<InfoPmsi> InfosPmsi;
+        }
+
+        private class InfoPmsi
+        {
+            public string Finess;
+            public int Annee;
+            public int Periode;
+            public string Champ;
+            public string FluxPmsi;
+            public string SignatureArchive;
         }
 
         private class User

@@ -1,7 +1,5 @@
 using System;
-using System.Diagnostics;
 using System.Linq;
-using System.Threading;
 using System.Windows.Forms;
 using Gallanex;
 using Gallanex.Properties;
@@ -18,7 +16,7 @@ public class LoginWindowTests
     }
 
     [Fact]
-    public void Preparation_restores_the_identifier_picks_production_and_loads_the_pictures()
+    public void Preparation_restores_the_identifier_picks_production_and_loads_the_pictures() => OnUi(() =>
     {
         Settings.Default.IdentPlage = "demo";
         using (var frm = new FrmConnexion())
@@ -33,14 +31,13 @@ public class LoginWindowTests
             Assert.Equal('*', Field<TextBox>(frm, "txtPassword").PasswordChar);
         }
         Settings.Default.IdentPlage = "";
-    }
+    });
 
     [Fact]
-    public void Sign_in_hides_the_login_window_opens_the_main_window_and_ends_with_it()
+    public void Sign_in_hides_the_login_window_opens_the_main_window_and_ends_with_it() => OnUi(() =>
     {
         using (var frm = new FrmConnexion())
         {
-            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
             frm.Show();
             // No radio ticked: the sign-in keeps the test service's address.
             Field<RadioButton>(frm, "RadProd").Checked = false;
@@ -63,11 +60,7 @@ public class LoginWindowTests
             timer.Start();
 
             Call(frm, "btCheckIdentification_Click");
-            for (var sw = Stopwatch.StartNew(); !frm.IsDisposed && sw.Elapsed.TotalSeconds < 30;)
-            {
-                Application.DoEvents();
-                Thread.Sleep(10);
-            }
+            Until(() => frm.IsDisposed);
             timer.Stop();
 
             Assert.NotNull(main);
@@ -76,10 +69,10 @@ public class LoginWindowTests
             Assert.Equal("demo", Settings.Default.userID);
             Assert.NotEqual("demo2024", Settings.Default.pwd);
         }
-    }
+    });
 
     [Fact]
-    public void Field_checks_flag_each_empty_field()
+    public void Field_checks_flag_each_empty_field() => OnUi(() =>
     {
         using (var frm = new FrmConnexion())
         {
@@ -104,10 +97,10 @@ public class LoginWindowTests
             Assert.Equal("Nom d'identification requis !", errors.GetError(id));
             Assert.Equal("", errors.GetError(pwd));
         }
-    }
+    });
 
     [Fact]
-    public void Eye_picture_shows_then_hides_the_password()
+    public void Eye_picture_shows_then_hides_the_password() => OnUi(() =>
     {
         using (var frm = new FrmConnexion())
         {
@@ -119,10 +112,10 @@ public class LoginWindowTests
             Call(frm, "pictureBox1_Click");
             Assert.Equal('*', pwd.PasswordChar);
         }
-    }
+    });
 
     [Fact]
-    public void Environment_radios_select_the_service_address()
+    public void Environment_radios_select_the_service_address() => OnUi(() =>
     {
         using (var frm = new FrmConnexion())
         {
@@ -135,10 +128,10 @@ public class LoginWindowTests
             Field<RadioButton>(frm, "RadProd").Checked = true;
             Assert.Equal(EnvironnementUrl.PRODUCTION, ConnexionInfos.Url);
         }
-    }
+    });
 
     [Fact]
-    public void Parameters_dialog_saves_the_proxy_reopens_with_it_and_hands_it_to_the_service_calls()
+    public void Parameters_dialog_saves_the_proxy_reopens_with_it_and_hands_it_to_the_service_calls() => OnUi(() =>
     {
         using (var dlg = new FrmParamConnexion())
         {
@@ -162,10 +155,10 @@ public class LoginWindowTests
         var (proxy, found) = Tools.GetDruidesProxy();
         Assert.True(found);
         Assert.Equal(new Uri("http://proxy.test:3128/"), proxy.Address);
-    }
+    });
 
     [Fact]
-    public void Parameters_dialog_checks_host_and_port_only_when_the_proxy_is_ticked()
+    public void Parameters_dialog_checks_host_and_port_only_when_the_proxy_is_ticked() => OnUi(() =>
     {
         using (var dlg = new FrmParamConnexion())
         {
@@ -192,10 +185,10 @@ public class LoginWindowTests
             Assert.False(dlg.Configuration.UseProxy);
             Assert.Equal(0, dlg.Configuration.ProxyPort);
         }
-    }
+    });
 
     [Fact]
-    public void Parameters_dialog_detects_the_system_proxy()
+    public void Parameters_dialog_detects_the_system_proxy() => OnUi(() =>
     {
         Environment.SetEnvironmentVariable("http_proxy", "http://proxy.system:8080/");
         ConnexionInfos.Url = "http://service.test/";
@@ -213,5 +206,5 @@ public class LoginWindowTests
         {
             Environment.SetEnvironmentVariable("http_proxy", null);
         }
-    }
+    });
 }

@@ -30,5 +30,21 @@ namespace Gallanex.Properties
         {
             get { return (Bitmap)ResourceManager.GetObject("ShowPwd", Culture); }
         }
+
+        /// <summary>
+        /// Title of the windows that report an e-PMSI archive error.
+        /// </summary>
+        internal static string ERREUR_VALID_FROM_EPMSI
+        {
+            get { return ResourceManager.GetString("ERREUR_VALID_FROM_EPMSI", Culture); }
+        }
+
+        /// <summary>
+        /// Message when no validated archive is found.
+        /// </summary>
+        internal static string ARCHIVE_INTROUVABLE
+        {
+            get { return ResourceManager.GetString("ARCHIVE_INTROUVABLE", Culture); }
+        }
     }
 }

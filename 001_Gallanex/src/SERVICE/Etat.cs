@@ -1,6 +1,5 @@
 using System.Reflection;
 using System.IO;
-using Gallanex.DAL;
 using Gallanex.COMMON;
 using Quatevia.Outils.ParamRep.Common.COMMON;
 using Quatevia.Outils.ParamRep.Client.Common;
@@ -20,7 +19,6 @@ namespace Gallanex.SERVICE
 		/// </summary>
 		private static FileInfo       fiAssemblyLocation    = new FileInfo(System.Windows.Forms.Application.ExecutablePath);
 		public  static string         CheminApplication     = fiAssemblyLocation.DirectoryName + "\\";
-        public  static GestionBase    BaseEtab              ;
         public  static string         VersionProduit        ;
         public  static string         VersionCourteProduit  ;
         public  static string         NomProduit            ;

@@ -3,3 +3,9 @@
 namespace Quatevia.ControlFinessv40 { internal static class Imported { } }
 
 namespace Quatevia.Outils.ZipLib { internal static class Imported { } }
+
+namespace Quatevia.ePMSI.RestClient.Infos { internal static class Imported { } }
+
+namespace Quatevia.Outils.ParamRep.Common.COMMON { internal static class Imported { } }
+
+namespace Quatevia.Outils.ParamRep.Client.Common { internal static class Imported { } }
