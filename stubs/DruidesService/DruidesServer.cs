@@ -196,6 +196,7 @@ namespace DruidesService
             return form.TryGetValue(key, out string v) ? v : null;
         }
 
+#pragma warning disable 0649 // filled from the data file
         private class Data
         {
             public string RsaPrivateKey;
@@ -243,5 +244,6 @@ namespace DruidesService
             public string Changelog;
             public bool Mandatory;
         }
+#pragma warning restore 0649
     }
 }

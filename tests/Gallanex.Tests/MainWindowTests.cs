@@ -73,7 +73,7 @@ public class MainWindowTests
     {
         SignedIn();
         var mco = Tools.GetCorrespondanceByLibelle("mco_psi_04");
-        string folder = Path.Combine(Path.GetTempPath(), "gallanex-archive-" + Guid.NewGuid());
+        string folder = Path.Combine(Environment.GetEnvironmentVariable("XDG_DATA_HOME"), "archive");
         Directory.CreateDirectory(folder);
         Settings.Default.RepSauvAnonymiserMCODGF = folder;
         using (var dlg = new FrmArchive(mco, mco.Periode, "690000012", "690000012", StatutEtab.General))
