@@ -172,7 +172,7 @@ namespace Gallanex {
             AutoUpdater.Mandatory = true;
             AutoUpdater.Start(Tools.DruidesUpdateURL);
      
-            txtIdentification.Text = Properties.Settings.Default.IdentPlage;
+            txtIdentification.Text = Properties.Settings.Default.userID;
             txtPassword.Text = "";
 
             // When a saved identifier is restored, focus goes straight to the password field.

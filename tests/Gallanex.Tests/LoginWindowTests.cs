@@ -18,7 +18,7 @@ public class LoginWindowTests
     [Fact]
     public void Preparation_restores_the_identifier_picks_production_and_loads_the_pictures() => OnUi(() =>
     {
-        Settings.Default.IdentPlage = "demo";
+        Settings.Default.userID = "demo";
         using (var frm = new FrmConnexion())
         {
             frm.Show();
@@ -30,7 +30,7 @@ public class LoginWindowTests
             Assert.NotNull(Field<PictureBox>(frm, "pictureBoxVoirMdp").Image);
             Assert.Equal('*', Field<TextBox>(frm, "txtPassword").PasswordChar);
         }
-        Settings.Default.IdentPlage = "";
+        Settings.Default.userID = "";
     });
 
     [Fact]
