@@ -20,8 +20,8 @@
 // target: damage (if the skill deals any) with its hooks, heal (HEAL_Per of reg), the record's buffs;
 // then SkillUseSingleAfter and IP_SkillUse_User_After. A played card then goes to the excluded pile
 // (isExcept or Disposable) or the used pile. DelayInput and DelayInputAfter queue coroutines; RunQueue
-// runs the DelayInput ones first, then the DelayInputAfter ones, each to its end (a yielded IEnumerator
-// runs in place, waits just go on), until nothing is queued.
+// runs the DelayInput ones first, then the DelayInputAfter ones, each to its end with StartCoroutine (a
+// yielded IEnumerator runs in place, waits just go on), until nothing is queued.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -120,15 +120,7 @@ public class BattleSystem : MonoBehaviour
             List<IEnumerator> list = s_input.Count > 0 ? s_input : s_after;
             IEnumerator routine = list[0];
             list.RemoveAt(0);
-            Run(routine);
-        }
-    }
-
-    private static void Run(IEnumerator routine)
-    {
-        while (routine.MoveNext())
-        {
-            if (routine.Current is IEnumerator inner) Run(inner);
+            StartCoroutine(routine);
         }
     }
 
