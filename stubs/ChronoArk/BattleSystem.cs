@@ -89,7 +89,6 @@ public class BattleSystem : MonoBehaviour
             c.Passive.BChar = c;
             c.Passive.Init();
         }
-        foreach (string equip in data.Equips) c.EquipAdd(equip);
         return c;
     }
 

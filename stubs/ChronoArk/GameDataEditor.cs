@@ -76,7 +76,6 @@ namespace GameDataEditor
         public bool Female;
         public string Passive;
         public List<string> Skills = new List<string>();
-        public List<string> Equips = new List<string>();
         /// <summary>An enemy's casts, queued again whenever its queue is empty.</summary>
         public List<GDECastData> Casts = new List<GDECastData>();
     }
