@@ -5,9 +5,6 @@ namespace UnityEngine
     {
         public WaitForSecondsRealtime(float time)
         {
-            waitTime = time;
         }
-
-        public float waitTime { get; set; }
     }
 }
