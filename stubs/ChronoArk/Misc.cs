@@ -1,5 +1,5 @@
-// Stand-in for the game's small helpers: Misc, battle texts, particles, the skill list, the random pick
-// from a list, and the localized term the mod shows.
+// Stand-in for the game's small helpers: Misc, battle texts, particles, the skill list and the random pick
+// from a list (the localized term the mod shows is in Localization.cs).
 using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
