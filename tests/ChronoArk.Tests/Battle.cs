@@ -21,10 +21,6 @@ static class Battle
         GDEDataManager.LoadMod(Path.Combine(dir, "GallanexData.json"), typeof(P_Gallanex).Assembly);
     }
 
-    public static void Load()
-    {
-    }
-
     public static BattleSystem Start(int seed = 1)
     {
         UnityEngine.Random.InitState(seed);

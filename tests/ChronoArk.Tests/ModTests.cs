@@ -11,7 +11,7 @@ public class ModTests
     [Fact]
     public void Plugin_makes_Gallanex_female_until_it_is_destroyed()
     {
-        Battle.Load();
+        GDEDataManager.Init();
         Assert.False(Misc.IsFemale("Gallanex"));
         var manager = new GameObject("BepInEx_Manager");
         manager.AddComponent<Gallanex_CharacterModPlugin>();
