@@ -150,19 +150,16 @@ public class BattleSystem : MonoBehaviour
         switch (skill.MySkill.Target)
         {
             case "self": side = new[] { skill.Master }; break;
-            case "ally":
-            case "all_ally": side = own.Chars; break;
-            case "all": side = own.Chars.Concat(other.Chars); break;
+            case "ally": side = own.Chars; break;
             default: side = other.Chars; break;
         }
         return side.Where(c => !c.IsDead && !skill.AllExtendeds.Any(e => e.TargetSelectExcept(c))).ToList();
     }
 
-    /// <summary>The targets of one use: every candidate for all_*, else the chosen one (null = the first candidate); null if the choice is not a candidate.</summary>
+    /// <summary>The targets of one use: the chosen one (null = the first candidate); null if the choice is not a candidate.</summary>
     public List<BattleChar> TargetsOf(Skill skill, BattleChar chosen)
     {
         List<BattleChar> candidates = Candidates(skill);
-        if (skill.MySkill.Target == "all" || skill.MySkill.Target.StartsWith("all_")) return candidates;
         chosen = chosen ?? candidates.FirstOrDefault();
         return chosen != null && candidates.Contains(chosen) ? new List<BattleChar> { chosen } : null;
     }

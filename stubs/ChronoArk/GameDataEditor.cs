@@ -26,7 +26,7 @@ namespace GameDataEditor
         public string User = "";
         public bool Disposable;
         public int UseAp;
-        /// <summary>self, ally, enemy, all_ally, all_enemy or all (ally and enemy seen from the user).</summary>
+        /// <summary>self, ally or enemy (ally and enemy seen from the user).</summary>
         public string Target = "enemy";
         public GDESkillEffectData Effect_Target = new GDESkillEffectData();
         public string Particle_Path;
