@@ -17,14 +17,6 @@ namespace Gallanex.Properties
 
         [UserScopedSetting]
         [DefaultSettingValue("")]
-        public string IdentPlage
-        {
-            get { return (string)this["IdentPlage"]; }
-            set { this["IdentPlage"] = value; }
-        }
-
-        [UserScopedSetting]
-        [DefaultSettingValue("")]
         public string userID
         {
             get { return (string)this["userID"]; }
