@@ -1,12 +1,10 @@
 // Stand-in for Quatevia.Outils.Crypto.RijndaelSimple (the maker's library is not available).
-// Format read by decrypterChaine:
+// Format read by decrypterChaine (the one SecurityUtilsQuatevia.DecryptString_AES reads):
 //   text      = Base64( IV (16 bytes) || AES-256-CBC ciphertext, PKCS7 padding )
 //   key       = SHA-256 of the key string's UTF-8 bytes (32 bytes)
 //   plaintext = UTF-8 text
 // Whitespace around or inside the Base64 text (line breaks) is ignored.
-using System;
-using System.Security.Cryptography;
-using System.Text;
+using Quatevia.Security.Cryptography;
 
 namespace Quatevia.Outils.Crypto
 {
@@ -14,20 +12,7 @@ namespace Quatevia.Outils.Crypto
     {
         public string decrypterChaine(string cle, string chaineChiffree)
         {
-            byte[] data = Convert.FromBase64String(chaineChiffree.Trim());
-            using (var sha = SHA256.Create())
-            using (var aes = Aes.Create())
-            {
-                aes.Key = sha.ComputeHash(Encoding.UTF8.GetBytes(cle));
-                byte[] iv = new byte[16];
-                Array.Copy(data, iv, 16);
-                aes.IV = iv;
-                using (var dec = aes.CreateDecryptor())
-                {
-                    byte[] plain = dec.TransformFinalBlock(data, 16, data.Length - 16);
-                    return Encoding.UTF8.GetString(plain);
-                }
-            }
+            return SecurityUtilsQuatevia.DecryptString_AES(chaineChiffree.Trim(), cle);
         }
     }
 }
