@@ -34,7 +34,7 @@ namespace Gallanex
         /// <summary>
         /// DGF profiles are General establishments for FrmArchive; the others (OQN) are private ones.
         /// </summary>
-        public static EnumParamEpmsi.StatutEtab Statut(Profil profil)
+        private static EnumParamEpmsi.StatutEtab Statut(Profil profil)
         {
             return profil.LstStatuts.Contains(Statuts.DGF) ? EnumParamEpmsi.StatutEtab.General : EnumParamEpmsi.StatutEtab.EnumPrive;
         }

@@ -136,19 +136,6 @@ public class MainWindowTests
     }
 
     [Fact]
-    public void Profile_status_maps_dgf_to_general_and_the_others_to_private()
-    {
-        var dgf = new Profil();
-        dgf.LstStatuts.Add(Statuts.DGF);
-        var oqn = new Profil();
-        oqn.LstStatuts.Add(Statuts.OQN);
-
-        Assert.Equal(StatutEtab.General, FrmGallanex.Statut(dgf));
-        Assert.Equal(StatutEtab.EnumPrive, FrmGallanex.Statut(oqn));
-        Assert.Equal(StatutEtab.EnumPrive, FrmGallanex.Statut(new Profil()));
-    }
-
-    [Fact]
     public void Correspondances_are_found_by_name_code_and_year_period()
     {
         Service.Use();

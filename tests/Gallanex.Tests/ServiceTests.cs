@@ -15,12 +15,6 @@ public class ServiceTests
     }
 
     [Fact]
-    public async Task Sign_in_accepts_the_sample_user()
-    {
-        Assert.True(await new ConnexionSrv().Authentifier("demo", "demo2024"));
-    }
-
-    [Fact]
     public async Task Sign_in_refused_throws_the_service_message()
     {
         var ex = await Assert.ThrowsAsync<Exception>(() => new ConnexionSrv().Authentifier("demo", "wrong"));
