@@ -195,7 +195,7 @@ namespace Gallanex
 
 		private void button_Annuler_Click(object sender, EventArgs e)
 		{
-			Dispose();
+			Close();
 		}
 
 		private void cb_remember_CheckedChanged(object sender, EventArgs e)
