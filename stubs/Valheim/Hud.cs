@@ -7,7 +7,6 @@ public class Hud : MonoBehaviour
 {
     public static Hud instance { get; private set; }
 
-    public int m_statusUpdates;
     /// <summary>The selected piece's requirement rows in the build HUD.</summary>
     public readonly List<Transform> m_requirementItems = new List<Transform>();
 
@@ -32,7 +31,6 @@ public class Hud : MonoBehaviour
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void UpdatePieceBuildStatus(Piece piece, Player player)
     {
-        m_statusUpdates++;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]

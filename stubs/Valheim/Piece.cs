@@ -15,7 +15,6 @@ public class Piece : MonoBehaviour
         public ItemDrop m_resItem;
         public int m_amount = 1;
         public int m_amountPerLevel = 1;
-        public bool m_recover = true;
         public bool m_upgraderResource;
 
         /// <summary>How many a craft at this quality level takes: the base amount for a first craft (or a build, level 0), the per-level amount for each upgrade.</summary>

@@ -6,7 +6,6 @@ public class Switch : MonoBehaviour, Interactable
     public delegate bool Callback(Switch caller, Humanoid user, ItemDrop.ItemData item);
 
     public Callback m_onUse;
-    public string m_hoverText = "";
 
     public bool Interact(Humanoid user, bool hold, bool alt) => !hold && m_onUse != null && m_onUse(this, user, null);
 }

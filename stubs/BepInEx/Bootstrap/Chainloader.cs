@@ -12,11 +12,8 @@ namespace BepInEx.Bootstrap
         public static T LoadPlugin<T>() where T : BaseUnityPlugin
         {
             BepInPlugin meta = (BepInPlugin)Attribute.GetCustomAttribute(typeof(T), typeof(BepInPlugin));
-            PluginInfo info = new PluginInfo { Metadata = meta };
-            PluginInfos[meta.GUID] = info;
-            T plugin = new GameObject(meta.Name).AddComponent<T>();
-            info.Instance = plugin;
-            return plugin;
+            PluginInfos[meta.GUID] = new PluginInfo();
+            return new GameObject(meta.Name).AddComponent<T>();
         }
     }
 }

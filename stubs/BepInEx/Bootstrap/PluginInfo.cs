@@ -1,9 +1,7 @@
-// Stand-in for BepInEx's PluginInfo: a loaded plug-in's metadata and instance.
+// Stand-in for BepInEx's PluginInfo: the entry of one loaded plug-in in the loader's list.
 namespace BepInEx
 {
     public class PluginInfo
     {
-        public BepInPlugin Metadata { get; set; }
-        public BaseUnityPlugin Instance { get; set; }
     }
 }

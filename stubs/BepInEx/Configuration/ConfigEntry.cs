@@ -8,11 +8,8 @@ namespace BepInEx.Configuration
         public ConfigEntry(ConfigFile file, string section, string key, T defaultValue, ConfigDescription description)
             : base(file, section, key, description)
         {
-            DefaultValue = defaultValue;
             Value = defaultValue;
         }
-
-        public T DefaultValue { get; }
 
         public T Value
         {
