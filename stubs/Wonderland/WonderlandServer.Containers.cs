@@ -196,7 +196,7 @@ namespace Wonderland
             float bestRank = float.MaxValue;
             foreach (ZDO chest in chests)
             {
-                ContainerPrefsMsg prefs = PrefsOf(new ZdoRef(chest.m_uid.UserID, chest.m_uid.ID));
+                ContainerPrefsMsg prefs = PrefsOf(RefOf(chest));
                 Inventory inventory = Loaded<Container>(chest)?.GetInventory();
                 if (!prefs.VacuumOn || inventory == null) continue;
                 float reach = prefs.Radius > 0f ? Mathf.Min(prefs.Radius, serverReach) : serverReach;
@@ -238,14 +238,8 @@ namespace Wonderland
             return Status.Ok;
         }
 
-        private void PushPrefs(ZdoRef id, ContainerPrefsMsg prefs, long except)
-        {
-            byte[] bytes = LinkEnvelope.EncodePush(PushEvent.ContainerPrefsChanged, new ContainerPrefsChangedMsg { Id = id, Prefs = prefs }.Write);
-            foreach (KeyValuePair<long, Peer> kv in _peers)
-            {
-                if (kv.Value.Welcomed && kv.Key != except) Send(kv.Key, bytes);
-            }
-        }
+        private void PushPrefs(ZdoRef id, ContainerPrefsMsg prefs, long except) =>
+            Push(PushEvent.ContainerPrefsChanged, new ContainerPrefsChangedMsg { Id = id, Prefs = prefs }.Write, except);
 
         /// <summary>A chest whose prefab the server sizes (its ContainerSpecs).</summary>
         private bool IsManaged(ZdoRef id)
@@ -260,6 +254,8 @@ namespace Wonderland
         }
 
         private static ZDO ZdoOf(ZdoRef id) => ZDOMan.instance?.GetZDO(new ZDOID(id.User, id.Id));
+
+        private static ZdoRef RefOf(ZDO zdo) => new ZdoRef(zdo.m_uid.UserID, zdo.m_uid.ID);
 
         private static T Loaded<T>(ZDO zdo) where T : Component
         {

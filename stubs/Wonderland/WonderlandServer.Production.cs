@@ -39,7 +39,7 @@ namespace Wonderland
         public bool AddStation(ZDO zdo, string prefab, Vector3 position)
         {
             if (!StationPrefabs.TryGetValue(prefab, out StationKind kind)) return false;
-            ZdoRef id = new ZdoRef(zdo.m_uid.UserID, zdo.m_uid.ID);
+            ZdoRef id = RefOf(zdo);
             _stations[id] = new Station
             {
                 Status = new StationStatus { Id = id, Kind = kind, Prefab = prefab, X = position.x, Y = position.y, Z = position.z },
@@ -53,7 +53,7 @@ namespace Wonderland
         /// as the server's feeding round does, and pushes the change.</summary>
         public void NoteStation(ZDO zdo, string reason)
         {
-            if (!_stations.TryGetValue(new ZdoRef(zdo.m_uid.UserID, zdo.m_uid.ID), out Station station)) return;
+            if (!_stations.TryGetValue(RefOf(zdo), out Station station)) return;
             station.Status.Reason = (StationReason)Enum.Parse(typeof(StationReason), reason, true);
             station.NotedAt = _now;
             PushStation(station);
@@ -90,7 +90,7 @@ namespace Wonderland
         {
             SetStationPrefsReq req = SetStationPrefsReq.Read(request);
             if (!_stations.TryGetValue(req.Id, out Station station)) return Status.NotFound;
-            if (Vector3.Distance(PositionOf(peer), station.Position) > Params.GetF32(ParamKey.StationRange, 12f) + 1f) return Status.OutOfRange;
+            if (Vector3.Distance(PeerPos(peer), station.Position) > Params.GetF32(ParamKey.StationRange, 12f) + 1f) return Status.OutOfRange;
             StationFlags values = req.Toggle ? ~station.Status.Flags : req.Values;
             if (Apply(station, req.Mask, values)) PushStation(station);
             StationStatus.WriteList(reply, new[] { Snapshot(station) });
@@ -137,7 +137,7 @@ namespace Wonderland
         /// <summary>The stations within radius of the peer's player, nearest first.</summary>
         private List<Station> Near(long peer, float radius, StationKind? kind)
         {
-            Vector3 at = PositionOf(peer);
+            Vector3 at = PeerPos(peer);
             List<Station> near = new List<Station>();
             foreach (Station s in _stations.Values)
             {
@@ -145,15 +145,6 @@ namespace Wonderland
             }
             near.Sort((a, b) => Vector3.Distance(at, a.Position).CompareTo(Vector3.Distance(at, b.Position)));
             return near;
-        }
-
-        private Vector3 PositionOf(long peer)
-        {
-            foreach (ZNetPeer p in Routed.GetPeers())
-            {
-                if (p.m_uid == peer) return p.m_refPos;
-            }
-            return Vector3.zero;
         }
 
         private StationStatus Snapshot(Station station)

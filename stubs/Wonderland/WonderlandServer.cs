@@ -121,12 +121,13 @@ namespace Wonderland
 
         public void PushConfig() => Push(PushEvent.Config, Params.Write);
 
-        public void Push(PushEvent ev, Action<LinkWriter> body)
+        /// <summary>Sends a push to every welcomed peer but except (0: none left out).</summary>
+        public void Push(PushEvent ev, Action<LinkWriter> body, long except = 0L)
         {
             byte[] bytes = LinkEnvelope.EncodePush(ev, body);
             foreach (KeyValuePair<long, Peer> kv in _peers)
             {
-                if (kv.Value.Welcomed) Send(kv.Key, bytes);
+                if (kv.Value.Welcomed && kv.Key != except) Send(kv.Key, bytes);
             }
         }
 
