@@ -21,7 +21,7 @@ namespace ValheimHost
 {
     public static class ChestSteps
     {
-        public static void Run(StandInWorld world, WonderlandServer server, string verb, string arg, Action<string> print)
+        public static void Run(StandInWorld world, string verb, string arg, Action<string> print)
         {
             Player player = world.Player;
             string[] kv = arg.Split('=');
@@ -57,16 +57,11 @@ namespace ValheimHost
                     Zdo(world, arg).SetOwner(2002L);
                     Zdo(world, arg).Set(ZDOVars.s_inUse, 1);
                     break;
-                case "server":
-                    Server(world, server, arg);
-                    break;
             }
         }
 
-        /// <summary>The server steps these jobs add (the others are the sharing steps').</summary>
-        public static bool ForServer(string arg) => new[] { "rows", "flags", "readonly", "editable", "vacuum" }.Contains(arg.Split(':')[0]);
-
-        private static void Server(StandInWorld world, WonderlandServer server, string arg)
+        /// <summary>The server steps these jobs add; false for any other (the crafting and sharing steps').</summary>
+        public static bool Server(StandInWorld world, WonderlandServer server, string arg)
         {
             string[] parts = arg.Split(new[] { ':' }, 2);
             string[] kv = parts.Length > 1 ? parts[1].Split('=') : new string[0];
@@ -91,7 +86,10 @@ namespace ValheimHost
                     server.ChangeChestPrefs(new Link.ZdoRef(zdo.m_uid.UserID, zdo.m_uid.ID), Link.PrefsField.Vacuum,
                         new Link.ContainerPrefsMsg { VacuumOn = kv[1] == "on" });
                     break;
+                default:
+                    return false;
             }
+            return true;
         }
 
         private static ItemDrop.ItemData BagStack(StandInWorld world, string prefab)
@@ -104,10 +102,8 @@ namespace ValheimHost
 
         private static void Show(string name, StandInWorld world, Action<string> print)
         {
-            Container chest = world.Named[name].GetComponent<Container>();
-            Inventory inventory = chest.GetInventory();
-            print("host: " + name + ": " + inventory.m_height + " rows, holds "
-                + string.Join(", ", inventory.GetAllItems().Select(i => i.m_stack + " " + Localization.instance.Localize(i.m_shared.m_name)).ToArray()));
+            Inventory inventory = world.Named[name].GetComponent<Container>().GetInventory();
+            print("host: " + name + ": " + inventory.m_height + " rows, holds " + Program.Holds(inventory));
         }
     }
 }

@@ -181,8 +181,7 @@ namespace ValheimHost
                     GUI.Click = null;
                     break;
                 case "walk": case "slot": case "drop": case "build": case "show": case "owner": case "inuse":
-                case "server" when ChestSteps.ForServer(arg):
-                    ChestSteps.Run(_world, _server, verb, arg, Print);
+                    ChestSteps.Run(_world, verb, arg, Print);
                     break;
                 case "note":
                     string[] noted = arg.Split(':');
@@ -217,7 +216,7 @@ namespace ValheimHost
         }
 
         /// <summary>The server operator's side: crafting from chests on or off, a player barred or allowed,
-        /// the chests' reach; the rest in Sharing.</summary>
+        /// the chests' reach; the rest in ChestSteps and Sharing.</summary>
         private static void Server(string command)
         {
             long me = ZRoutedRpc.instance.GetUID();
@@ -228,7 +227,9 @@ namespace ValheimHost
                 case "deny": _server.CraftBarred.Add(me); break;
                 case "allow": _server.CraftBarred.Remove(me); break;
                 case "range": _server.CraftRange = float.Parse(command.Substring(6), System.Globalization.CultureInfo.InvariantCulture); break;
-                default: Sharing("server", command); break;
+                default:
+                    if (!ChestSteps.Server(_world, _server, command)) Sharing("server", command);
+                    break;
             }
         }
 
@@ -265,9 +266,8 @@ namespace ValheimHost
 
         private static string Chests()
         {
-            return string.Join(" | ", _world.Named.Where(kv => kv.Value.GetComponent<Container>() != null).Select(kv => kv.Key + ": "
-                + string.Join(", ", kv.Value.GetComponent<Container>().GetInventory().GetAllItems()
-                    .Select(i => i.m_stack + " " + Localization.instance.Localize(i.m_shared.m_name)).ToArray())).ToArray());
+            return string.Join(" | ", _world.Named.Where(kv => kv.Value.GetComponent<Container>() != null)
+                .Select(kv => kv.Key + ": " + Holds(kv.Value.GetComponent<Container>().GetInventory())).ToArray());
         }
 
         private static KeyboardShortcut Shortcut(string text)
@@ -292,10 +292,12 @@ namespace ValheimHost
             return go.GetComponentInParent<ZNetView>().name + " holds " + zdo.GetInt(ZDOVars.s_queued, 0) + " queued, fuel " + zdo.GetFloat(ZDOVars.s_fuel, 0f);
         }
 
-        private static string Bag()
+        private static string Bag() => Holds(_world.Player.GetInventory());
+
+        /// <summary>An inventory's stacks as "12 Wood, 4 Stone".</summary>
+        internal static string Holds(Inventory inventory)
         {
-            return string.Join(", ", _world.Player.GetInventory().GetAllItems()
-                .Select(i => i.m_stack + " " + Localization.instance.Localize(i.m_shared.m_name)).ToArray());
+            return string.Join(", ", inventory.GetAllItems().Select(i => i.m_stack + " " + Localization.instance.Localize(i.m_shared.m_name)).ToArray());
         }
 
         /// <summary>Runs frames for a while, printing link state changes, new toasts and changed window contents.</summary>

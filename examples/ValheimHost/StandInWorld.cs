@@ -21,18 +21,15 @@ namespace ValheimHost
         public readonly Dictionary<string, ItemDrop> Items = new Dictionary<string, ItemDrop>();
         public GallanexPlugin Plugin;
         public Player Player;
-        public Recipe ClubRecipe;
-        public Piece Wall;
         /// <summary>The crafting panel's recipes and the build menu's pieces, by name.</summary>
         public readonly Dictionary<string, Recipe> Recipes = new Dictionary<string, Recipe>();
         public readonly Dictionary<string, Piece> Pieces = new Dictionary<string, Piece>();
 
         /// <summary>Loads the plug-in with its config file in configDir, as BepInEx does at game start.</summary>
-        public GallanexPlugin LoadPlugin(string configDir)
+        public void LoadPlugin(string configDir)
         {
             Paths.ConfigPath = configDir;
             Plugin = Chainloader.LoadPlugin<GallanexPlugin>();
-            return Plugin;
         }
 
         /// <summary>Builds the world the player joins.</summary>
@@ -86,16 +83,12 @@ namespace ValheimHost
 
             CraftingStation bench = Spawn("piece_workbench", new Vector3(2f, 0f, -2f)).AddComponent<CraftingStation>();
             Player.m_currentStation = bench;
-            ClubRecipe = new Recipe
+            Recipes["club"] = new Recipe
             {
                 m_item = Items["Club"],
                 m_craftingStation = bench,
                 m_resources = new[] { new Piece.Requirement { m_resItem = Items["Wood"], m_amount = 6 } }
             };
-            Wall = new GameObject("woodwall").AddComponent<Piece>();
-            Wall.m_name = "$piece_woodwall";
-            Wall.m_resources = new[] { new Piece.Requirement { m_resItem = Items["Wood"], m_amount = 2 } };
-            Recipes["club"] = ClubRecipe;
             Recipes["shield"] = new Recipe
             {
                 m_item = Items["ShieldWood"],
@@ -103,7 +96,10 @@ namespace ValheimHost
                 m_resources = new[] { new Piece.Requirement { m_resItem = Items["Wood"], m_amount = 16, m_amountPerLevel = 8 } }
             };
             InventoryGui.instance.m_availableRecipes.AddRange(Recipes.Values);
-            Pieces["wall"] = Wall;
+            Piece wall = new GameObject("woodwall").AddComponent<Piece>();
+            wall.m_name = "$piece_woodwall";
+            wall.m_resources = new[] { new Piece.Requirement { m_resItem = Items["Wood"], m_amount = 2 } };
+            Pieces["wall"] = wall;
             Piece stoneWall = new GameObject("stone_wall_1x1").AddComponent<Piece>();
             stoneWall.m_name = "$piece_stonewall1x1";
             stoneWall.m_resources = new[] { new Piece.Requirement { m_resItem = Items["Stone"], m_amount = 6 } };
