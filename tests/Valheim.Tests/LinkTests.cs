@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using Gallanex;
 using Gallanex.Link;
 using GallanexLink;
-using UnityEngine;
 using Xunit;
 using WL = wonderland::GallanexLink;
 using WonderlandServer = wonderland::Wonderland.WonderlandServer;
@@ -135,6 +134,7 @@ namespace Valheim.Tests
 
         public LinkClientTests()
         {
+            _game.Server = _server;
             LinkClient.Activated += OnActivated;
             LinkClient.ParamsChanged += OnChanged;
             LinkClient.Deactivated += OnDeactivated;
@@ -152,16 +152,6 @@ namespace Valheim.Tests
         private void OnChanged() => _changed++;
         private void OnDeactivated() => _deactivated++;
 
-        /// <summary>A new network session (ZNet.Awake, which the plug-in patches) joined to the server as it is set.</summary>
-        private void Join()
-        {
-            _game.Server = _server;
-            ZNet.m_startAsServer = false;
-            new GameObject("ZNet").AddComponent<ZNet>();
-            ZNet.instance.Connect(_server.Routed, "127.0.0.1", 2456);
-            Run(0.3f);
-        }
-
         private void Run(float seconds) => _game.Frames((int)Math.Round(seconds / Dt), Dt);
 
         private static bool Ask(List<(Status, LinkReader)> done, Action<Status, LinkReader> late = null)
@@ -177,7 +167,7 @@ namespace Valheim.Tests
                 reply.U16((ushort)WL.VacuumNudgeReq.Read(request).Ids.Count);
                 return WL.Status.Ok;
             });
-            Join();
+            _game.Join();
             Assert.Equal(LinkState.Welcomed, LinkClient.State);
             Assert.Equal(1, _activated);
             // The server also holds EnhancedChests, which this build never offers.
@@ -202,7 +192,7 @@ namespace Valheim.Tests
             _server.ProtoMin = (ushort)protoMin;
             _server.ProtoMax = (ushort)protoMax;
             _server.WelcomeProto = (ushort)welcomeProto;
-            Join();
+            _game.Join();
             Assert.Equal(LinkState.Incompatible, LinkClient.State);
             _server.ProtoMin = _server.ProtoMax = _server.WelcomeProto = 1;
             Run(2.5f);
@@ -214,7 +204,7 @@ namespace Valheim.Tests
         [Fact]
         public void ASecondWelcomeAndConfigPushesChangeTheParamsAndProtocolZeroEndsTheLink()
         {
-            Join();
+            _game.Join();
             _server.Params = WonderlandServer.DefaultParams().SetF32(WL.ParamKey.OpenRange, 5f);
             _server.ResendWelcome();
             Run(0.1f);
@@ -235,7 +225,7 @@ namespace Valheim.Tests
         [Fact]
         public void AnUnansweredRequestTimesOutAfterSixSecondsAndALateReplyReachesOnlyTheLateHandler()
         {
-            Join();
+            _game.Join();
             _server.AnswerRequests = false;
             List<(Status, LinkReader)> withLate = new List<(Status, LinkReader)>(), plain = new List<(Status, LinkReader)>(), late = new List<(Status, LinkReader)>();
             Assert.True(Ask(withLate, (s, r) => late.Add((s, r))));
@@ -256,7 +246,7 @@ namespace Valheim.Tests
         [Fact]
         public void RequestsAreRefusedOverThirtyASecondAndSixtyFourPending()
         {
-            Join();
+            _game.Join();
             _server.AnswerRequests = false;
             List<(Status, LinkReader)> done = new List<(Status, LinkReader)>();
             for (int i = 0; i < 30; i++) Assert.True(Ask(done));
@@ -274,7 +264,7 @@ namespace Valheim.Tests
         [Fact]
         public void DisconnectingResetsTheLinkAndAnswersEveryWaiter()
         {
-            Join();
+            _game.Join();
             _server.AnswerRequests = false;
             List<(Status, LinkReader)> done = new List<(Status, LinkReader)>();
             Assert.True(Ask(done));

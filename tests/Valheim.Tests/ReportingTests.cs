@@ -21,17 +21,6 @@ namespace Valheim.Tests
         private const string Server = "socket/127.0.0.1:2456";
         private const long PlayerUid = 1001;
 
-        /// <summary>A new network session joined to the game's server (a new one the first time).</summary>
-        private static void Join(TestGame game)
-        {
-            if (ZNet.instance != null) UnityEngine.Object.Destroy(ZNet.instance.gameObject);
-            game.Server = game.Server ?? new WonderlandServer(1);
-            ZNet.m_startAsServer = false;
-            new GameObject("ZNet").AddComponent<ZNet>();
-            ZNet.instance.Connect(game.Server.Routed, "127.0.0.1", 2456);
-            game.Frames(5);
-        }
-
         private static void Run(TestGame game, float seconds) => game.Frames((int)Math.Round(seconds / 0.25f), 0.25f);
 
         private static TestGame SharingWith(params string[] sharing) =>
@@ -44,7 +33,7 @@ namespace Valheim.Tests
             {
                 new GameObject("Menu").AddComponent<Menu>();
                 Menu.m_visible = false;
-                Join(game);
+                game.Join();
                 Run(game, 7f);
                 Assert.False(ConsentWindow.IsOpen);
                 // Dead at the 8 s mark: the question waits until the player is back.
@@ -66,7 +55,7 @@ namespace Valheim.Tests
                 Assert.Equal(ShareMode.Ask, GallanexConfig.ShareStats.Value);
                 Assert.Equal("", GallanexConfig.ReportedStatsServers.Value);
 
-                Join(game);
+                game.Join();
                 Run(game, 9f);
                 Assert.True(ConsentWindow.IsOpen);
                 // Its conditions ending closes it too.
@@ -85,7 +74,7 @@ namespace Valheim.Tests
         {
             using (TestGame game = new TestGame())
             {
-                Join(game);
+                game.Join();
                 Run(game, 9f);
                 GUI.Click = button;
                 Run(game, 0.5f);
@@ -95,7 +84,7 @@ namespace Valheim.Tests
                 string file = File.ReadAllText(game.Plugin.Config.ConfigFilePath);
                 Assert.Contains("ShareStats = " + mode, file);
                 Assert.Contains("ReportedStatsServers = " + servers, file);
-                Join(game);
+                game.Join();
                 Run(game, 10f);
                 Assert.False(ConsentWindow.IsOpen);
             }
@@ -110,7 +99,7 @@ namespace Valheim.Tests
                 game.Server.Params.SetU16(WL.ParamKey.ReportMinSeconds, 10);
                 game.Player.m_skills.SetLevel(Skills.SkillType.WoodCutting, 23.5f);
                 game.Player.m_skills.SetLevel(Skills.SkillType.Axes, 12f);
-                Join(game);
+                game.Join();
                 // Play before joining is not reported: only what moves from here on.
                 PlayerStatType[] moved =
                 {
@@ -140,7 +129,7 @@ namespace Valheim.Tests
         {
             using (TestGame game = SharingWith("ShareStats = Always"))
             {
-                Join(game);
+                game.Join();
                 List<string> got = new List<string>();
                 Queue<WL.Status> answers = new Queue<WL.Status>(new[] { WL.Status.Busy, WL.Status.BadRequest, WL.Status.Disabled, WL.Status.Ok });
                 game.Server.Handle(WL.Op.ReportStats, (peer, request, reply) =>
@@ -159,7 +148,7 @@ namespace Valheim.Tests
                 Assert.Equal(new[] { "Trees+2", "Trees+2,Kills+1", "Trees+1" }, got);
                 Assert.Equal("", GallanexConfig.ReportedStatsSent.Value);
 
-                Join(game);
+                game.Join();
                 Game.instance.IncrementPlayerStat(PlayerStatType.BossKills);
                 Run(game, 61f);
                 Assert.Equal("BossKills+1", got.Last());
@@ -172,7 +161,7 @@ namespace Valheim.Tests
         {
             using (TestGame game = SharingWith("ReportedStatsServers = " + Server + "=yes"))
             {
-                Join(game);
+                game.Join();
                 Game.instance.IncrementPlayerStat(PlayerStatType.Builds);
                 Run(game, 61f);
                 Assert.NotNull(game.Server.Reported(PlayerUid));

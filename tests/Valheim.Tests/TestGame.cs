@@ -53,10 +53,12 @@ namespace Valheim.Tests
             return go.AddComponent<Container>();
         }
 
-        /// <summary>Joins the stand-in server and runs until the link has settled.</summary>
+        /// <summary>A new network session (ZNet.Awake, which the plug-in patches) joined to Server (a new
+        /// stand-in server the first time), run until the link has settled.</summary>
         public void Join()
         {
-            Server = new WonderlandServer(1);
+            if (ZNet.instance != null) UnityEngine.Object.Destroy(ZNet.instance.gameObject);
+            Server = Server ?? new WonderlandServer(1);
             ZNet.m_startAsServer = false;
             new GameObject("ZNet").AddComponent<ZNet>();
             ZNet.instance.Connect(Server.Routed, "127.0.0.1", 2456);
