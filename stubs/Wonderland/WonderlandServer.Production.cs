@@ -125,11 +125,8 @@ namespace Wonderland
                 | (s.Kind != StationKind.Kiln ? StationFlags.FuelOn : 0)
                 | (s.Kind != StationKind.Fireplace ? StationFlags.OreOn : 0);
             StationFlags before = s.Flags;
-            StationFlags after = ((before & ~mask) | (values & mask)) & has;
-            s.Enabled = (after & StationFlags.Enabled) != 0;
-            s.FuelOn = (after & StationFlags.FuelOn) != 0;
-            s.OreOn = (after & StationFlags.OreOn) != 0;
-            return after != before;
+            s.Flags = ((before & ~mask) | (values & mask)) & has;
+            return s.Flags != before;
         }
 
         private float AreaRadius(float asked) => Math.Min(asked, Params.GetF32(ParamKey.AreaRadiusMax, 32f));

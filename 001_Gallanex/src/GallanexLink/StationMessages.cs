@@ -26,8 +26,17 @@ namespace GallanexLink
         public string Prefab = "";
         public float X, Y, Z;
 
-        public StationFlags Flags =>
-            (Enabled ? StationFlags.Enabled : 0) | (FuelOn ? StationFlags.FuelOn : 0) | (OreOn ? StationFlags.OreOn : 0);
+        /// <summary>The three switches as one StationFlags value.</summary>
+        public StationFlags Flags
+        {
+            get => (Enabled ? StationFlags.Enabled : 0) | (FuelOn ? StationFlags.FuelOn : 0) | (OreOn ? StationFlags.OreOn : 0);
+            set
+            {
+                Enabled = (value & StationFlags.Enabled) != 0;
+                FuelOn = (value & StationFlags.FuelOn) != 0;
+                OreOn = (value & StationFlags.OreOn) != 0;
+            }
+        }
 
         public void Write(LinkWriter w)
         {
@@ -39,10 +48,7 @@ namespace GallanexLink
         public static StationStatus Read(LinkReader r)
         {
             StationStatus s = new StationStatus { Id = r.Ref(), Kind = (StationKind)r.U8() };
-            StationFlags flags = (StationFlags)r.U8();
-            s.Enabled = (flags & StationFlags.Enabled) != 0;
-            s.FuelOn = (flags & StationFlags.FuelOn) != 0;
-            s.OreOn = (flags & StationFlags.OreOn) != 0;
+            s.Flags = (StationFlags)r.U8();
             s.Reason = (StationReason)r.U8();
             s.NoteAgeSeconds = r.U16();
             s.Prefab = r.Str(MaxPrefabBytes);
