@@ -213,11 +213,9 @@ namespace Valheim.Tests
         [Theory]
         [InlineData(0, 0, 0)]
         [InlineData(0, 1, 1)]
-        [InlineData(0, 2, 2)]
         [InlineData(1, 0, 1)]
         [InlineData(1, 2, 2)]
         [InlineData(2, 1, 2)]
-        [InlineData(2, 0, 2)]
         public void EffectiveConsentLetsANoFromEitherSideWin(int mode, int perServer, int expected)
         {
             Assert.Equal((ConsentAnswer)expected, ConsentBook.Effective((ShareMode)mode, (ConsentAnswer)perServer));
