@@ -22,14 +22,17 @@ namespace UnityEngine
 
         public static void Box(Rect position, string text, GUIStyle style) => Draw(text);
 
+        /// <summary>The text without its rich-text tags, as it shows on screen.</summary>
+        internal static string Plain(string text) => Regex.Replace(text ?? "", "<[^>]+>", "");
+
         internal static void Draw(string text)
         {
-            if (!string.IsNullOrEmpty(text)) Drawn.Add(Regex.Replace(text, "<[^>]+>", ""));
+            if (!string.IsNullOrEmpty(text)) Drawn.Add(Plain(text));
         }
 
         internal static bool Pressed(GUIContent content)
         {
-            string text = Regex.Replace(content.text ?? "", "<[^>]+>", "");
+            string text = Plain(content.text);
             Draw("[" + text + "]");
             if (!enabled || string.IsNullOrEmpty(Click) || !text.Contains(Click)) return false;
             Click = null;

@@ -1,6 +1,4 @@
 // Stand-in for UnityEngine.GUIStyle: how GUI text is laid out. Sizes are measured plainly: fontSize * 0.55 per visible character, one line high.
-using System.Text.RegularExpressions;
-
 namespace UnityEngine
 {
     public class GUIStyle
@@ -32,7 +30,7 @@ namespace UnityEngine
 
         public Vector2 CalcSize(GUIContent content)
         {
-            string text = Regex.Replace(content.text ?? "", "<[^>]+>", "");
+            string text = GUI.Plain(content.text);
             return new Vector2(text.Length * fontSize * 0.55f + padding.horizontal, fontSize * 1.4f + padding.vertical);
         }
 

@@ -18,10 +18,6 @@ namespace UnityEngine
             s_all.Add(this);
         }
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public Transform transform { get; }
         public GameObject gameObject => this;
         public bool activeSelf { get; private set; } = true;

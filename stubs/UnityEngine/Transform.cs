@@ -10,11 +10,7 @@ namespace UnityEngine
 
         public Vector3 position { get; set; }
 
-        public Transform parent
-        {
-            get => _parent;
-            set => SetParent(value);
-        }
+        public Transform parent => _parent;
 
         public int childCount => m_children.Count;
 
