@@ -28,21 +28,6 @@ namespace Valheim.Tests
         private Inventory Chest => _game.Chest.GetInventory();
         private string Toasts => string.Join(" | ", MessageHud.instance.m_shown.ToArray());
 
-        private static ItemDrop Item(string name, int maxStack)
-        {
-            ItemDrop item = new GameObject(name).AddComponent<ItemDrop>();
-            item.m_itemData.m_shared.m_name = "$item_" + name;
-            item.m_itemData.m_shared.m_maxStackSize = maxStack;
-            return item;
-        }
-
-        private static void Give(Inventory inventory, ItemDrop item, int amount)
-        {
-            ItemDrop.ItemData data = item.m_itemData.Clone();
-            data.m_stack = amount;
-            inventory.AddItem(data);
-        }
-
         private int Count(Inventory inventory, ItemDrop item) => inventory.CountItems(item.m_itemData.m_shared.m_name);
 
         /// <summary>A joined game whose bag and chest hold wood; the server's log goes to the game's log.</summary>
@@ -51,10 +36,10 @@ namespace Valheim.Tests
             _game = new TestGame(config);
             _game.Join();
             _game.Server.Log = _game.Log.Add;
-            _wood = Item("wood", 50);
-            _product = Item("club", 1);
-            Give(Bag, _wood, bag);
-            Give(Chest, _wood, chest);
+            _wood = TestGame.Item("wood", "$item_wood", 50);
+            _product = TestGame.Item("club", "$item_club", 1);
+            TestGame.Give(Bag, _wood, bag);
+            TestGame.Give(Chest, _wood, chest);
             return _game;
         }
 
@@ -228,7 +213,7 @@ namespace Valheim.Tests
                 others.m_private = true;
                 others.m_creator = 99;
                 Container unlisted = new GameObject("piece_barrel").AddComponent<Container>();
-                foreach (Container c in new[] { far, open, others, unlisted }) Give(c.GetInventory(), _wood, 5);
+                foreach (Container c in new[] { far, open, others, unlisted }) TestGame.Give(c.GetInventory(), _wood, 5);
                 ChestStock.Clear();
                 Assert.Equal(20, ChestStock.Count(_wood.m_itemData.m_shared.m_name, Vector3.zero));
             }

@@ -31,8 +31,8 @@ namespace Valheim.Tests
             {
                 Game = new TestGame(new[] { "[7 - Sharing]", "ShareStats = Never" }.Concat(config).ToArray());
                 StationCache.Clear();
-                Wood = Item("Wood", "$item_wood");
-                Ore = Item("CopperOre", "$item_copperore");
+                Wood = TestGame.Item("Wood", "$item_wood", 50);
+                Ore = TestGame.Item("CopperOre", "$item_copperore", 50);
                 Fire = Spawn("fire_pit", new Vector3(-2f, 0f, -3f)).AddComponent<Fireplace>();
                 Fire.m_fuelItem = Wood;
                 Smelter = Furnace("smelter", new Vector3(6f, 0f, 0f), Wood, Ore);
@@ -46,14 +46,6 @@ namespace Valheim.Tests
                 {
                     Game.Server.AddStation(s.GetComponent<ZNetView>().GetZDO(), s.gameObject.name, s.transform.position);
                 }
-            }
-
-            private static ItemDrop Item(string prefab, string token)
-            {
-                ItemDrop drop = new GameObject(prefab).AddComponent<ItemDrop>();
-                drop.m_itemData.m_shared.m_name = token;
-                drop.m_itemData.m_shared.m_maxStackSize = 50;
-                return drop;
             }
 
             private static GameObject Spawn(string prefab, Vector3 at)
@@ -83,13 +75,6 @@ namespace Valheim.Tests
                 GameObject go = new GameObject(name);
                 go.transform.SetParent(parent.transform);
                 return go;
-            }
-
-            public void Give(Inventory inventory, ItemDrop item, int amount)
-            {
-                ItemDrop.ItemData data = item.m_itemData.Clone();
-                data.m_stack = amount;
-                inventory.AddItem(data);
             }
 
             public string Hover(MonoBehaviour station)
@@ -259,7 +244,7 @@ namespace Valheim.Tests
         {
             using (Stations w = new Stations())
             {
-                w.Give(w.Game.Player.GetInventory(), w.Wood, 12);
+                TestGame.Give(w.Game.Player.GetInventory(), w.Wood, 12);
                 w.Game.Player.Interact(w.Fire.gameObject, false, true);
                 w.Game.Frames(3);
                 Assert.Equal(10f, w.Fire.GetComponent<ZNetView>().GetZDO().GetFloat(ZDOVars.s_fuel, 0f));
@@ -272,7 +257,7 @@ namespace Valheim.Tests
             }
             using (Stations w = new Stations("[2 - Production]", "FillOnShiftUse = false"))
             {
-                w.Give(w.Game.Player.GetInventory(), w.Wood, 12);
+                TestGame.Give(w.Game.Player.GetInventory(), w.Wood, 12);
                 w.Game.Player.Interact(w.Fire.gameObject, false, true);
                 w.Game.Frames(3);
                 Assert.Equal(11, w.Game.Player.GetInventory().CountItems("$item_wood"));
@@ -284,8 +269,8 @@ namespace Valheim.Tests
         {
             using (Stations w = new Stations())
             {
-                w.Give(w.Game.Player.GetInventory(), w.Wood, 12);
-                w.Give(w.Game.Chest.GetInventory(), w.Wood, 30);
+                TestGame.Give(w.Game.Player.GetInventory(), w.Wood, 12);
+                TestGame.Give(w.Game.Chest.GetInventory(), w.Wood, 30);
                 w.Game.Player.Interact(w.Smelter.m_addWoodSwitch.gameObject, false, true);
                 w.Game.Frames(6);
                 // The server held the chests' 8 for the fill, and kept them when it was committed.
@@ -298,7 +283,7 @@ namespace Valheim.Tests
             }
             using (Stations w = new Stations("[2 - Production]", "FillFromChests = false"))
             {
-                w.Give(w.Game.Chest.GetInventory(), w.Wood, 30);
+                TestGame.Give(w.Game.Chest.GetInventory(), w.Wood, 30);
                 w.Game.Player.Interact(w.Fire.gameObject, false, true);
                 Assert.Equal("TopLeft: piece_fire: no item_wood in your bag", w.Toasts.Last());
             }

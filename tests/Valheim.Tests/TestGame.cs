@@ -46,6 +46,22 @@ namespace Valheim.Tests
             Chest = SpawnChest();
         }
 
+        /// <summary>An item prefab: the object the game copies item data from.</summary>
+        public static ItemDrop Item(string prefab, string token, int maxStack)
+        {
+            ItemDrop item = new GameObject(prefab).AddComponent<ItemDrop>();
+            item.m_itemData.m_shared.m_name = token;
+            item.m_itemData.m_shared.m_maxStackSize = maxStack;
+            return item;
+        }
+
+        public static void Give(Inventory inventory, ItemDrop item, int amount)
+        {
+            ItemDrop.ItemData data = item.m_itemData.Clone();
+            data.m_stack = amount;
+            inventory.AddItem(data);
+        }
+
         public Container SpawnChest()
         {
             GameObject go = new GameObject("piece_chest_wood");
