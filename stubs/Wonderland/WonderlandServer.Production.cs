@@ -59,13 +59,6 @@ namespace Wonderland
             PushStation(station);
         }
 
-        private void HandleStations()
-        {
-            Handle(Op.QueryStations, QueryStations);
-            Handle(Op.SetStationPrefs, SetStationPrefs);
-            Handle(Op.SetStationsInArea, SetStationsInArea);
-        }
-
         private Status QueryStations(long peer, LinkReader request, LinkWriter reply)
         {
             QueryStationsReq req = QueryStationsReq.Read(request);

@@ -51,7 +51,9 @@ namespace Wonderland
             Routed = new ZRoutedRpc(true, uid);
             Routed.Register<ZPackage>(LinkProtocol.RpcToServer, OnClientMessage);
             Routed.m_onNewPeer = OnNewPeer;
-            HandleStations();
+            Handle(Op.QueryStations, QueryStations);
+            Handle(Op.SetStationPrefs, SetStationPrefs);
+            Handle(Op.SetStationsInArea, SetStationsInArea);
             Handle(Op.CraftReserve, OnCraftReserve);
             Handle(Op.CraftCommit, OnCraftCommit);
             Handle(Op.CraftCancel, OnCraftCancel);
