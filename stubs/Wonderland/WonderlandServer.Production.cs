@@ -39,7 +39,7 @@ namespace Wonderland
         public bool AddStation(ZDO zdo, string prefab, Vector3 position)
         {
             if (!StationPrefabs.TryGetValue(prefab, out StationKind kind)) return false;
-            ZdoRef id = new ZdoRef(zdo.m_uid.UserID, zdo.m_uid.ID);
+            ZdoRef id = RefOf(zdo);
             _stations[id] = new Station
             {
                 Status = new StationStatus { Id = id, Kind = kind, Prefab = prefab, X = position.x, Y = position.y, Z = position.z },
@@ -53,17 +53,10 @@ namespace Wonderland
         /// as the server's feeding round does, and pushes the change.</summary>
         public void NoteStation(ZDO zdo, string reason)
         {
-            if (!_stations.TryGetValue(new ZdoRef(zdo.m_uid.UserID, zdo.m_uid.ID), out Station station)) return;
+            if (!_stations.TryGetValue(RefOf(zdo), out Station station)) return;
             station.Status.Reason = (StationReason)Enum.Parse(typeof(StationReason), reason, true);
             station.NotedAt = _now;
             PushStation(station);
-        }
-
-        private void HandleStations()
-        {
-            Handle(Op.QueryStations, QueryStations);
-            Handle(Op.SetStationPrefs, SetStationPrefs);
-            Handle(Op.SetStationsInArea, SetStationsInArea);
         }
 
         private Status QueryStations(long peer, LinkReader request, LinkWriter reply)
@@ -90,7 +83,7 @@ namespace Wonderland
         {
             SetStationPrefsReq req = SetStationPrefsReq.Read(request);
             if (!_stations.TryGetValue(req.Id, out Station station)) return Status.NotFound;
-            if (Vector3.Distance(PositionOf(peer), station.Position) > Params.GetF32(ParamKey.StationRange, 12f) + 1f) return Status.OutOfRange;
+            if (Vector3.Distance(PeerPos(peer), station.Position) > Params.GetF32(ParamKey.StationRange, 12f) + 1f) return Status.OutOfRange;
             StationFlags values = req.Toggle ? ~station.Status.Flags : req.Values;
             if (Apply(station, req.Mask, values)) PushStation(station);
             StationStatus.WriteList(reply, new[] { Snapshot(station) });
@@ -125,11 +118,8 @@ namespace Wonderland
                 | (s.Kind != StationKind.Kiln ? StationFlags.FuelOn : 0)
                 | (s.Kind != StationKind.Fireplace ? StationFlags.OreOn : 0);
             StationFlags before = s.Flags;
-            StationFlags after = ((before & ~mask) | (values & mask)) & has;
-            s.Enabled = (after & StationFlags.Enabled) != 0;
-            s.FuelOn = (after & StationFlags.FuelOn) != 0;
-            s.OreOn = (after & StationFlags.OreOn) != 0;
-            return after != before;
+            s.Flags = ((before & ~mask) | (values & mask)) & has;
+            return s.Flags != before;
         }
 
         private float AreaRadius(float asked) => Math.Min(asked, Params.GetF32(ParamKey.AreaRadiusMax, 32f));
@@ -137,7 +127,7 @@ namespace Wonderland
         /// <summary>The stations within radius of the peer's player, nearest first.</summary>
         private List<Station> Near(long peer, float radius, StationKind? kind)
         {
-            Vector3 at = PositionOf(peer);
+            Vector3 at = PeerPos(peer);
             List<Station> near = new List<Station>();
             foreach (Station s in _stations.Values)
             {
@@ -145,15 +135,6 @@ namespace Wonderland
             }
             near.Sort((a, b) => Vector3.Distance(at, a.Position).CompareTo(Vector3.Distance(at, b.Position)));
             return near;
-        }
-
-        private Vector3 PositionOf(long peer)
-        {
-            foreach (ZNetPeer p in Routed.GetPeers())
-            {
-                if (p.m_uid == peer) return p.m_refPos;
-            }
-            return Vector3.zero;
         }
 
         private StationStatus Snapshot(Station station)

@@ -51,7 +51,9 @@ namespace Wonderland
             Routed = new ZRoutedRpc(true, uid);
             Routed.Register<ZPackage>(LinkProtocol.RpcToServer, OnClientMessage);
             Routed.m_onNewPeer = OnNewPeer;
-            HandleStations();
+            Handle(Op.QueryStations, QueryStations);
+            Handle(Op.SetStationPrefs, SetStationPrefs);
+            Handle(Op.SetStationsInArea, SetStationsInArea);
             Handle(Op.CraftReserve, OnCraftReserve);
             Handle(Op.CraftCommit, OnCraftCommit);
             Handle(Op.CraftCancel, OnCraftCancel);
@@ -121,12 +123,13 @@ namespace Wonderland
 
         public void PushConfig() => Push(PushEvent.Config, Params.Write);
 
-        public void Push(PushEvent ev, Action<LinkWriter> body)
+        /// <summary>Sends a push to every welcomed peer but except (0: none left out).</summary>
+        public void Push(PushEvent ev, Action<LinkWriter> body, long except = 0L)
         {
             byte[] bytes = LinkEnvelope.EncodePush(ev, body);
             foreach (KeyValuePair<long, Peer> kv in _peers)
             {
-                if (kv.Value.Welcomed) Send(kv.Key, bytes);
+                if (kv.Value.Welcomed && kv.Key != except) Send(kv.Key, bytes);
             }
         }
 

@@ -46,6 +46,22 @@ namespace Valheim.Tests
             Chest = SpawnChest();
         }
 
+        /// <summary>An item prefab: the object the game copies item data from.</summary>
+        public static ItemDrop Item(string prefab, string token, int maxStack)
+        {
+            ItemDrop item = new GameObject(prefab).AddComponent<ItemDrop>();
+            item.m_itemData.m_shared.m_name = token;
+            item.m_itemData.m_shared.m_maxStackSize = maxStack;
+            return item;
+        }
+
+        public static void Give(Inventory inventory, ItemDrop item, int amount)
+        {
+            ItemDrop.ItemData data = item.m_itemData.Clone();
+            data.m_stack = amount;
+            inventory.AddItem(data);
+        }
+
         public Container SpawnChest()
         {
             GameObject go = new GameObject("piece_chest_wood");
@@ -53,10 +69,12 @@ namespace Valheim.Tests
             return go.AddComponent<Container>();
         }
 
-        /// <summary>Joins the stand-in server and runs until the link has settled.</summary>
+        /// <summary>A new network session (ZNet.Awake, which the plug-in patches) joined to Server (a new
+        /// stand-in server the first time), run until the link has settled.</summary>
         public void Join()
         {
-            Server = new WonderlandServer(1);
+            if (ZNet.instance != null) UnityEngine.Object.Destroy(ZNet.instance.gameObject);
+            Server = Server ?? new WonderlandServer(1);
             ZNet.m_startAsServer = false;
             new GameObject("ZNet").AddComponent<ZNet>();
             ZNet.instance.Connect(Server.Routed, "127.0.0.1", 2456);
