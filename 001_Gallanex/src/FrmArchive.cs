@@ -307,8 +307,9 @@ namespace Gallanex
                     MessageBox.Show("pas d'informations trouvées pour la période " + periode.ToString() + " en " + Correspondance.Annee.ToString(), "ERREUR");
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, "ERREUR");
             }
         }
 

@@ -338,9 +338,10 @@ namespace Gallanex {
         /// <param name="sender"></param>
         /// <param name="e"></param>
         private async void btCheckIdentification_Click(object sender, EventArgs e) {
-            // This flag blocks the Enter key handlers while a sign-in is in progress. The finally
-            // block clears it on every path, including when the main window closes or an exception
-            // is thrown.
+            // This flag blocks the Enter key handlers and a second click while a sign-in is in
+            // progress. The finally block clears it on every path, including when the main window
+            // closes or an exception is thrown.
+            if (m_bVerifInitial) return;
             m_bVerifInitial = true;
             errorProvider.Clear();
 
@@ -454,6 +455,7 @@ namespace Gallanex {
             // The password is passed to the parameter form as typed, not encrypted.
             paramconnexion.pwd = txtPassword.Text;
             paramconnexion.ShowDialog();
+            paramconnexion.Dispose();
         }
     }
 }

@@ -63,7 +63,7 @@ namespace Gallanex
         {
             get
             {
-                return this.RSACryptoServiceProvider.ToXmlString(true);
+                return this.RSACryptoServiceProvider.ToXmlString(false);
             }
         }
 
@@ -148,8 +148,8 @@ namespace Gallanex
         {
             if (src.Length == 0 || srcLength == 0 || RSACryptoServiceProvider == null)
                 return 0;
-            int numberOfEncryptedBlocks = src.Length / decryptedBlockSize;
-            if (src.Length % decryptedBlockSize > 0)
+            int numberOfEncryptedBlocks = srcLength / decryptedBlockSize;
+            if (srcLength % decryptedBlockSize > 0)
                 numberOfEncryptedBlocks++;
 
             int encryptedLength = numberOfEncryptedBlocks * encryptedBlockSize;
@@ -162,7 +162,7 @@ namespace Gallanex
             int outIndex = 0;
             while (i < numberOfEncryptedBlocks)
             {
-                var encryptedBlock = this.RSACryptoServiceProvider.Encrypt(GetByteArrayRange(src, copyOffset, decryptedBlockSize), false);
+                var encryptedBlock = this.RSACryptoServiceProvider.Encrypt(GetByteArrayRange(src, copyOffset, Math.Min(decryptedBlockSize, srcOffset + srcLength - copyOffset)), false);
                 CopyByteArray(encryptedBlock, 0, dst, outIndex, encryptedBlockSize);
                 i++;
                 copyOffset += decryptedBlockSize;

@@ -177,11 +177,11 @@ namespace Gallanex
         /// <returns>Tableau encodé</returns>
         public byte[] Encrypt(byte[] data)
         {
-            ICryptoTransform encryptor = this.keys.GetRijndaelManaged.CreateEncryptor(this.keys.GetRijndaelManaged.Key, this.keys.GetRijndaelManaged.IV);
+            using ICryptoTransform encryptor = this.keys.GetRijndaelManaged.CreateEncryptor(this.keys.GetRijndaelManaged.Key, this.keys.GetRijndaelManaged.IV);
 
-            System.IO.MemoryStream msEncrypt = new System.IO.MemoryStream();
+            using System.IO.MemoryStream msEncrypt = new System.IO.MemoryStream();
 
-            CryptoStream csEncrypt = new CryptoStream(msEncrypt, encryptor, CryptoStreamMode.Write);
+            using CryptoStream csEncrypt = new CryptoStream(msEncrypt, encryptor, CryptoStreamMode.Write);
 
             csEncrypt.Write(data, 0, data.Length);
 
@@ -197,13 +197,17 @@ namespace Gallanex
         /// <returns>Tableau décodé</returns>
         public byte[] Decrypt(byte[] data)
         {
-            ICryptoTransform fromEncrypt = this.keys.GetRijndaelManaged.CreateDecryptor(this.keys.GetRijndaelManaged.Key, this.keys.GetRijndaelManaged.IV);
+            using ICryptoTransform fromEncrypt = this.keys.GetRijndaelManaged.CreateDecryptor(this.keys.GetRijndaelManaged.Key, this.keys.GetRijndaelManaged.IV);
 
-            CryptoStream csDecrypt = new CryptoStream(new System.IO.MemoryStream(data), fromEncrypt, CryptoStreamMode.Read);
+            using CryptoStream csDecrypt = new CryptoStream(new System.IO.MemoryStream(data), fromEncrypt, CryptoStreamMode.Read);
 
             byte[] fromEncrypt2 = new byte[data.Length];
 
-            csDecrypt.Read(fromEncrypt2, 0, fromEncrypt2.Length);
+            // Read until the stream ends, then keep only the bytes read (the padding is not data).
+            int read = 0, count;
+            while ((count = csDecrypt.Read(fromEncrypt2, read, fromEncrypt2.Length - read)) > 0)
+                read += count;
+            Array.Resize(ref fromEncrypt2, read);
 
             return fromEncrypt2;
         }

@@ -6,14 +6,14 @@ namespace Gallanex
     {
     }
     /// <summary>
-    /// Damage the holder deals is given as a heal to the target instead. A damaging skill ends one
-    /// stack and adds six CC resistance stacks.
+    /// Damage the holder deals is given as a heal to the target instead (not while the damage is
+    /// only previewed). A damaging skill ends one stack and adds six CC resistance stacks.
     /// </summary>
     public class B_Gallanex_6_T : Buff, IP_SkillUse_User_After, IP_DamageChange
     {
         public int DamageChange(Skill SkillD, BattleChar Target, int Damage, ref bool Cri, bool View)
         {
-            Target.Heal(BChar, 0, Damage, 0);
+            if (!View) Target.Heal(BChar, 0, Damage, 0);
             return 0;
         }
 

@@ -30,15 +30,15 @@ namespace Gallanex
         }
 
         /// <summary>
-        /// When the buff expires by turn, the redirect is removed from all living allies.
-        /// BuffReturn is called with no check that they hold it.
+        /// When the buff expires by turn, the redirect is removed from all living allies that
+        /// hold it.
         /// </summary>
         public override void DestroyByTurn()
         {
             base.DestroyByTurn();
             foreach (BattleChar battleChar in BattleSystem.instance.AllyTeam.AliveChars)
             {
-                battleChar.BuffReturn("B_Gallanex_Rare_0_1").SelfDestroy();
+                battleChar.BuffReturn("B_Gallanex_Rare_0_1")?.SelfDestroy();
             }
         }
     }

@@ -66,8 +66,8 @@ namespace Gallanex
         
         /// <summary>
         /// Every call issues a new blocking request with no timeout, since Timeout is -1, and
-        /// builds a fresh table; nothing here caches the result. Hashtable.Add throws
-        /// ArgumentException if two entries share the same Nom.
+        /// builds a fresh table; nothing here caches the result. Entries are keyed by Nom, year
+        /// and period, so one Nom may come back for several years or periods.
         /// </summary>
         public static Hashtable GetCorrespondanceCompletes()
         {
@@ -83,7 +83,7 @@ namespace Gallanex
             // création de la table de hashage
             Hashtable result = new Hashtable();
             foreach (Correspondance _c in corresp.correspondances)
-                result.Add(_c.Nom, _c);
+                result.Add(_c.Nom + "|" + _c.Annee + "|" + _c.Periode, _c);
 
             return result;
         }

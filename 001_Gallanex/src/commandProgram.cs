@@ -31,17 +31,17 @@ namespace Gallanex
                     commandArguments = "/play";
                 }
                 if (commandText == "time") textToSpeech.tts(Properties.Settings.Default.speaker, DateTime.Now.ToShortTimeString());
-                if (commandText != null && !string.Equals(commandText, requestedCommand) && commandText.Contains(".exe"))
+                if (commandText != null && !string.Equals(commandText, requestedCommand) && (commandText.Contains(".exe") || commandText.StartsWith("http")))
                 {
                     if (commandArguments != null)
                     {
-                        if (testDelegate2 == null) testDelegate2 = delegate () { Process.Start(commandText, commandArguments); };
+                        if (testDelegate2 == null) testDelegate2 = delegate () { try { Process.Start(commandText, commandArguments); } catch { } };
                         newThread = new Thread(testDelegate2);
                         newThread.Start();
                     }
                     else
                     {
-                        if (testDelegate3 == null) testDelegate3 = delegate () { Process.Start(commandText); };
+                        if (testDelegate3 == null) testDelegate3 = delegate () { try { Process.Start(commandText); } catch { } };
                         newThread = new Thread(testDelegate3);
                         newThread.Start();
                     }

@@ -1,4 +1,5 @@
 using SpeechLib;
+using System;
 using System.IO;
 using System.IO.Ports;
 using System.Windows.Forms;
@@ -14,7 +15,7 @@ namespace Gallanex
         {
             string userEmail = Properties.Settings.Default.userEmail;
             string userPassword = Properties.Settings.Default.userPassword;
-            string strUrl = "http://assistant-backend.example/gallanex/core.php?e=" + userEmail + "&p=" + userPassword + "&q=" + text;
+            string strUrl = "http://assistant-backend.example/gallanex/core.php?e=" + Uri.EscapeDataString(userEmail) + "&p=" + Uri.EscapeDataString(userPassword) + "&q=" + Uri.EscapeDataString(text);
             string[] answerArray = new string[5];
             XmlDocument gallanex_answer = new XmlDocument();
             try

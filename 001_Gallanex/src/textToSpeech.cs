@@ -1,3 +1,4 @@
+using System;
 using System.Threading;
 using SpeechLib;
 using System.IO.Ports;
@@ -21,13 +22,13 @@ namespace Gallanex
                 }
                 if (speaker == "yandex-online")
                 {
-                    string url = "http://tts.voicetech.yandex.net/tts?format=mp3&quality=hi&platform=web&application=translate&lang=ru_RU&speaker=jane&text=" + text;
+                    string url = "http://tts.voicetech.yandex.net/tts?format=mp3&quality=hi&platform=web&application=translate&lang=ru_RU&speaker=jane&text=" + Uri.EscapeDataString(text);
                     Thread th = new Thread(delegate () { playMp3FromUrl.PlayMp3FromUrl(url); });
                     th.Start();
                 }
                 if (speaker == "voicerss-online")
                 {
-                    string url = "http://api.voicerss.org/?key=YOUR_VOICERSS_API_KEY&hl=ru-ru&f=44khz_16bit_stereo&src=" + text;
+                    string url = "http://api.voicerss.org/?key=YOUR_VOICERSS_API_KEY&hl=ru-ru&f=44khz_16bit_stereo&src=" + Uri.EscapeDataString(text);
                     Thread th = new Thread(delegate () { playMp3FromUrl.PlayMp3FromUrl(url); });
                     th.Start();
                 }

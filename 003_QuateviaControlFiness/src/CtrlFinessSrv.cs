@@ -661,6 +661,10 @@ namespace Quatevia.ControlFiness
                             // the type becomes an empty string.
                             rowData.TypeEtab = (ValiderNotNullColumn(strFinessParEss[14]) ? strFinessParEss[14] : string.Empty);
                             break;
+
+                        default:
+                            // Any other column count matches no layout and fails the load.
+                            throw new Exception(CtrlFConstantes.C_MSG_DELIMITEUR);
                     }
 
                     // The list is created when the first row is added. If the decrypted content

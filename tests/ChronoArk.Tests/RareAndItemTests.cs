@@ -32,7 +32,13 @@ public class RareAndItemTests
         b.Play("S_Gallanex_6", "E_Golem");
         w.HP = 50;
 
-        b.UseSkill(Skill.TempSkill("S_Golem_Smash", golem, golem.MyTeam), new List<BattleChar> { w });
+        // A preview of the damage heals nobody.
+        bool cri = false;
+        Skill smash = Skill.TempSkill("S_Golem_Smash", golem, golem.MyTeam);
+        Assert.Equal(0, ((IP_DamageChange)golem.BuffReturn("B_Gallanex_6_T")).DamageChange(smash, w, 15, ref cri, true));
+        Assert.Equal(50, w.HP);
+
+        b.UseSkill(smash, new List<BattleChar> { w });
         Assert.Equal(50 + 15, w.HP);
         Assert.False(golem.BuffFind("B_Gallanex_6_T"));
         Assert.Equal(6, golem.Stacks("B_Common_CCRsis"));
@@ -84,6 +90,15 @@ public class RareAndItemTests
         b.EndTurn();
         Assert.False(w.BuffFind("B_Gallanex_Rare_0"));
         Assert.False(g.BuffFind("B_Gallanex_Rare_0_1") || w.BuffFind("B_Gallanex_Rare_0_1"));
+
+        // An ally that lost its redirect meanwhile does not stop the others' from ending.
+        b.StartPlayerTurn();
+        b.Play("S_Gallanex_Rare_0", "Warrior");
+        g.BuffReturn("B_Gallanex_Rare_0_1").SelfDestroy();
+        b.EndTurn();
+        b.StartPlayerTurn();
+        b.EndTurn();
+        Assert.False(w.BuffFind("B_Gallanex_Rare_0_1"));
     }
 
     [Fact]

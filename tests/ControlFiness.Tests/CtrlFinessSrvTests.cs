@@ -144,8 +144,9 @@ public class CtrlFinessSrvTests
     }
 
     [Fact]
-    public void A_line_without_delimiter_stops_the_load()
+    public void A_line_without_delimiter_or_with_a_column_count_of_no_layout_stops_the_load()
     {
         Assert.Equal("Erreur dans le chargement du référentiel des finess : !!!\n", LoadError(L11, "310000011"));
+        Assert.Equal("Erreur dans le chargement du référentiel des finess : !!!\n", LoadError(L11, L11 + ";X"));
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Gallanex;
@@ -45,25 +46,26 @@ public class LoginWindowTests
             Field<TextBox>(frm, "txtIdentification").Text = "demo";
             Field<TextBox>(frm, "txtPassword").Text = "demo2024";
             bool hidden = false;
-            FrmGallanex main = null;
+            var mains = new HashSet<FrmGallanex>();
             var timer = new System.Windows.Forms.Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
-                var open = Application.OpenForms.OfType<FrmGallanex>().FirstOrDefault();
-                if (open != null)
+                foreach (var open in Application.OpenForms.OfType<FrmGallanex>().ToList())
                 {
-                    main = open;
+                    mains.Add(open);
                     hidden = !frm.Visible;
                     open.Close();
                 }
             };
             timer.Start();
 
+            // A second click while the first sign-in runs starts no second one.
+            Call(frm, "btCheckIdentification_Click");
             Call(frm, "btCheckIdentification_Click");
             Until(() => frm.IsDisposed);
             timer.Stop();
 
-            Assert.NotNull(main);
+            Assert.Single(mains);
             Assert.True(hidden);
             Assert.True(frm.IsDisposed);
             Assert.Equal("demo", Settings.Default.userID);

@@ -5,6 +5,8 @@ using System.Windows.Forms;
 using Gallanex;
 using Gallanex.Properties;
 using Gallanex.SERVICE;
+using DruidesService;
+using Newtonsoft.Json.Linq;
 using Quatevia.Securite.Util;
 using Xunit;
 using static Quatevia.ePMSI.ePmsiInfo.EnumParamEpmsi;
@@ -86,6 +88,12 @@ public class MainWindowTests
             Assert.Equal(new[] { "ERREUR" }, Boxes(() => Call(dlg, "btnArchiver_Click")));
             Assert.False(dlg.IsDisposed);
 
+            // A lookup that fails is told, not dropped.
+            string infos = Quatevia.ePMSI.ePmsiInfo.GetInfoPMSI.Url;
+            Quatevia.ePMSI.ePmsiInfo.GetInfoPMSI.Url = "http://127.0.0.1:9/epmsi/infos";
+            Assert.Equal(new[] { "ERREUR" }, Boxes(() => Call(dlg, "btnArchiver_Click")));
+            Quatevia.ePMSI.ePmsiInfo.GetInfoPMSI.Url = infos;
+
             File.WriteAllText(folder + "\\690000012_2024_12_MCO_T2A.anondone", "");
             Settings.Default.RepSauvAnonymiserMCODGF = "";
             Assert.Empty(Boxes(() => Call(dlg, "btnArchiver_Click")));
@@ -147,5 +155,27 @@ public class MainWindowTests
         Assert.NotNull(Tools.GetCorrespondanceByNomAnneePeriode("had_psi_04", "2024", "12"));
         Assert.Null(Tools.GetCorrespondanceByNomAnneePeriode("had_psi_04", "2023", "12"));
         Assert.Null(Tools.GetCorrespondanceByCode("SSR"));
+
+        // A service that lists one name for several years: each year is found.
+        var data = JObject.Parse(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "druides-data.json")));
+        var older = data["correspondances"][1].DeepClone();
+        older["anneedonnees"] = 2023;
+        ((JArray)data["correspondances"]).Add(older);
+        string file = Path.GetTempFileName();
+        File.WriteAllText(file, data.ToString());
+        var server = new DruidesServer(file);
+        server.Start(FreePort());
+        string url = Tools.CorrespondancesUrl;
+        Tools.CorrespondancesUrl = server.Url + "api/correspondances/true";
+        try
+        {
+            Assert.Equal(2023, Tools.GetCorrespondanceByNomAnneePeriode("had_psi_04", "2023", "12").Annee);
+            Assert.Equal(2024, Tools.GetCorrespondanceByNomAnneePeriode("had_psi_04", "2024", "12").Annee);
+        }
+        finally
+        {
+            Tools.CorrespondancesUrl = url;
+            server.Stop();
+        }
     }
 }

@@ -24,17 +24,22 @@ static class Service
         string home = Path.Combine(Path.GetTempPath(), "gallanex-tests-" + Guid.NewGuid());
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(home, "config"));
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(home, "data"));
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
         var server = new DruidesServer(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "druides-data.json"));
-        server.Start(port);
+        server.Start(FreePort());
         // The addresses the client reads from its app.config, pointed at this service.
         Tools.CorrespondancesUrl = server.Url + "api/correspondances/true";
         Quatevia.ePMSI.ePmsiInfo.GetInfoPMSI.Url = server.Url + "epmsi/infos";
         return server.Url;
     });
+
+    public static int FreePort()
+    {
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        return port;
+    }
 
     // Points the client at the service, as the environment choice does.
     public static void Use()

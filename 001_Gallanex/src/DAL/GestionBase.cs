@@ -261,6 +261,7 @@ namespace Gallanex.DAL
                 GenerationCommandeBase();
                 // This replaces the command just built by GenerationCommandeBase, so this lookup
                 // always uses _connexion directly.
+                _cmd.Dispose();
                 _cmd = _connexion.CreateCommand();
                 // Both sides are upper-cased, so the table name matches regardless of case.
                 _cmd.CommandText = "SELECT name FROM sqlite_master WHERE UPPER(type)='TABLE' AND UPPER(name)=@NomTable";
@@ -279,7 +280,7 @@ namespace Gallanex.DAL
             catch (Exception ex)
             {
                 // Any failure is logged and reported as "table absent" rather than rethrown.
-                new GallanexException(ex, _cmd.CommandText);
+                new GallanexException(ex, _cmd?.CommandText);
                 RetourBool = false;
             }
             finally
@@ -428,7 +429,7 @@ namespace Gallanex.DAL
             bool requeteOk = false;
             try
             {
-                requeteOk = ExecuterRequete("VACUUM ANALYZE");
+                requeteOk = ExecuterRequete("VACUUM; ANALYZE");
             }
             catch (Exception e)
             {
@@ -597,8 +598,8 @@ namespace Gallanex.DAL
                 // that control.
                 if (transaction == null)
                 {
-                    OperationTransactionLocale = true;
                     transaction = _connexion.BeginTransaction();
+                    OperationTransactionLocale = true;
                 }
                 VerificationBaseOuverte();
                 GenerationCommandeBase();
@@ -654,8 +655,10 @@ namespace Gallanex.DAL
                 }
                 if (OperationTransactionLocale)
                 {
-                    // Disposed only when it was opened here. The field itself is not reset.
+                    // Disposed only when it was opened here, and the field cleared so that later
+                    // calls do not run on a disposed transaction.
                     transaction.Dispose();
+                    transaction = null;
                 }
             }
             return requeteOk;
@@ -679,8 +682,8 @@ namespace Gallanex.DAL
             {
                 if (transaction == null)
                 {
-                    OperationTransactionLocale = true;
                     transaction = _connexion.BeginTransaction();
+                    OperationTransactionLocale = true;
                 }
                 VerificationBaseOuverte();
                 GenerationCommandeBase();
@@ -735,6 +738,7 @@ namespace Gallanex.DAL
                 if (OperationTransactionLocale)
                 {
                     transaction.Dispose();
+                    transaction = null;
                 }
             }
             return requeteOk;
@@ -759,8 +763,8 @@ namespace Gallanex.DAL
                 {
                     if (transaction == null)
                     {
-                        OperationTransactionLocale = true;
                         transaction = _connexion.BeginTransaction();
+                        OperationTransactionLocale = true;
                     }
                     VerificationBaseOuverte();
                     GenerationCommandeBase();
@@ -810,6 +814,7 @@ namespace Gallanex.DAL
                 if (OperationTransactionLocale)
                 {
                     transaction.Dispose();
+                    transaction = null;
                 }
             }
             return requeteOk;

@@ -45,6 +45,8 @@ namespace Gallanex.Production
         private static float _nextPoll;
         // One ask at a time: Tick runs every frame, so the guard has to sit here.
         private static bool _asking;
+        // Numbers each poll, so a reply to a poll from before a Close and Open is left alone.
+        private static int _poll;
         /// <summary>
         /// Stays false until the first successful reply after Open, so the header says it is still
         /// asking instead of reporting zero stations.
@@ -144,6 +146,7 @@ namespace Gallanex.Production
             // and a failed start overwrite it with something sooner.
             _nextPoll = Time.unscaledTime + PollSeconds;
             var req = new QueryStationsReq { Mode = (byte)StationSelect.InArea, Radius = Radius() };
+            int poll = ++_poll;
             // A false result means nothing was sent, so _asking stays false and no callback will
             // come.
             _asking = LinkClient.Request(
@@ -151,6 +154,7 @@ namespace Gallanex.Production
                 req.Write,
                 (status, body) =>
                 {
+                    if (poll != _poll) return;
                     _asking = false;
                     // A reply that arrives after the panel has closed is dropped without touching
                     // the rows.

@@ -72,11 +72,11 @@ namespace Gallanex.SERVICE
             try
             {
                 // si la table n'existe pas on la créé
-                if (!Etat.BaseEtab.VerificationTableExist("TraSrv"))
+                if (!Etat.BaseEtab.VerificationTableExist("TRA_SRV"))
                 {
                     if (!Etat.BaseEtab.CreationNouvelleTable(TABLE.TableExport.TAB_TraSto))
                     {
-                        throw new Exception(string.Format(RES.RESS.ERR_CREATION_TABLE, "TraSrv"));
+                        throw new Exception(string.Format(RES.RESS.ERR_CREATION_TABLE, "TRA_SRV"));
                     }
                 }
             }

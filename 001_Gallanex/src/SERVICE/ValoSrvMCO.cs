@@ -27,11 +27,11 @@ namespace Gallanex.SERVICE
                 // As with the transfer import, an absent file is silently skipped.
                 if (File.Exists(fileName))
                 {
-                    // si la table n'existe pas on la créé
-                    this.CreerOuVider();
-
                     // demarrage de la transaction
                     Etat.BaseEtab.DemarrerTransaction();
+
+                    // si la table n'existe pas on la créé
+                    this.CreerOuVider();
                     // ouverture du fichier en lecture
                     streamReader = new StreamReader(fileName, Encoding.Default);
 
@@ -92,8 +92,8 @@ namespace Gallanex.SERVICE
                 }
                 else
                 {
-                    // Truncation runs before the transaction starts, so a later rollback does not
-                    // restore the old rows.
+                    // Truncation runs inside the transaction, so a later rollback restores the old
+                    // rows.
                     if (!Etat.BaseEtab.TruncateTable(TABLE.TableExport.NOM_TAB_VALO_SRV))
                     {
                         throw new Exception(string.Format(RES.RESS.ERR_VIDAGE_TABLE, "VALO_SRV"));
