@@ -51,7 +51,7 @@ namespace ValheimHost
                 int colon = set.LastIndexOf(':');
                 config.AddRange(new[] { "[" + set.Substring(0, colon) + "]", set.Substring(colon + 1).Replace("=", " = ") });
             }
-            File.WriteAllLines(Path.Combine(configDir, "weldevex.gallanex.cfg"), config);
+            File.WriteAllLines(Path.Combine(configDir, Gallanex.GallanexPlugin.ModGuid + ".cfg"), config);
             ManualLogSource.Listeners.Clear();
             ManualLogSource.Listeners.Add(line => Print(line));
 

@@ -117,7 +117,7 @@ internal static class LinkClient
         if (net == null || net.IsServer()) return;
         var channel = ZRoutedRpc.instance;
         if (channel == null || ReferenceEquals(channel, _registeredOn)) return;
-        channel.Register<ZPackage>("GALLANEX_S2C", (Action<long, ZPackage>)OnServerMessage);
+        channel.Register<ZPackage>(LinkProtocol.RpcToClient, OnServerMessage);
         _registeredOn = channel;
     }
 
@@ -232,14 +232,14 @@ internal static class LinkClient
         if (State == LinkState.Welcomed || State == LinkState.Incompatible) return;
 
         // Negotiate down to one protocol version both sides speak.
-        var negotiated = GallanexLink.LinkProtocol.Negotiate(adv.ProtoMin, adv.ProtoMax, 1, 1);
+        var negotiated = GallanexLink.LinkProtocol.Negotiate(adv.ProtoMin, adv.ProtoMax, LinkProtocol.MinVersion, LinkProtocol.Version);
         if (negotiated == 0)
         {
             // A different mod at this address, or a much older/newer Wonderland. Vanilla, quietly.
             State = LinkState.Incompatible;
             GallanexPlugin.Log.LogWarning(string.Format(
                 "Wonderland {0} speaks link protocol {1}-{2}; this Gallanex speaks {3}-{4}. Staying vanilla - update Gallanex (or ask the server owner to update Wonderland).",
-                adv.ServerVersion, adv.ProtoMin, adv.ProtoMax, 1, 1));
+                adv.ServerVersion, adv.ProtoMin, adv.ProtoMax, LinkProtocol.MinVersion, LinkProtocol.Version));
             return;
         }
 
@@ -252,7 +252,7 @@ internal static class LinkClient
         // can enable.
         SendRaw(GallanexLink.LinkEnvelope.EncodeHello(new GallanexLink.HelloMsg
         {
-            ClientVersion = "0.12.1",
+            ClientVersion = GallanexPlugin.ModVersion,
             Features = GallanexFeatures.Offered(),
             Nonce = _nonce,
         }));
@@ -401,7 +401,7 @@ internal static class LinkClient
     private static void SendRaw(byte[] bytes)
     {
         // Every message to the server goes out through this one routed RPC, wrapped in a ZPackage.
-        ZRoutedRpc.instance.InvokeRoutedRPC("GALLANEX_C2S", new object[] { new ZPackage(bytes) });
+        ZRoutedRpc.instance.InvokeRoutedRPC(LinkProtocol.RpcToServer, new object[] { new ZPackage(bytes) });
     }
 
     // Token-bucket-in-a-window: at most MaxRequestsPerSecond per second.
