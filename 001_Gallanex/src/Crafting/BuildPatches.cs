@@ -40,7 +40,7 @@ internal static class BuildPatches
             var shared = CraftMath.SharedByName(piece.m_resources);
             var at = player.transform.position;
             return MenuMath.Shows(CraftMath.PieceNeeds(piece), CraftMath.Bag(player), name => ChestStock.Count(name, at),
-                name => shared.TryGetValue(name, out var s) && s.m_maxStackSize > 1, 32);
+                name => shared.TryGetValue(name, out var s) && s.m_maxStackSize > 1, GallanexLink.CraftReserveReq.MaxNeeds);
         }
     }
 }

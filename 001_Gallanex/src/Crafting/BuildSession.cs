@@ -134,7 +134,7 @@ internal static class BuildSession
         var lack = EscrowMath.Shortfall(required, bag);
         // More than 32 missing materials is treated like nothing to reserve, and follow-up
         // requests apply the same cap.
-        if (required.Count == 0 || lack.Count == 0 || lack.Count > 32)
+        if (required.Count == 0 || lack.Count == 0 || lack.Count > CraftReserveReq.MaxNeeds)
         {
             Idle(now);
             return;
@@ -186,7 +186,7 @@ internal static class BuildSession
             // What is still missing once the current ticket's held amounts and the bag are
             // counted.
             var follow = EscrowMath.NextShortfall(required, current.Held, bag);
-            if (follow.Count > 0 && follow.Count <= 32
+            if (follow.Count > 0 && follow.Count <= CraftReserveReq.MaxNeeds
                 && CraftMath.ChestsAppearToCover(follow, piece.m_resources, center))
                 Request(_next, follow, piece, key);
         }

@@ -197,7 +197,7 @@ namespace Gallanex.Crafting
 
             var lack = EscrowMath.Shortfall(CraftMath.RequiredNeeds(player, source, quality, multiplier), CraftMath.Bag(player));
             // Shortfalls of more than 32 names are left to the game without asking.
-            if (lack.Count == 0 || lack.Count > 32) return;   // enough in hand, or not practically coverable
+            if (lack.Count == 0 || lack.Count > CraftReserveReq.MaxNeeds) return;   // enough in hand, or not practically coverable
             if (!CraftMath.ChestsAppearToCover(lack, source, ChestStock.CenterFor(player, station)))
             {
                 // The chests cannot cover it either; when the bag alone falls

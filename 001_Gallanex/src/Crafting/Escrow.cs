@@ -121,7 +121,7 @@ namespace Gallanex.Crafting
             }
             // An empty list or more than 32 rows is refused too. Rows are not merged first, so
             // Wood 3 and Wood 2 count as two rows toward the limit.
-            if (request.Needs.Count == 0 || request.Needs.Count > 32)
+            if (request.Needs.Count == 0 || request.Needs.Count > CraftReserveReq.MaxNeeds)
             {
                 return false;
             }

@@ -118,16 +118,16 @@ namespace Gallanex.Crafting
                 // Example: required Wood 10 with 6 held leaves 4 for the bag. With 10 held nothing
                 // is owed and no row is added, so fromBag can end empty while the result is still
                 // true.
-                int fromChests = row.Value - Math.Min(cover, row.Value);
-                if (fromChests <= 0)
+                int owedByBag = row.Value - Math.Min(cover, row.Value);
+                if (owedByBag <= 0)
                 {
                     continue;
                 }
-                if (bag(row.Key) < fromChests)
+                if (bag(row.Key) < owedByBag)
                 {
                     return false;
                 }
-                fromBag.Add(new Need(row.Key, fromChests));
+                fromBag.Add(new Need(row.Key, owedByBag));
             }
             return true;
         }
@@ -143,10 +143,10 @@ namespace Gallanex.Crafting
             {
                 int cover = Held(currentHeld, item.Key);
                 int remaining = item.Value - Math.Min(cover, item.Value);
-                int stillNeeded = Math.Max(0, bag(item.Key) - remaining);
-                if (item.Value - stillNeeded > 0)
+                int bagLeftOver = Math.Max(0, bag(item.Key) - remaining);
+                if (item.Value - bagLeftOver > 0)
                 {
-                    missing.Add(new Need(item.Key, item.Value - stillNeeded));
+                    missing.Add(new Need(item.Key, item.Value - bagLeftOver));
                 }
             }
             return missing;

@@ -43,8 +43,8 @@ namespace Gallanex.Crafting
                     // The element's parent tells crafting from building. The inventory panel is
                     // checked first, so inHud is only true for elements outside it.
                     bool inPanel = gui != null && elementRoot.IsChildOf(gui.transform);
-                    Hud build = Hud.instance;
-                    bool inHud = !inPanel && build != null && elementRoot.IsChildOf(build.transform);
+                    Hud hud = Hud.instance;
+                    bool inHud = !inPanel && hud != null && elementRoot.IsChildOf(hud.transform);
                     // In the panel, only crafting rows count, and only while crafting from chests
                     // is live.
                     if (inPanel && (!craft || !CraftPatches.CraftLive())) return;
@@ -91,8 +91,7 @@ namespace Gallanex.Crafting
                     {
                         // Example: carried 4, held 3 and chests 8 make 15, which meets a need of
                         // 15, so the amount takes the FromChests colour.
-                        TMPro.TMP_Text amt = elementRoot.Find("res_amount").GetComponent<TMPro.TMP_Text>();
-                        amt.color = CraftPatches.FromChests;
+                        elementRoot.Find("res_amount").GetComponent<TMPro.TMP_Text>().color = CraftPatches.FromChests;
                     }
 
                     // The hint is appended after the existing tooltip text.

@@ -52,8 +52,7 @@ namespace Gallanex.Crafting
             }
             try
             {
-                bool enough;
-                if (ZNet.instance != null && !ZNet.instance.EnoughDiskSpaceAvailable(out enough))
+                if (ZNet.instance != null && !ZNet.instance.EnoughDiskSpaceAvailable(out _))
                 {
                     Gallanex.Link.LinkClient.Verbose(
                         "skipped the save after a craft from chests: not enough disk space");
