@@ -233,8 +233,7 @@ internal static class ChestSettings
             {
                 // The server's reply replaces local state, so the window shows what was stored and
                 // not what was asked for.
-                ContainerPrefsMsg saved = ContainerPrefsMsg.Read(body);
-                _prefs = saved;
+                _prefs = ContainerPrefsMsg.Read(body);
                 Say("Saved");
             }
             else

@@ -164,7 +164,7 @@ internal static class QuickStack
             if (nview == null || !nview.IsValid() || chest == null) continue;
             if (!HoldsAny(chest, names)) continue;
             // Squared distance is enough for ordering: chests at 2 m and 3 m sort as 4 and 9.
-            hits.Add(((((Component)container).transform.position - at).sqrMagnitude, container, nview));
+            hits.Add(((container.transform.position - at).sqrMagnitude, container, nview));
         }
         if (hits.Count == 0)
         {
@@ -325,14 +325,14 @@ internal static class QuickStack
     private static void StackInto(Step s)
     {
         Player player = Player.m_localPlayer;
-        Inventory from = s.Container.GetInventory();
+        Inventory chest = s.Container.GetInventory();
         // Ownership and use are checked again, since either can change between phases.
-        if (player == null || from == null || !s.NView.IsOwner() || s.Container.IsInUse()) { Finish(s); return; }
+        if (player == null || chest == null || !s.NView.IsOwner() || s.Container.IsInUse()) { Finish(s); return; }
         Running = true;
         int moved;
         // The finally block clears Running even if the stack throws, so the hotbar patch never
         // stays active.
-        try { moved = from.StackAll(player.GetInventory(), false); }
+        try { moved = chest.StackAll(player.GetInventory(), false); }
         finally { Running = false; }
         // Only chests that took at least one item count toward the toast and play the move effect.
         if (moved > 0)

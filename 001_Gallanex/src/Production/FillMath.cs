@@ -114,7 +114,7 @@ namespace Gallanex.Production
                 // Each chest line is capped at 65535 as well as at the remaining room. For
                 // example, room 10 with bag Copper 4 and chests Copper 20 plans bag Copper 4 and
                 // chests Copper 6.
-                int amount = Math.Min(left, Math.Min(65535, Math.Max(0, inChests(token))));
+                int amount = Math.Min(left, Math.Min(ushort.MaxValue, Math.Max(0, inChests(token))));
                 if (amount > 0)
                 {
                     plan.FromChests.Add(new Need(token, amount));
@@ -139,7 +139,7 @@ namespace Gallanex.Production
 
         public static List<Need> FirstUnits(IReadOnlyList<Need> list, int units)
         {
-            List<Need> rest = new List<Need>();
+            List<Need> first = new List<Need>();
             int left = Math.Max(0, units);
             foreach (Need need in list)
             {
@@ -151,11 +151,11 @@ namespace Gallanex.Production
                 int amount = Math.Min(left, need.Amount);
                 if (amount > 0)
                 {
-                    rest.Add(new Need(need.Item, amount));
+                    first.Add(new Need(need.Item, amount));
                     left -= amount;
                 }
             }
-            return rest;
+            return first;
         }
 
         /// <summary>Units that arrived, counted from what the station holds.</summary>

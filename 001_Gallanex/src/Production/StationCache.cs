@@ -110,8 +110,6 @@ namespace Gallanex.Production
             e.NextAsk = now + RetrySeconds;
             var req = new QueryStationsReq { Mode = (byte)StationSelect.Ids };
             req.Ids.Add(id);
-            // The callback writes its timing to this captured entry object.
-            Entry ask = e;
             bool sent = LinkClient.Request(
                 Op.QueryStations,
                 req.Write,
@@ -120,7 +118,7 @@ namespace Gallanex.Production
                     if (status != Status.Ok || body == null)
                     {
                         // Back off a little instead of trying again on the spot.
-                        ask.NextAsk = Time.unscaledTime + BackoffSeconds;
+                        e.NextAsk = Time.unscaledTime + BackoffSeconds;
                         return;
                     }
                     bool found = false;
@@ -134,8 +132,8 @@ namespace Gallanex.Production
                     // Asked, and not on the list: held back far longer than a failed reply.
                     if (!found)
                     {
-                        ask.NotTracked = true;
-                        ask.NextAsk = Time.unscaledTime + NotTrackedSeconds;
+                        e.NotTracked = true;
+                        e.NextAsk = Time.unscaledTime + NotTrackedSeconds;
                     }
                 },
                 null);

@@ -70,7 +70,7 @@ internal static class StationText
     public static string Ago(ushort seconds)
     {
         // The largest ushort, 65535, reads as "never".
-        if (seconds == 65535) return "never";
+        if (seconds == ushort.MaxValue) return "never";
         // Integer division throughout. 150 gives "2 min". 5400 gives 90 minutes, which is not
         // under 90, so it reads "1 h". The largest other value, 65534, reads "18 h".
         if (seconds < 90) return seconds + " s";

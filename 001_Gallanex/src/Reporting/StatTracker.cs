@@ -172,7 +172,7 @@ namespace Gallanex.Reporting
                 if (!ok) continue;
                 // The length check comes after the filter, so only kept characters count toward
                 // the 32; the final Trim can make the result shorter still.
-                if (text.Length >= 32) break;
+                if (text.Length >= ReportStatsReq.MaxSkillBytes) break;
                 text.Append(c);
             }
             return text.ToString().Trim();
@@ -203,7 +203,7 @@ namespace Gallanex.Reporting
             }
             // The sum is clamped to 65535 before its ushort cast; topLevel is at most 100, so its
             // cast cannot overflow.
-            return new SkillSummary(top, (ushort)topLevel, (ushort)Math.Min(sum, 65535L));
+            return new SkillSummary(top, (ushort)topLevel, (ushort)Math.Min(sum, ushort.MaxValue));
         }
     }
 }

@@ -98,7 +98,7 @@ namespace Gallanex.Vacuum
             // Scans from the front until 16 ids are gathered. Ids whose ZDO is gone, or no longer
             // owned here, are still counted in taken and discarded. With 20 queued and 4 of them
             // lost, 16 are sent and the queue empties.
-            while (taken < Pending.Count && req.Ids.Count < 16)
+            while (taken < Pending.Count && req.Ids.Count < VacuumNudgeReq.MaxIds)
             {
                 ZDOID id = Pending[taken++];
                 ZDO zdo = ZDOMan.instance != null ? ZDOMan.instance.GetZDO(id) : null;

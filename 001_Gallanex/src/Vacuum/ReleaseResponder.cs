@@ -134,11 +134,11 @@ namespace Gallanex.Vacuum
                 }
 
                 // Ownership goes to the server peer, and the object is pushed to it at once.
-                long shaman = server.m_uid;
+                long serverUid = server.m_uid;
                 // The revisions below are read after SetOwner and the push, so they are the
                 // object's values at the moment of release.
-                zdo.SetOwner(shaman);
-                man.ForceSendZDO(shaman, zdo.m_uid);
+                zdo.SetOwner(serverUid);
+                man.ForceSendZDO(serverUid, zdo.m_uid);
 
                 answer.OwnerRevision = zdo.OwnerRevision;
                 answer.DataRevision = zdo.DataRevision;
