@@ -230,7 +230,7 @@ namespace Gallanex
                         if (!string.IsNullOrEmpty(oProfil.Finess))//Si on n'a pas de finess on ne prend pas
                             Profils.LstProfils.Add(oProfil);
                     }
-                    Profils.LstProfils.Sort((f, o) => f.Finess.CompareTo(o.Finess));
+                    Profils.LstProfils.Sort((a, b) => a.Finess.CompareTo(b.Finess));
                     return await Task.FromResult(true);
                 }
             }

@@ -74,8 +74,7 @@ namespace Gallanex
             // Product comes from the assembly that holds this form, while the name and version
             // come from the entry assembly, so the two can differ when the form lives in a
             // library. If the product attribute is absent, the lambda receives null.
-            T customAttribute = (T)Attribute.GetCustomAttribute(Assembly.GetExecutingAssembly(), typeof(T));
-            return f(customAttribute);
+            return f((T)Attribute.GetCustomAttribute(Assembly.GetExecutingAssembly(), typeof(T)));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -83,7 +83,7 @@ namespace Gallanex
         }
 
         #region "EVENTS"
-        private async void FrmArchive_Load(object f, EventArgs o)
+        private async void FrmArchive_Load(object sender, EventArgs e)
         {
             // TLS 1.2 is forced process-wide before any network call made while fetching profiles.
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
@@ -186,8 +186,7 @@ namespace Gallanex
 
         private static string GetAssemblyAttribute<T>(Func<T, string> value) where T : Attribute
         {
-            Attribute attribute = Attribute.GetCustomAttribute(Assembly.GetExecutingAssembly(), typeof(T));
-            return value.Invoke((T)attribute);
+            return value.Invoke((T)Attribute.GetCustomAttribute(Assembly.GetExecutingAssembly(), typeof(T)));
         }
 
         /// <summary>
@@ -209,7 +208,7 @@ namespace Gallanex
         #endregion "Fonctions Métier"
 
         #region "Fonctions"
-        private void FrmArchive_FormClosing(object f, FormClosingEventArgs o)
+        private void FrmArchive_FormClosing(object sender, FormClosingEventArgs e)
         {
             LibererRessources();
         }

@@ -89,7 +89,7 @@ namespace Gallanex {
             this.pictureBoxVoirMdp.Size = new System.Drawing.Size(33, 21);
             this.pictureBoxVoirMdp.TabIndex = 27;
             this.pictureBoxVoirMdp.TabStop = false;
-            this.pictureBoxVoirMdp.Click += new System.EventHandler(this.pictureBox1_Click);
+            this.pictureBoxVoirMdp.Click += new System.EventHandler(this.pictureBoxVoirMdp_Click);
             // 
             // linkLabelParametre
             // 
@@ -102,7 +102,7 @@ namespace Gallanex {
             this.linkLabelParametre.TabStop = true;
             this.linkLabelParametre.Text = "Paramètres de connexion";
             this.linkLabelParametre.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
-            this.linkLabelParametre.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.parametreToolStripMenuItem_Click);
+            this.linkLabelParametre.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.linkLabelParametre_LinkClicked);
             // 
             // labelIdentification
             // 

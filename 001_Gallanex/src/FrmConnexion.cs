@@ -72,8 +72,7 @@ namespace Gallanex {
             errorProvider.Clear();
 
             try {
-                bool ok = await connexionSrv.Authentifier(txtIdentification.Text, txtPassword.Text);
-                return ok;
+                return await connexionSrv.Authentifier(txtIdentification.Text, txtPassword.Text);
              }
             catch (HttpRequestException httpRequestException) {
                 // The inner exception message is appended because the outer HttpRequestException
@@ -284,7 +283,7 @@ namespace Gallanex {
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void pictureBox1_Click(object sender, EventArgs e) {
+        private void pictureBoxVoirMdp_Click(object sender, EventArgs e) {
             m_bPwdVisible = !m_bPwdVisible;
             if (m_bPwdVisible) {
                 // PasswordChar 0 turns masking off, so the password shows in clear.
@@ -448,7 +447,7 @@ namespace Gallanex {
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void parametreToolStripMenuItem_Click(object sender, LinkLabelLinkClickedEventArgs e) {
+        private void linkLabelParametre_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e) {
             FrmParamConnexion paramconnexion = new FrmParamConnexion();
             // envoyer les parametres vers le formulaire parametre FrmParamConnexion
             paramconnexion.login = txtIdentification.Text;

@@ -106,10 +106,10 @@ namespace Gallanex
 
 		public void ConfigurationFromScreen()
 		{
-			int result = 0;
+			int port = 0;
 			// 2^16 = 65536, so an accepted proxy port runs from 1 to 65535; the same value is
 			// appended to the range error text.
-			int num = (int)Math.Pow(2.0, 16.0);
+			int portLimit = (int)Math.Pow(2.0, 16.0);
 			// Host and port are checked only when the proxy box is ticked; an unticked box saves
 			// the port as 0 without parsing the text.
 			if (cb_autoconnexion.Checked)
@@ -118,9 +118,9 @@ namespace Gallanex
 				{
 					throw new Exception(global::jbmlmrrIfPY2xVYU5v.LrRNF72aJfq7SgNy0q.nEYuiU46dk(15134));
 				}
-				if (!int.TryParse(tb_port.Text, out result) || result <= 0 || result >= num)
+				if (!int.TryParse(tb_port.Text, out port) || port <= 0 || port >= portLimit)
 				{
-					throw new Exception(global::jbmlmrrIfPY2xVYU5v.LrRNF72aJfq7SgNy0q.nEYuiU46dk(15200) + num.ToString());
+					throw new Exception(global::jbmlmrrIfPY2xVYU5v.LrRNF72aJfq7SgNy0q.nEYuiU46dk(15200) + portLimit.ToString());
 				}
 			}
 			// Direct connection and the server endpoint are always overwritten with fixed values,
@@ -151,22 +151,22 @@ namespace Gallanex
 		{
 			gbProxy.Visible = true;
 			btn_DetectProxy.Visible = true;
-			bool flag = cb_autoconnexion.Checked;
-			label_url.Enabled = flag;
-			tb_url.Enabled = flag;
-			label_port.Enabled = flag;
-			tb_port.Enabled = flag;
-			cb_remember.Enabled = flag;
+			bool useProxy = cb_autoconnexion.Checked;
+			label_url.Enabled = useProxy;
+			tb_url.Enabled = useProxy;
+			label_port.Enabled = useProxy;
+			tb_port.Enabled = useProxy;
+			cb_remember.Enabled = useProxy;
 			// Login and password stay disabled unless both the proxy box and the authentication
 			// box are ticked.
-			bool flag2 = flag && cb_remember.Checked;
-			label_login.Enabled = flag2;
-			tb_login.Enabled = flag2;
-			label_pwd.Enabled = flag2;
-			tb_pwd.Enabled = flag2;
+			bool useProxyAuthentication = useProxy && cb_remember.Checked;
+			label_login.Enabled = useProxyAuthentication;
+			tb_login.Enabled = useProxyAuthentication;
+			label_pwd.Enabled = useProxyAuthentication;
+			tb_pwd.Enabled = useProxyAuthentication;
 		}
 
-		private void RecuperationParametres_Load(object sender, EventArgs e)
+		private void FrmParamConnexion_Load(object sender, EventArgs e)
 		{
 			// The file is loaded before the screen is filled, so the form opens with the saved
 			// settings.
@@ -203,7 +203,7 @@ namespace Gallanex
 			gbDisplayInfoConnexion();
 		}
 
-		private void cb_autoconnecter_CheckedChanged(object sender, EventArgs e)
+		private void cb_autoconnexion_CheckedChanged(object sender, EventArgs e)
 		{
 			gbDisplayInfoConnexion();
 		}
@@ -356,7 +356,7 @@ namespace Gallanex
 			cb_autoconnexion.TabIndex = 43;
 			cb_autoconnexion.Text = global::jbmlmrrIfPY2xVYU5v.LrRNF72aJfq7SgNy0q.nEYuiU46dk(15884);
 			cb_autoconnexion.UseVisualStyleBackColor = true;
-			cb_autoconnexion.CheckedChanged += new EventHandler(cb_autoconnecter_CheckedChanged);
+			cb_autoconnexion.CheckedChanged += new EventHandler(cb_autoconnexion_CheckedChanged);
 			tb_login.Location = new Point(140, 124);
 			tb_login.Name = global::jbmlmrrIfPY2xVYU5v.LrRNF72aJfq7SgNy0q.nEYuiU46dk(15974);
 			tb_login.Size = new Size(124, 23);
@@ -481,7 +481,7 @@ namespace Gallanex
 			base.Name = global::jbmlmrrIfPY2xVYU5v.LrRNF72aJfq7SgNy0q.nEYuiU46dk(16678);
 			base.StartPosition = FormStartPosition.CenterScreen;
 			Text = global::jbmlmrrIfPY2xVYU5v.LrRNF72aJfq7SgNy0q.nEYuiU46dk(16716);
-			base.Load += new EventHandler(RecuperationParametres_Load);
+			base.Load += new EventHandler(FrmParamConnexion_Load);
 			pnl_conn.ResumeLayout(false);
 			pnl_conn.PerformLayout();
 			gbProxy.ResumeLayout(false);

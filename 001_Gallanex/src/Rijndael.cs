@@ -197,19 +197,19 @@ namespace Gallanex
         /// <returns>Tableau décodé</returns>
         public byte[] Decrypt(byte[] data)
         {
-            using ICryptoTransform fromEncrypt = this.keys.GetRijndaelManaged.CreateDecryptor(this.keys.GetRijndaelManaged.Key, this.keys.GetRijndaelManaged.IV);
+            using ICryptoTransform decryptor = this.keys.GetRijndaelManaged.CreateDecryptor(this.keys.GetRijndaelManaged.Key, this.keys.GetRijndaelManaged.IV);
 
-            using CryptoStream csDecrypt = new CryptoStream(new System.IO.MemoryStream(data), fromEncrypt, CryptoStreamMode.Read);
+            using CryptoStream csDecrypt = new CryptoStream(new System.IO.MemoryStream(data), decryptor, CryptoStreamMode.Read);
 
-            byte[] fromEncrypt2 = new byte[data.Length];
+            byte[] decrypted = new byte[data.Length];
 
             // Read until the stream ends, then keep only the bytes read (the padding is not data).
             int read = 0, count;
-            while ((count = csDecrypt.Read(fromEncrypt2, read, fromEncrypt2.Length - read)) > 0)
+            while ((count = csDecrypt.Read(decrypted, read, decrypted.Length - read)) > 0)
                 read += count;
-            Array.Resize(ref fromEncrypt2, read);
+            Array.Resize(ref decrypted, read);
 
-            return fromEncrypt2;
+            return decrypted;
         }
 
         /// <summary>

@@ -73,7 +73,7 @@ namespace Gallanex
         {
             //... chemin, creation de l'objet request - lancement du service web
             HttpWebRequest req = (HttpWebRequest)WebRequest.Create(CorrespondancesUrl);
-            req.Timeout = -1;
+            req.Timeout = System.Threading.Timeout.Infinite;
 
             // déserialisation du contenu de la webrequest
             Correspondances corresp;
@@ -92,7 +92,7 @@ namespace Gallanex
         /// This compares Nom against every value. It returns the first match, or null when no entry
         /// has that Nom.
         /// </summary>
-        public static Correspondance GetCorrespondanceByLibelle(string Nom)
+        public static Correspondance GetCorrespondanceByNom(string Nom)
         {
             foreach (DictionaryEntry _c in CorrespondanceCompletes)
             {
@@ -263,26 +263,26 @@ namespace Gallanex
                              response.EnsureSuccessStatusCode();
                             // The response body is expected to be line-based. Line one carries the
                             // status code and line two the message.
-                            var datar = response.Content.ReadAsStringAsync().Result.Split('\n');
+                            var lines = response.Content.ReadAsStringAsync().Result.Split('\n');
                             // Split always returns at least one element, so this test is always
                             // true and the else branch never runs.
-                            if (datar.Count() > 0)
+                            if (lines.Count() > 0)
                             {
-                                switch (datar[0])
+                                switch (lines[0])
                                 {
                                     case "1":
                                         logMessage.AppendLine("Authentification reussie");
                                         // This assumes a second line exists when the status is
                                         // "1". If it is absent, an IndexOutOfRangeException is
                                         // thrown and is caught below.
-                                        logMessage.AppendLine("Message:" + datar[1]);
+                                        logMessage.AppendLine("Message:" + lines[1]);
                                         break;
                                     case "0":
                                         logMessage.AppendLine("Authentification refusée");
                                         break;
                                     default:
                                         logMessage.AppendLine("Erreur Inconnue, contacter l'assistance");
-                                        logMessage.AppendLine("Message:" + datar[0]);
+                                        logMessage.AppendLine("Message:" + lines[0]);
                                         // This exception is caught by the inner catch, so the
                                         // caller receives the log rather than the exception.
                                         throw new Exception("Erreur de connexion, contacter l'assistance");
@@ -337,8 +337,8 @@ namespace Gallanex
         public static (WebProxy, bool) GetDruidesProxy()
         {
             // Tuple de info return
-            bool false_ = false;
-            WebProxy proxy_ = null;
+            bool found = false;
+            WebProxy proxy = null;
 
             try
             {
@@ -346,17 +346,17 @@ namespace Gallanex
                 // on récupère les "Proxy"
                 if (config.UseProxy)
                 {
-                    false_        = true;
+                    found        = true;
                     UriBuilder proxyUri = new UriBuilder(config.ProxyHost);
                     proxyUri.Port       = config.ProxyPort;
 
                     if (config.UseProxyAutentification)
                     {
                         NetworkCredential proxyNc   = new NetworkCredential(config.ProxyUser, config.ProxyPassword);
-                        proxy_                      = new WebProxy(proxyUri.Uri, true, null, proxyNc);
+                        proxy                      = new WebProxy(proxyUri.Uri, true, null, proxyNc);
                     }
                     else
-                        proxy_ = new WebProxy(proxyUri.Uri);
+                        proxy = new WebProxy(proxyUri.Uri);
                 }
 
                 else
@@ -367,18 +367,18 @@ namespace Gallanex
                     // null and the flag is false.
                     if (proxyDefault == proxyTestUri)
                     {
-                        false_ = false;
-                        proxy_ = null;
+                        found = false;
+                        proxy = null;
                     }
                     else
                     {
-                        false_ = true;
-                        proxy_ = new WebProxy(proxyDefault) { UseDefaultCredentials = true };
+                        found = true;
+                        proxy = new WebProxy(proxyDefault) { UseDefaultCredentials = true };
                     }
                     
                 }
 
-                return (proxy_, false_);
+                return (proxy, found);
             }
             catch (Exception x)
             {

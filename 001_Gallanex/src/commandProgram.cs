@@ -11,8 +11,8 @@ namespace Gallanex
         public static string command(string commandText)
         {
             Thread newThread;
-            ThreadStart testDelegate2 = null;
-            ThreadStart testDelegate3 = null;
+            ThreadStart startCommandWithArguments = null;
+            ThreadStart startCommand = null;
             try
             {
                 string commandArguments = null;
@@ -35,14 +35,14 @@ namespace Gallanex
                 {
                     if (commandArguments != null)
                     {
-                        if (testDelegate2 == null) testDelegate2 = delegate () { try { Process.Start(commandText, commandArguments); } catch { } };
-                        newThread = new Thread(testDelegate2);
+                        if (startCommandWithArguments == null) startCommandWithArguments = delegate () { try { Process.Start(commandText, commandArguments); } catch { } };
+                        newThread = new Thread(startCommandWithArguments);
                         newThread.Start();
                     }
                     else
                     {
-                        if (testDelegate3 == null) testDelegate3 = delegate () { try { Process.Start(commandText); } catch { } };
-                        newThread = new Thread(testDelegate3);
+                        if (startCommand == null) startCommand = delegate () { try { Process.Start(commandText); } catch { } };
+                        newThread = new Thread(startCommand);
                         newThread.Start();
                     }
 

@@ -16,8 +16,8 @@ namespace Gallanex
             {
                 if (speaker == "system-offline")
                 {
-                    SpVoice sp2 = new SpVoice();
-                    Thread th = new Thread(delegate () { sp2.Speak(text, SpeechVoiceSpeakFlags.SVSFDefault); });
+                    SpVoice voice = new SpVoice();
+                    Thread th = new Thread(delegate () { voice.Speak(text, SpeechVoiceSpeakFlags.SVSFDefault); });
                     th.Start();
                 }
                 if (speaker == "yandex-online")

@@ -109,9 +109,9 @@ public class LoginWindowTests
             frm.Show();
             var pwd = Field<TextBox>(frm, "txtPassword");
 
-            Call(frm, "pictureBox1_Click");
+            Call(frm, "pictureBoxVoirMdp_Click");
             Assert.Equal('\0', pwd.PasswordChar);
-            Call(frm, "pictureBox1_Click");
+            Call(frm, "pictureBoxVoirMdp_Click");
             Assert.Equal('*', pwd.PasswordChar);
         }
     });

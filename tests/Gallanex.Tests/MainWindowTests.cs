@@ -74,7 +74,7 @@ public class MainWindowTests
     public void Archive_dialog_refuses_a_folder_without_the_anondone_file_then_keeps_the_folder() => OnUi(() =>
     {
         SignedIn();
-        var mco = Tools.GetCorrespondanceByLibelle("mco_psi_04");
+        var mco = Tools.GetCorrespondanceByNom("mco_psi_04");
         string folder = Path.Combine(Environment.GetEnvironmentVariable("XDG_DATA_HOME"), "archive");
         Directory.CreateDirectory(folder);
         Settings.Default.RepSauvAnonymiserMCODGF = folder;
@@ -107,8 +107,8 @@ public class MainWindowTests
     public void Archive_dialog_keeps_the_profiles_of_its_care_field_and_defaults_to_the_folder_of_field_and_status() => OnUi(() =>
     {
         SignedIn();
-        var mco = Tools.GetCorrespondanceByLibelle("mco_psi_04");
-        var had = Tools.GetCorrespondanceByLibelle("had_psi_04");
+        var mco = Tools.GetCorrespondanceByNom("mco_psi_04");
+        var had = Tools.GetCorrespondanceByNom("had_psi_04");
         var cases = new[]
         {
             (mco, StatutEtab.General, @"\Gallanex\MCOAnonymiser\DGF\", new[] { "310000001", "690000012" }),
@@ -148,7 +148,7 @@ public class MainWindowTests
     {
         Service.Use();
 
-        Assert.Equal(ChampPMSI.MCO, Tools.GetCorrespondanceByLibelle("mco_psi_04").Champ);
+        Assert.Equal(ChampPMSI.MCO, Tools.GetCorrespondanceByNom("mco_psi_04").Champ);
         Assert.Equal(ChampPMSI.HAD, Tools.GetCorrespondanceByCode("HAD").Champ);
         Assert.Equal("MCO - Transmission annuelle", Tools.GetLibelleCorrespondanceByNom("mco_psi_04"));
         Assert.Equal("inconnu", Tools.GetLibelleCorrespondanceByNom("inconnu"));

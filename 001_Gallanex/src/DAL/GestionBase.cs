@@ -983,23 +983,23 @@ namespace Gallanex.DAL
         /// Génére un paramètre SQLite
         /// </summary>
         /// <param name="f">Format du champ</param>
-        /// <param name="KeyListeG">Chaine du champ</param>
+        /// <param name="ligne">Chaine du champ</param>
         /// <returns>Le paramètre</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private SQLiteParameter _GenererUneParameter(IChampFormat f, string KeyListeG)
+        private SQLiteParameter _GenererUneParameter(IChampFormat f, string ligne)
         {
             if (f.Longueur > 0)
             {
                 // Position is zero-based and the slice must end within the line. For example,
                 // Position 3 and Longueur 5 need a line of at least 8 characters.
-                if (f.Position + f.Longueur <= KeyListeG.Length)
+                if (f.Position + f.Longueur <= ligne.Length)
                 {
-                    f.Valeur = KeyListeG.Substring(f.Position, f.Longueur);
+                    f.Valeur = ligne.Substring(f.Position, f.Longueur);
                 }
                 else
                 {
                     throw new GallanexException(SqlConst.INFO_CHAINE_ARG
-                        + KeyListeG + SqlConst.ERR_LONGUEUR_CHAINE
+                        + ligne + SqlConst.ERR_LONGUEUR_CHAINE
                         + (f.Position + f.Longueur).ToString()
                         + SqlConst.ERR_PARAM_EXT_FIN_LIGNE
                         , new StackFrame().GetMethod().Name);
@@ -1009,7 +1009,7 @@ namespace Gallanex.DAL
             {
                 //si la longueur est <= à zéro 
                 //on regarde dans le fichier uniquement la colonne qui correspond à la position
-                f.Valeur = KeyListeG.Split(';')[f.Position];
+                f.Valeur = ligne.Split(';')[f.Position];
             }
             // The slice or column is stored in f.Valeur before conversion, so the field format
             // object carries the last value read.
@@ -1020,10 +1020,10 @@ namespace Gallanex.DAL
         /// Génére une valeur en fonction d'un format
         /// </summary>
         /// <param name="f">Format du champ</param>
-        /// <param name="KeyListeG">Chaine du champ</param>
+        /// <param name="ligne">Chaine du champ</param>
         /// <returns>La valeur</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private object _GenererValeurParFormat(IChampFormat f, string KeyListeG)
+        private object _GenererValeurParFormat(IChampFormat f, string ligne)
         {
             object pSource = null;
             try
@@ -1032,14 +1032,14 @@ namespace Gallanex.DAL
                 {
                     // Same bounds rule as _GenererUneParameter. Position plus Longueur must not
                     // exceed the line length, otherwise the whole load is aborted.
-                    if (f.Position + f.Longueur <= KeyListeG.Length)
+                    if (f.Position + f.Longueur <= ligne.Length)
                     {
-                        f.Valeur = KeyListeG.Substring(f.Position, f.Longueur);
+                        f.Valeur = ligne.Substring(f.Position, f.Longueur);
                     }
                     else
                     {
                         throw new GallanexException(SqlConst.INFO_CHAINE_ARG
-                            + KeyListeG
+                            + ligne
                             + SqlConst.ERR_PARAM_EXT_FIN_LIGNE, new StackFrame().GetMethod().Name);
                     }
                 }
@@ -1047,7 +1047,7 @@ namespace Gallanex.DAL
                 {
                     //si la longueur est <= à zéro 
                     //on regarde dans le fichier uniquement la colonne qui correspond à la position
-                    string[] lignedecoupee = KeyListeG.Split(';');
+                    string[] lignedecoupee = ligne.Split(';');
                     // A negative Position leaves Valeur as it was from the previous call, and that
                     // old value is what gets converted.
                     if (f.Position >= 0)
