@@ -242,13 +242,13 @@ namespace Gallanex
         {
             base.SkillUseSingle(SkillD, Targets);
             BattleSystem.instance.AllyTeam.Draw(2);
-            foreach (BattleChar BChar in BattleSystem.instance.AllyList)
+            foreach (BattleChar ally in BattleSystem.instance.AllyList)
             {
-                if (BChar.Info.KeyData == "Gallanex")
+                if (ally.Info.KeyData == "Gallanex")
                 {
                     // Only the first ally with the key "Gallanex" gets the added copy, because the
                     // loop breaks after it.
-                    Skill S1 = Skill.TempSkill("S_Gallanex_0", BChar, BChar.MyTeam);
+                    Skill S1 = Skill.TempSkill("S_Gallanex_0", ally, ally.MyTeam);
                     S1.isExcept = true;
                     BattleSystem.instance.AllyTeam.Add(S1, true);
                     break;

@@ -77,8 +77,7 @@ namespace Gallanex
         }
         public override string DescExtended()
         {
-            var a = base.DescExtended().Replace("&a", StackNum.ToString());
-            return a;
+            return base.DescExtended().Replace("&a", StackNum.ToString());
         }
         public void DamageTake(BattleChar User, int Dmg, bool Cri, ref bool resist, bool NODEF = false, bool NOEFFECT = false, BattleChar Target = null)
         {

@@ -18,8 +18,6 @@ namespace Gallanex
 
         public override void SkillUseSingle(Skill SkillD, List<BattleChar> Targets)
         {
-            var list = new List<Skill>();
-
             var skillDataList = new List<GDESkillData>();
 
             // If no skill data matches, the list is empty and Random() has nothing to pick.

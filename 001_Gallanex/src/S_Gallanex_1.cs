@@ -119,8 +119,7 @@ namespace Gallanex
     {
         public override string DescExtended()
         {
-            var a = base.DescExtended().Replace("&a", (StackNum * 2).ToString());
-            return a;
+            return base.DescExtended().Replace("&a", (StackNum * 2).ToString());
         }
         public void Turn()
         {

@@ -14,8 +14,7 @@ namespace Gallanex
     {
         public override string DescExtended()
         {
-            var a = base.DescExtended().Replace("&a", ((int)(Usestate_L.GetStat.reg * 0.5f)).ToString());
-            return a;
+            return base.DescExtended().Replace("&a", ((int)(Usestate_L.GetStat.reg * 0.5f)).ToString());
         }
         public void DamageTake(BattleChar User, int Dmg, bool Cri, ref bool resist, bool NODEF = false, bool NOEFFECT = false, BattleChar Target = null)
         {

@@ -163,8 +163,7 @@ namespace Gallanex
     {
         public override string DescExtended()
         {
-            var a = base.DescExtended().Replace("&a", ((int)(Usestate_L.GetStat.reg * 0.3f)).ToString());
-            return a;
+            return base.DescExtended().Replace("&a", ((int)(Usestate_L.GetStat.reg * 0.3f)).ToString());
         }
         public override void BuffStat()
         {
@@ -263,8 +262,7 @@ namespace Gallanex
         {
             base.SkillUseSingle(SkillD, Targets);
 
-            var list = ((BattleTeam)BattleSystem.instance.EnemyTeam).AliveChars;
-            foreach(BattleChar battleChar in list)
+            foreach(BattleChar battleChar in ((BattleTeam)BattleSystem.instance.EnemyTeam).AliveChars)
             {
                 // Each living enemy takes 10 times reg: reg 50 gives 500.
                 battleChar.Damage(BChar, (int)(BChar.GetStat.reg * 10 ), false, true, false, 0, false, false, false);
@@ -290,8 +288,7 @@ namespace Gallanex
         {
             base.SkillUseSingle(SkillD, Targets);
             BattleSystem.instance.AllyTeam.Add(Skill.TempSkill("S_Gallanex_Rare_2", BChar, BChar.MyTeam));
-            var list = BattleSystem.instance.AllyTeam.AliveChars;
-            foreach (BattleChar battleChar in list)
+            foreach (BattleChar battleChar in BattleSystem.instance.AllyTeam.AliveChars)
             {
                 battleChar.Damage(BChar, 1, false, false, false, 0, false, false, false);
             }
