@@ -23,8 +23,7 @@ namespace RALRARIA
 
         private void OnDestroy()
         {
-            bool flag = Gallanex_CharacterModPlugin.harmony != null;
-            if (flag)
+            if (Gallanex_CharacterModPlugin.harmony != null)
             {
                 // Undoes the patches when the plugin object is destroyed.
                 Gallanex_CharacterModPlugin.harmony.UnpatchSelf();
@@ -48,7 +47,7 @@ namespace RALRARIA
         /// <summary>
         /// The instance id matches GUID, and UnpatchSelf removes only patches made under this id.
         /// </summary>
-        private static readonly Harmony harmony = new Harmony("Gallanex_CharacterMod");
+        private static readonly Harmony harmony = new Harmony(GUID);
         public static Dictionary<string, Texture2D> texDict;
         public static string RubyKey = "Gallanex";
         public static int count = -1;
@@ -60,8 +59,7 @@ namespace RALRARIA
             [HarmonyPostfix]
             private static void IsFemale_Postfix(ref bool __result, string Key)
             {
-                bool flag = Key == "Gallanex";
-                if (flag)
+                if (Key == "Gallanex")
                 {
                     // Runs after the game's IsFemale, so only the Key "Gallanex" is forced to true;
                     // every other key keeps the game's own answer.

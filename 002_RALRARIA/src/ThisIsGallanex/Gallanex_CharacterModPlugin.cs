@@ -6,7 +6,7 @@ using UnityEngine;
 
 namespace ThisIsGallanex
 {
-    [BepInPlugin("Gallanex_CharacterMod", "Gallanex_CharacterMod", "1.0.0")]
+    [BepInPlugin(GUID, GUID, version)]
     [BepInProcess("ChronoArk.exe")]
     public class Gallanex_CharacterModPlugin : BaseUnityPlugin
     {
@@ -44,7 +44,7 @@ namespace ThisIsGallanex
         /// Created once as a static field with the same ID as the plugin GUID, so PatchAll and
         /// UnpatchSelf act on the same Harmony instance and remove only this plugin's patches.
         /// </summary>
-        private static readonly Harmony harmony = new Harmony("Gallanex_CharacterMod");
+        private static readonly Harmony harmony = new Harmony(GUID);
 
         public static Dictionary<string, Texture2D> texDict;
         public static string RubyKey = "Gallanex";
