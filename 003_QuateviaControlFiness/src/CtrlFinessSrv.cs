@@ -412,7 +412,7 @@ namespace Quatevia.ControlFiness
                 // Rows only exist after decrypting. Encoding.Default is the system ANSI code page
                 // on .NET Framework, so the file must be written in that code page.
                 sr = new StreamReader(nomCheminRefFiness, System.Text.Encoding.Default);
-                String content = (String)sr.ReadToEnd();//Lit le fichier en entier
+                String content = sr.ReadToEnd();//Lit le fichier en entier
                 sr.Close();
 
                 //Decrypt
@@ -700,12 +700,10 @@ namespace Quatevia.ControlFiness
         /// Methode permettant de nettoyer les colonnes de l'enregistrement Ligne et de reconstruire la ligne.
         /// </summary>
         /// <param name="Ligne">Tableau de chaine de caractère dont chaque colonne est nettoyée.</param>
-        /// <param name="modeEss">Ligne reconstruite avec le délimiteur.</param>
-        private void FormaterLigne(ref string[] Ligne, ref string modeEss)
+        /// <param name="ligneReconstruite">Ligne reconstruite avec le délimiteur.</param>
+        private void FormaterLigne(ref string[] Ligne, ref string ligneReconstruite)
         {
                 
-             string[] strValEssTemp;
-
              try
              {
                  for (int j = 0; j < Ligne.Length; j++)
@@ -738,18 +736,17 @@ namespace Quatevia.ControlFiness
                  }
                  // The line is rebuilt from null. Concatenating null with a string in C# gives the
                  // string, so the first column does not start with anything extra.
-                 modeEss = null;
+                 ligneReconstruite = null;
 
-                 strValEssTemp = Ligne;
-                 foreach (var str in strValEssTemp)
+                 foreach (var str in Ligne)
                  {
                      //ajout du caractére convient pour construire le RSS au final
-                     modeEss += str + CtrlFConstantes.CAR_DELIMITEUR;
+                     ligneReconstruite += str + CtrlFConstantes.CAR_DELIMITEUR;
                  }
                  // A delimiter is appended after every column, and the last one is dropped here.
                  // For example, columns "a" and "b" give "a", delimiter, "b". Split always returns
                  // at least one element, so the string is never empty at this point.
-                 modeEss = modeEss.Remove(modeEss.Length - 1, 1);
+                 ligneReconstruite = ligneReconstruite.Remove(ligneReconstruite.Length - 1, 1);
             }
             catch (Exception ex)
             {
