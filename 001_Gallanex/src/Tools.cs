@@ -346,14 +346,14 @@ namespace Gallanex
                 // on récupère les "Proxy"
                 if (config.UseProxy)
                 {
-                    found        = true;
+                    found         = true;
                     UriBuilder proxyUri = new UriBuilder(config.ProxyHost);
                     proxyUri.Port       = config.ProxyPort;
 
                     if (config.UseProxyAutentification)
                     {
                         NetworkCredential proxyNc   = new NetworkCredential(config.ProxyUser, config.ProxyPassword);
-                        proxy                      = new WebProxy(proxyUri.Uri, true, null, proxyNc);
+                        proxy                       = new WebProxy(proxyUri.Uri, true, null, proxyNc);
                     }
                     else
                         proxy = new WebProxy(proxyUri.Uri);
